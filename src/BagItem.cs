@@ -1,0 +1,58 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class BagItem : MonoBehaviour {
+
+    public Image m_Icon;
+    public RectTransform m_IconTrans { get; private set; }
+
+    Outline m_OutLine;
+
+    public ItemInfo m_Info { get; private set; }
+
+    public Window_Bag m_Bag { get; private set; }
+
+    public void Init(Window_Bag bag)
+    {
+        m_Bag = bag;
+        m_IconTrans = m_Icon.rectTransform;
+        m_OutLine = m_Icon.GetComponent<Outline>();
+    }
+
+    public void Refresh(ItemInfo info)
+    {
+        m_Info = info;
+        m_Icon.sprite = info.m_Sprite;
+
+        gameObject.SetActive(true);
+    }
+
+    public void Clear()
+    {
+        m_Info = null;
+        gameObject.SetActive(false);
+    }
+
+    public void UnSelect()
+    {
+        m_OutLine.enabled = false;
+        m_IconTrans.localScale = new Vector3(1, 1, 1);
+    }
+
+    public void Select()
+    {
+        m_OutLine.enabled = true;
+        m_IconTrans.localScale = new Vector3(1.25f, 1.25f, 1.25f);
+    }
+
+    public void Btn_ItemClick()
+    {
+        SoundManager.Instance.PlayEffect(SoundName.effect_button);
+        if (m_Info == null)
+        {
+            return;
+        }
+
+        m_Bag.SelectItem(this);
+    }
+}

@@ -1,0 +1,6 @@
+/*
+ * Callback that receives the loaded asset as a UnityEngine.Object.
+ */
+using UnityEngine;
+
+public delegate void LoadFinishCallBack(Object Asset);

@@ -1,0 +1,60 @@
+using UnityEngine;
+
+public class NotificationManager:MonoBehaviour
+{
+    #region Public Members
+    public static NotificationManager Instance { get; private set; }
+
+    public void Init()
+    {
+        Instance = this;
+    }
+
+    /// <summary>
+    /// 提示信息
+    /// </summary>
+    /// <param name="message"></param>
+    /// <param name="title"></param>
+    /// <param name="delayS"></param>
+    /// <param name="isRepeatDay"></param>
+    public void NotificationMessage(string message, string title, int delayS, bool isRepeatDay = false)
+    {
+    }
+
+    /// <summary>
+    /// 应用程序切换回来时
+    /// </summary>
+    /// <param name="paused"></param>
+    void OnApplicationPause(bool paused)
+    {
+    }
+    #endregion
+
+    #region Private Members
+    static string m_ClassName = "com.my.notification.UnityNotificationManager";
+    #endregion
+
+    /// <summary>
+    /// 清除提示
+    /// </summary>
+    private void CleanNotification()
+    {
+    }
+
+    /// <summary>
+    /// 取消提示信息
+    /// </summary>
+    /// <param name="id"></param>
+    public static void CancelNotification(long id)
+    {
+    }
+
+    /// <summary>
+    /// 调试信息
+    /// </summary>
+    /// <param name="info"></param>
+    public void AndroidDebug(string info)
+    {
+        Debug.Log(info);
+    }
+}

@@ -1,0 +1,42 @@
+using UnityEngine;
+
+public class PanelBase : MonoBehaviour
+{
+	/// <summary>
+	/// Setting this to true closes the top panel, and only while this panel is active.
+	/// </summary>
+	public bool m_IsOver
+	{
+		set
+		{
+			if (value && base.gameObject.activeInHierarchy)
+			{
+				UIRoot.Instance.ClosePanel();
+			}
+		}
+	}
+
+	/// <summary>
+	/// Index 0 is for opening and index 1 is for closing.
+	/// </summary>
+	public bool[] m_IsDrakOpenClose = new bool[2];
+
+	public virtual void Btn_Open()
+	{
+		UIRoot.Instance.OpenPanel(this);
+	}
+
+	public virtual void Init()
+	{
+	}
+
+	public virtual void Open()
+	{
+		base.gameObject.SetActive(value: true);
+	}
+
+	public virtual void Close()
+	{
+		base.gameObject.SetActive(value: false);
+	}
+}

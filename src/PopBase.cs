@@ -1,0 +1,44 @@
+using UnityEngine;
+
+public class PopBase : MonoBehaviour
+{
+	/// <summary>
+	/// Setting this to true closes the most recently opened pop-up, only while this one is active.
+	/// </summary>
+	public bool m_IsOver
+	{
+		set
+		{
+			if (value && base.gameObject.activeInHierarchy)
+			{
+				UIRoot.Instance.ClosePop();
+			}
+		}
+	}
+
+	public bool m_ShowFg = true;
+
+	public virtual void Init(params string[] paramters)
+	{
+	}
+
+	public virtual void Btn_Open()
+	{
+		MissionManager.Instance.OpenPop(this);
+	}
+
+	public virtual void Open()
+	{
+		base.transform.SetAsLastSibling();
+		base.gameObject.SetActive(value: true);
+	}
+
+	public virtual void Close()
+	{
+		base.gameObject.SetActive(value: false);
+	}
+
+	public virtual void MakeLockOpen()
+	{
+	}
+}
