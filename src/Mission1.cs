@@ -71,7 +71,7 @@ public class Mission1 : MissionBase
                 // the 3 second callback turns them back on.
                 m_ChargeChat = false;
                 m_Common.ShowBlackScreen(SpriteTextId.Ch3);
-                CoroutineManager.Instance.DelayStart(3, () =>
+                CoroutineManager.Instance.DelayStart(3f, () =>
                 {
                     GameDataManager.Instance.SaveMissionData("ScriptChapter", 3);
                     GameDataManager.Instance.SaveOperationData("WatchCh3");
@@ -162,7 +162,7 @@ public class Mission1 : MissionBase
         {
             // Cleared so this branch isn't queued again on later frames while the delay runs.
             m_ChargeChat = false;
-            CoroutineManager.Instance.DelayStart(1, () =>
+            CoroutineManager.Instance.DelayStart(1f, () =>
             {
                 m_RealBg.enabled = m_RealBg.raycastTarget = true;
                 Camera.main.DOShakePosition(0.25f, 5, 100, 90, false).SetEase(Ease.Linear).SetLoops(2, LoopType.Yoyo).OnComplete(() =>
@@ -460,7 +460,7 @@ public class Mission1 : MissionBase
             m_PenImage.DOFade(0, 0.5f);
         });
 
-        CoroutineManager.Instance.DelayStart(1, () =>
+        CoroutineManager.Instance.DelayStart(1f, () =>
         {
             UIRoot.Instance.CloseAllPop();
             m_ForeTrigger.raycastTarget = true;

@@ -53,7 +53,7 @@ public class Mission10 : MissionBase
             // Chat stays blocked until the 3-second title screen has been hidden.
             m_ChargeChat = false;
             m_Common.ShowBlackScreen(SpriteTextId.Ch4);
-            CoroutineManager.Instance.DelayStart(3, () =>
+            CoroutineManager.Instance.DelayStart(3f, () =>
             {
                 GameDataManager.Instance.SaveMissionData("ScriptChapter", 4);
                 GameDataManager.Instance.SaveOperationData("WatchCh4");

@@ -34,7 +34,7 @@ public class Mission12 : MissionBase
         {
             m_ChargeChat = false;
             m_Common.ShowBlackScreen(SpriteTextId.Ch6);
-            CoroutineManager.Instance.DelayStart(3, (() => { m_Common.HideBlackScreen(false); m_ChargeChat = true; }));
+            CoroutineManager.Instance.DelayStart(3f, (() => { m_Common.HideBlackScreen(false); m_ChargeChat = true; }));
             GameDataManager.Instance.m_IsEndTime = true;
             if (GameDataManager.Instance.m_EndIndex == 0)
             {
@@ -90,7 +90,7 @@ public class Mission12 : MissionBase
                 {
                     m_ChargeChat = false;
                     m_Common.ShowBlackScreen(false);
-                    CoroutineManager.Instance.DelayStart(1, (() =>
+                    CoroutineManager.Instance.DelayStart(1f, (() =>
                     {
                         m_Common.HideBlackScreen(true);
                         GameManager.Instance.GoTo(MissionName.Mission14, false, null);
@@ -104,7 +104,7 @@ public class Mission12 : MissionBase
                 {
                     m_ChargeChat = false;
                     m_Common.ShowBlackScreen(false);
-                    CoroutineManager.Instance.DelayStart(1, (() =>
+                    CoroutineManager.Instance.DelayStart(1f, (() =>
                     {
                         m_Common.HideBlackScreen(true);
                         GameManager.Instance.GoTo(MissionName.Mission2, false, null);

@@ -20,7 +20,7 @@ public class Mission13 : MissionBase
         if (!GameDataManager.Instance.GetOpreationData("WatchCh5"))
         {
             m_Common.ShowBlackScreen(SpriteTextId.Ch5);
-            CoroutineManager.Instance.DelayStart(3, () =>
+            CoroutineManager.Instance.DelayStart(3f, () =>
             {
                 GameDataManager.Instance.SaveMissionData("ScriptChapter", 6);
                 GameDataManager.Instance.SaveOperationData("WatchCh5");

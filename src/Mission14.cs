@@ -38,7 +38,7 @@ public class Mission14 : MissionBase
     public void Btn_End()
     {
         m_Common.ShowBlackScreen(false);
-        CoroutineManager.Instance.DelayStart(1, () =>
+        CoroutineManager.Instance.DelayStart(1f, () =>
         {
             // Clears the end state so the next playthrough picks its ending again.
             GameDataManager.Instance.m_IsEndTime = false;

@@ -174,7 +174,7 @@ public class Mission2 : MissionBase
             m_ChargeChat = false;
             // The one-second delay lets the drawing finish before all pop-ups close and chat 9
             // starts.
-            CoroutineManager.Instance.DelayStart(1, delegate
+            CoroutineManager.Instance.DelayStart(1f, delegate
             {
                 UIRoot.Instance.CloseAllPop();
                 m_Chat.StartChat("9", true);

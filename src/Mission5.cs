@@ -127,11 +127,11 @@ public class Mission5 : MissionBase
             SoundManager.Instance.PlayBGM(SoundName.bgm_normalmemory);
             // Timing: screen goes black, the book image shows after 1 second, then 3 seconds later
             // the memory overlay appears and chat 22 starts.
-            CoroutineManager.Instance.DelayStart(1, () =>
+            CoroutineManager.Instance.DelayStart(1f, () =>
             {
                 m_Common.ShowBlackScreen(SpriteTextId.Book);
 
-                CoroutineManager.Instance.DelayStart(3, () =>
+                CoroutineManager.Instance.DelayStart(3f, () =>
                 {
                     m_MemoryGo.SetActive(true);
                     m_Common.HideBlackScreen();
@@ -145,7 +145,7 @@ public class Mission5 : MissionBase
         {
             m_ChargeChat = false;
             m_Common.ShowBlackScreen(false);
-            CoroutineManager.Instance.DelayStart(1, () =>
+            CoroutineManager.Instance.DelayStart(1f, () =>
             {
                 // Going back to dream music and hiding the overlay closes the memory that chat 22
                 // opened.

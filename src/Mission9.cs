@@ -71,7 +71,7 @@ public class Mission9 : MissionBase
         if (!GameDataManager.Instance.GetOpreationData("WatchChat15"))
         {
             m_ChargeChat = false;
-            CoroutineManager.Instance.DelayStart(2, () =>
+            CoroutineManager.Instance.DelayStart(2f, () =>
              {
                  m_Chat.StartChat("15", true);
              });

@@ -19,6 +19,15 @@ public class NotificationManager:MonoBehaviour
     /// <param name="isRepeatDay"></param>
     public void NotificationMessage(string message, string title, int delayS, bool isRepeatDay = false)
     {
+        AndroidJavaClass notification = new AndroidJavaClass(m_ClassName);
+        if (isRepeatDay)
+        {
+            notification.CallStatic("SetRepeatingNotification", m_NotificationId, delayS * 1000L, title, message, 86400000L);
+        }
+        else
+        {
+            notification.CallStatic("SetNotification", m_NotificationId, delayS * 1000L, title, message);
+        }
     }
 
     /// <summary>
@@ -27,11 +36,20 @@ public class NotificationManager:MonoBehaviour
     /// <param name="paused"></param>
     void OnApplicationPause(bool paused)
     {
+        if (!paused)
+        {
+            CleanNotification();
+        }
     }
     #endregion
 
     #region Private Members
     static string m_ClassName = "com.my.notification.UnityNotificationManager";
+
+    /// <summary>
+    /// The one reminder the game keeps: a new one replaces it.
+    /// </summary>
+    const int m_NotificationId = 1;
     #endregion
 
     /// <summary>
@@ -39,6 +57,7 @@ public class NotificationManager:MonoBehaviour
     /// </summary>
     private void CleanNotification()
     {
+        new AndroidJavaClass(m_ClassName).CallStatic("ClearShowingNotifications");
     }
 
     /// <summary>
@@ -47,6 +66,7 @@ public class NotificationManager:MonoBehaviour
     /// <param name="id"></param>
     public static void CancelNotification(long id)
     {
+        new AndroidJavaClass(m_ClassName).CallStatic("CancelPendingNotification", (int)id);
     }
 
     /// <summary>

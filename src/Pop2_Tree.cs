@@ -86,6 +86,27 @@ public class Pop2_Tree : PopBase
         this.m_BroomTweener = this.m_BroomTrans.DOAnchorPosX(419f, 1f, false).SetAutoKill(false).Pause<Tweener>();
     }
 
+    /// <summary>
+    /// Lets the swept leaves fall back one by one, each after a random cooldown of 1 to 3 seconds.
+    /// </summary>
+    private void Update()
+    {
+        this.soundTimer += Time.deltaTime;
+        if (this.m_UnUsedLeaves.Count > 0)
+        {
+            this.timer += Time.deltaTime;
+            if (this.timer > this.cd)
+            {
+                this.timer = 0f;
+                this.cd = Random.Range(1f, 3f);
+                ItemLeaves leaves = this.m_UnUsedLeaves.Dequeue();
+                Vector2 pos = new Vector2(Random.Range(this.m_MinPos.x, this.m_MaxPos.x), Random.Range(this.m_MinPos.y, this.m_MaxPos.y));
+                leaves.Init(pos, Random.Range(1f, 2f));
+                this.m_Leaves.Enqueue(leaves);
+            }
+        }
+    }
+
     public void AddUnUsedLeaves(ItemLeaves Leave)
     {
         this.m_UnUsedLeaves.Enqueue(Leave);

@@ -210,7 +210,7 @@ public class Window_CW : WindowBase
         m_CWNoText.SetText(TextID.BtnRetry);
     }
 
-    public void ShowUnLock(string ContentTextId, Action YesCallback)
+    public void ShowUnLock(string ContentTextId, Action YesCallback = null)
     {
         m_CWTitleText.SetText(TextID.UnLockTitle);
         m_CWContent.text = LanguageManager.Instance.GetText(ContentTextId);

@@ -1,0 +1,167 @@
+// The one test helper: builds the objects a prefab would hold (engine scenes are not written) and
+// registers them with the stand-in, then starts the game's first scene as the engine would.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+static class Layout
+{
+    /// <summary>Length given to every empty array of objects a layout holds.</summary>
+    const int ArrayLength = 8;
+
+    /// <summary>
+    /// A prefab named name with component T (and the extra components), whose null serialized
+    /// object fields are filled with children of the right type, as the prefab's hierarchy holds
+    /// them; registered under the bundle.
+    /// </summary>
+    public static T Prefab<T>(string name = null, params Type[] extra) where T : Component
+    {
+        var root = Host.NewPrefab(name ?? typeof(T).Name);
+        foreach (var t in extra) root.AddComponent(t);
+        var c = root.AddComponent<T>();
+        Fill(c, root.transform, 0);
+        Host.RegisterPrefab("prefabs", root);
+        return c;
+    }
+
+    /// <summary>A child of parent with component T, its fields filled the same way.</summary>
+    public static T Child<T>(Transform parent, string name = null) where T : Component
+    {
+        var go = new GameObject(name ?? typeof(T).Name);
+        go.transform.SetParent(parent, false);
+        var c = typeof(T) == typeof(RectTransform) || typeof(T) == typeof(Transform) ? go.GetComponent<T>() : go.AddComponent<T>();
+        Fill(c, go.transform, 1);
+        return c;
+    }
+
+    static void Fill(object target, Transform parent, int depth)
+    {
+        for (var type = target.GetType(); type != null && type != typeof(MonoBehaviour) && type != typeof(object); type = type.BaseType)
+        {
+            foreach (var f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+            {
+                if (!(f.IsPublic || f.IsDefined(typeof(SerializeField))) || f.IsNotSerialized || f.GetValue(target) != null) continue;
+                var value = Make(f.FieldType, f.Name, parent, depth);
+                if (value != null) f.SetValue(target, value);
+            }
+        }
+    }
+
+    static object Make(Type t, string name, Transform parent, int depth)
+    {
+        if (t.IsArray)
+        {
+            var e = t.GetElementType();
+            if (!typeof(UnityEngine.Object).IsAssignableFrom(e) && !IsSerializableClass(e)) return null;
+            var a = Array.CreateInstance(e, ArrayLength);
+            for (int i = 0; i < a.Length; i++) a.SetValue(Make(e, name + i, parent, depth), i);
+            return a;
+        }
+        if (t == typeof(GameObject))
+        {
+            var go = new GameObject(name);
+            go.transform.SetParent(parent, false);
+            return go;
+        }
+        if (typeof(Component).IsAssignableFrom(t))
+        {
+            if (t.IsAbstract || depth > 2 || typeof(WindowBase).IsAssignableFrom(t)) return null;
+            var go = new GameObject(name);
+            go.transform.SetParent(parent, false);
+            if (typeof(Transform).IsAssignableFrom(t)) return go.transform;
+            var c = go.AddComponent(t);
+            if (t.Assembly != typeof(GameObject).Assembly) Fill(c, go.transform, depth + 1);
+            return c;
+        }
+        if (typeof(UnityEngine.Object).IsAssignableFrom(t))
+        {
+            if (t.IsAbstract) return null;
+            var asset = (UnityEngine.Object)Activator.CreateInstance(t);
+            asset.name = name;
+            return asset;
+        }
+        if (IsSerializableClass(t) && depth < 3)
+        {
+            var o = Activator.CreateInstance(t);
+            Fill(o, parent, depth + 1);
+            return o;
+        }
+        return null;
+    }
+
+    static bool IsSerializableClass(Type t)
+    {
+        return t.IsClass && t != typeof(string) && t.IsDefined(typeof(SerializableAttribute), false) && t.Assembly == typeof(GameManager).Assembly;
+    }
+}
+
+/// <summary>Starts the game as its first scene does, with the layouts a test registers.</summary>
+static class Game
+{
+    public static readonly string DataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Environment.ProcessId);
+
+    /// <summary>A fresh world and an empty save folder.</summary>
+    public static void Reset(bool keepSave = false)
+    {
+        Host.Reset();
+        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", DataPath);
+        Environment.SetEnvironmentVariable("UNITY_SYSTEM_LANGUAGE", "English");
+        if (!keepSave && Directory.Exists(DataPath)) Directory.Delete(DataPath, true);
+        Directory.CreateDirectory(DataPath);
+    }
+
+    /// <summary>The layouts every start-up opens: the UI root and the start, bag, common, chat and dialog windows.</summary>
+    public static void RegisterCommon()
+    {
+        var root = Layout.Prefab<UIRoot>("UIRoot", typeof(Canvas), typeof(CanvasScaler));
+        root.GetComponent<CanvasScaler>().referenceResolution = new Vector2(1136, 640);
+        foreach (var w in new[] { typeof(Window_Start), typeof(Window_Bag), typeof(Window_Common), typeof(Window_Chat), typeof(Window_CW), typeof(Window_Tips), typeof(Window_Setting), typeof(Window_Map), typeof(Window_MoreGame), typeof(Window_EndSelect), typeof(Window_Mail) })
+        {
+            typeof(Layout).GetMethod("Prefab").MakeGenericMethod(w).Invoke(null, new object[] { null, new Type[0] });
+        }
+        Layout.Prefab<ChXXYNormal>("XXYNormal");
+        Layout.Prefab<ChXXYDemon>("XXYDemon");
+        Layout.Prefab<ChBaiHu>("BaiHu");
+        var bagItem = Layout.Prefab<BagItem>("BagItem");
+        bagItem.m_Icon.gameObject.AddComponent<Outline>();
+        var bag = Host.FindPrefab("prefabs", "Window_Bag").GetComponent<Window_Bag>();
+        bag.m_BagItemPrefab = bagItem.gameObject;
+        bag.m_VerticalTrans.gameObject.AddComponent<VerticalLayoutGroup>();
+        bag.m_CombiInfos = new CSInfo[0];
+        bag.m_SplitInfos = new CSInfo[0];
+    }
+
+    /// <summary>Resets, registers the common layouts, creates the first scene and runs until Init has run.</summary>
+    public static GameManager Start(bool keepSave = false)
+    {
+        Reset(keepSave);
+        RegisterCommon();
+        var camera = new GameObject("Main Camera");
+        camera.tag = "MainCamera";
+        camera.AddComponent<Camera>();
+        camera.AddComponent<TransitionManager>().m_Mat = new Material();
+        var gm = new GameObject("GameManager").AddComponent<GameManager>();
+        for (int i = 0; i < 20 && gm.m_WindowManager == null; i++) Host.Step();
+        Host.Frames(3);
+        return gm;
+    }
+
+    public static T Window<T>(WindowName name) where T : WindowBase
+    {
+        return WindowManager.Instance.GetWindow<T>(name);
+    }
+
+    /// <summary>Every error or exception the game logged.</summary>
+    public static string[] Errors()
+    {
+        return Host.Log.Where(l => l.type == LogType.Exception || l.type == LogType.Error).Select(l => l.message).ToArray();
+    }
+}
