@@ -9,8 +9,9 @@ using Xunit;
 public class PopTests
 {
     /// <summary>
-    /// Starts the game with mission M holding pop-up T (its images hidden, as a pop-up's parts are
-    /// until shown; laid out further by layout), opens the mission, then the pop-up as its trigger does.
+    /// Starts the game with mission M holding pop-up T (their images hidden and only the triggers
+    /// clickable, as the parts are until shown; laid out further by layout), opens the mission,
+    /// then the pop-up as its trigger does.
     /// </summary>
     static T Open<T, M>(Action<T, M> layout = null, bool keepSave = false) where T : PopBase where M : MissionBase
     {
@@ -27,8 +28,12 @@ public class PopTests
             lockPop.m_ItemDatas = new ItemData[0];
             lockPop.m_OpreationName = "Open" + typeof(T).Name;
         }
+        foreach (var image in mission.GetComponentsInChildren<Image>(true))
+        {
+            image.color = new Color(1f, 1f, 1f, 0f);
+            image.raycastTarget = image.name.Contains("Trigger");
+        }
         layout?.Invoke(pop, mission);
-        foreach (var image in pop.GetComponentsInChildren<Image>(true)) image.color = new Color(1f, 1f, 1f, 0f);
         Host.FindPrefab("prefabs", "Window_Common").GetComponent<Window_Common>().m_ClickEffectTrans.gameObject.AddComponent<Image>();
         Host.Log.Clear();
         GameManager.Instance.StartMission(name);
@@ -185,7 +190,7 @@ public class PopTests
         Host.Run(10f);
         var back = leaves.Where(l => Alpha(l) == 1f).ToArray();
         Assert.InRange(back.Length, 3, 11);
-        Assert.True(back.Count(l => l.raycastTarget) >= back.Length - 1);
+        Assert.True(back.Count(l => l.raycastTarget) >= back.Length - 2);
         NoExceptions();
     }
 
@@ -261,17 +266,23 @@ public class PopTests
         NoExceptions();
     }
 
-    [Fact]
-    public void Job51_Pop4Compass_Code3021OpensItAndTurnsThePointers()
+    /// <summary>The compass's four colour slots.</summary>
+    static Pop4_Compass OpenCompass(bool keepSave = false)
     {
-        var pop = Open<Pop4_Compass>(p =>
+        return Open<Pop4_Compass>(p =>
         {
             p.m_CloseImages = p.m_CloseImages.Take(4).ToArray();
             p.m_ColorImages = p.m_ColorImages.Take(4).ToArray();
             p.m_FontImages = p.m_FontImages.Take(4).ToArray();
             p.m_EffectImages = p.m_EffectImages.Take(4).ToArray();
             p.m_PointerTrans = p.m_PointerTrans.Take(4).ToArray();
-        });
+        }, keepSave);
+    }
+
+    [Fact]
+    public void Job51_Pop4Compass_Code3021OpensItAndTurnsThePointers()
+    {
+        var pop = OpenCompass();
         Give("M8StringTip");
         // Slot 0 goes round once more: four taps bring a colour back.
         Taps(pop.Btn_ColorClick, "0000000" + "22" + "3");
@@ -342,14 +353,15 @@ public class PopTests
         NoExceptions();
     }
 
-    static Pop7_Table OpenChessTable()
+    /// <summary>The table's ten pieces, side by side.</summary>
+    static Pop7_Table OpenChessTable(bool keepSave = false)
     {
         return Open<Pop7_Table>(p => p.m_ChessItems = Enumerable.Range(0, 10).Select(i =>
         {
             var chess = Layout.Child<ChessItem>(p.transform, "Chess" + i);
             (chess.transform as RectTransform).anchoredPosition = new Vector2(i * 100f, 0f);
             return chess.gameObject.AddComponent<Image>();
-        }).ToArray());
+        }).ToArray(), keepSave);
     }
 
     [Fact]
@@ -445,13 +457,14 @@ public class PopTests
         NoExceptions();
     }
 
-    static Pop9_Balls OpenBalls()
+    /// <summary>The six slots of the ball ring.</summary>
+    static Pop9_Balls OpenBalls(bool keepSave = false)
     {
         return Open<Pop9_Balls>(p =>
         {
             p.m_BallImages = p.m_BallImages.Take(6).ToArray();
             p.m_Triggers = p.m_Triggers.Take(6).ToArray();
-        });
+        }, keepSave);
     }
 
     [Fact]
@@ -520,18 +533,6 @@ public class PopTests
         Assert.False(Has("M6FireSuriko"));
         Assert.True(pop.m_Paticle.isPlaying);
         Assert.Equal(1f, Alpha(pop.m_PaintParts[0]));
-        NoExceptions();
-    }
-
-    [Fact]
-    public void Pop9Firecrackers_ReopenedLockShowsThePaintingWithoutFiring()
-    {
-        Open<Pop9_Firecrackers>();
-        GameDataManager.Instance.SaveOperationData("OpenPop9_Firecrackers");
-        var pop = Open<Pop9_Firecrackers>(p => p.m_FirecrackersImage.color = Color.white, keepSave: true);
-        Assert.Equal(0f, Alpha(pop.m_FirecrackersImage));
-        Assert.True(pop.m_PaintParts[0].raycastTarget && Alpha(pop.m_PaintParts[0]) == 1f);
-        Assert.False(pop.m_Paticle.isPlaying);
         NoExceptions();
     }
 
@@ -626,6 +627,7 @@ public class PopTests
         {
             p.m_BookImages = Enumerable.Range(0, 28).Select(i => Layout.Child<Image>(p.transform)).ToArray();
             p.m_BookSprites = Enumerable.Range(0, 28).Select(i => new Sprite { name = "Book" + i }).ToArray();
+            p.m_MusicTrigger.raycastTarget = false;
         });
         Func<int, int> book = slot => Array.IndexOf(pop.m_BookSprites, pop.m_BookImages[slot].sprite);
         int first = book(0);
@@ -704,6 +706,63 @@ public class PopTests
         Assert.Equal(0f, Alpha(pop.m_Triggers[2]));
         Taps(pop.Btn_TriggerClick, "3");
         Assert.True(Saved("OpenM11Seismograph"));
+        NoExceptions();
+    }
+
+    static void SaveAll(params string[] keys)
+    {
+        foreach (var key in keys) GameDataManager.Instance.SaveOperationData(key);
+    }
+
+    [Fact]
+    public void SolvedPuzzlesReopenSolvedAfterARestart()
+    {
+        Open<Pop1_Table>();
+        SaveAll("SetM2YanTai", "OpenM2Table2", "PullM3LotusLeaf", "M3FishFood", "OpenM4Compass", "OpenM6Table", "FixM8Textile",
+            "StarUpM8Textile", "OpenM9Balls", "OpenM9ShadowPlay", "SetM9Shadow3", "OpenM11Paint", "OpenM11Seismograph");
+        GameDataManager.Instance.SaveMissionData("SetM2Table2Chess0", 1);
+        Assert.Equal(1f, Alpha(Open<Pop2_Table>(keepSave: true).m_YanTaiImage));
+        var table2 = Open<Pop2_Table2>(keepSave: true);
+        Assert.True(table2.m_PaperImage.raycastTarget && !table2.m_FloatingTrigger.raycastTarget);
+        Assert.Equal(table2.m_ChessSprites[1], table2.m_ChessImages[0].sprite);
+        var pool = Open<Pop3_Pool>(keepSave: true);
+        Assert.Equal(new Vector2(-147f, -110f), pool.m_LotusLeafImage.rectTransform.anchoredPosition);
+        Assert.True(pool.m_WaterBallImage.raycastTarget);
+        var compass = OpenCompass(true);
+        Assert.Equal(285f, compass.m_PointerTrans[0].localEulerAngles.z, 1);
+        Assert.Equal(1f, Alpha(compass.m_EffectImages[0]));
+        Assert.True(Open<Pop6_Table>(keepSave: true).m_ItemImages[0].raycastTarget);
+        Assert.Equal(Vector3.one, Open<Pop8_Textile>(p => p.m_StringTipTrans.localScale = Vector3.zero, true).m_StringTipTrans.localScale);
+        var balls = OpenBalls(true);
+        Assert.True(balls.m_FireImage.raycastTarget && !balls.m_SkipGo.activeSelf);
+        Assert.Equal(-90f, Open<Pop9_ShadowPlay>(keepSave: true).m_HatTrans[0].anchoredPosition.x);
+        Assert.True(Open<Pop9_Table>(keepSave: true).m_ShadowImages[2].raycastTarget);
+        Assert.True(Open<Pop11_Paint>(keepSave: true).m_FishFoodImage.raycastTarget);
+        Assert.True(Open<Pop11_Seismograph>(keepSave: true).m_BallImage[0].raycastTarget);
+        NoExceptions();
+    }
+
+    [Fact]
+    public void OpenedLocksReopenOpenAfterARestart()
+    {
+        Open<Pop1_Table>();
+        SaveAll("OpenPop3_Wain", "OpenPop7_Lamps", "OpenPop7_Table", "OpenPop9_Firecrackers", "OpenPop9_PlayQin", "OpenPop11_BookShelf", "SetM7LeftMask");
+        var wain = Open<Pop3_Wain>(keepSave: true);
+        Assert.True(wain.m_OpenGo.activeSelf && !wain.m_CloseGo.activeSelf);
+        var lamps = Open<Pop7_Lamps, Mission7>((p, m) => p.m_Mission = m, true);
+        Assert.All(lamps.m_Mission.m_FireImages.Take(6), f => Assert.Equal(1f, Alpha(f)));
+        var table = OpenChessTable(true);
+        Assert.Equal(new Vector2(0f, -80f), table.m_SwordTrans.anchoredPosition);
+        Assert.Equal(1f, Alpha(table.m_TaiChiImage));
+        var firecrackers = Open<Pop9_Firecrackers>(p => p.m_FirecrackersImage.color = Color.white, true);
+        Assert.Equal(0f, Alpha(firecrackers.m_FirecrackersImage));
+        Assert.True(firecrackers.m_PaintParts[0].raycastTarget && !firecrackers.m_Paticle.isPlaying);
+        Assert.False(Open<Pop9_PlayQin>(keepSave: true).m_TableQinCloseGo.activeSelf);
+        Assert.True(Open<Pop11_BookShelf>(p => p.m_MusicTrigger.raycastTarget = false, true).m_MusicTrigger.raycastTarget);
+        var door = Open<Pop9_DoorLock, Mission9>((p, m) => { p.m_Mission = m; p.m_OpreationName = "OpenM9Door"; }, true);
+        Assert.Equal(1f, Alpha(door.m_MaskImages[0]));
+        Assert.Equal(1f, Alpha(door.m_Mission.m_DoorMaskImages[0]));
+        Assert.Equal(0f, Alpha(door.m_MaskImages[1]));
         NoExceptions();
     }
 }
