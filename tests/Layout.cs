@@ -127,6 +127,8 @@ static class Game
         {
             typeof(Layout).GetMethod("Prefab").MakeGenericMethod(w).Invoke(null, new object[] { null, new Type[0] });
         }
+        // Window_Start's sound icon sits on its sound button.
+        Host.FindPrefab("prefabs", "Window_Start").AddComponent<Button>();
         Layout.Prefab<ChXXYNormal>("XXYNormal");
         Layout.Prefab<ChXXYDemon>("XXYDemon");
         Layout.Prefab<ChBaiHu>("BaiHu");
