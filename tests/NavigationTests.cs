@@ -84,4 +84,103 @@ public class NavigationTests
         Assert.Same(mission.m_HookRopeTrans, mission.m_HookBukkitTrans.parent);
         Assert.Empty(Play.Exceptions());
     }
+
+    [Fact]
+    public void Navigation_EachChapterEntrySetsUpThatChaptersLocksOnce()
+    {
+        var gm = Play.Start();
+        Play.Mission<Mission4>();
+        var prefab = Play.Mission<Mission10>();
+        prefab.m_OperationDatas = Enumerable.Range(0, 5).Select(i => prefab.m_OperationDatas[0]).ToArray();
+        prefab.m_ChapterLocks = Enumerable.Range(0, 5).Select(i => new ChapterLocks { m_Locks = new[] { new ChapterLock { m_Trigger = Layout.Child<Image>(prefab.transform) } } }).ToArray();
+        GameDataManager.Instance.SavePurchaseInfo("WatchGuidMap2");
+        GameDataManager.Instance.SaveOperationData("WatchCh4");
+        GameDataManager.Instance.ChapterIndex = 3;
+        gm.StartMission(MissionName.Mission4);
+
+        gm.EnterChapter4();
+        var mission = MissionManager.Instance.m_MissionNow;
+        Assert.IsType<Mission10>(mission);
+        Assert.Equal(4, GameDataManager.Instance.GetMissionData("ChapterIndex"));
+        var triggers = mission.m_ChapterLocks.Select(c => c.m_Locks[0].m_Trigger).ToArray();
+        Assert.Equal(new[] { false, false, false, false, true }, triggers.Select(t => t.raycastTarget));
+        triggers[0].raycastTarget = true;
+        gm.GoTo(MissionName.Mission4);
+        gm.GoTo(MissionName.Mission10);
+        Assert.True(triggers[0].raycastTarget);
+
+        gm.EnterChapter5();
+        Assert.False(triggers[4].raycastTarget);
+        Assert.Equal(5, GameDataManager.Instance.GetMissionData("ScriptChapter"));
+        Assert.Equal(5, GameDataManager.Instance.GetMissionData("ChapterIndex"));
+        Assert.Empty(Play.Exceptions());
+    }
+
+    [Fact]
+    public void Navigation_ASceneDestroyedOnCloseComesBackNewAndOthersAreKept()
+    {
+        var gm = Play.Start();
+        Play.Mission<Mission4>().m_CloseDestroy = true;
+        Play.Mission<Mission11>();
+        gm.StartMission(MissionName.Mission4);
+        var first = MissionManager.Instance.m_MissionNow;
+        gm.GoTo(MissionName.Mission11);
+        var eleven = MissionManager.Instance.m_MissionNow;
+        Host.Step();
+        Assert.True(first == null);
+        gm.GoTo(MissionName.Mission4);
+        Assert.IsType<Mission4>(MissionManager.Instance.m_MissionNow);
+        Assert.NotSame(first, MissionManager.Instance.m_MissionNow);
+        gm.GoTo(MissionName.Mission11);
+        Assert.Same(eleven, MissionManager.Instance.m_MissionNow);
+    }
+
+    /// <summary>Mission4 with a hammer lying in it and the candle spot that needs the hammer, which is kept.</summary>
+    static void CandleScene()
+    {
+        var m = Play.Mission<Mission4>();
+        var pick = Layout.Child<ItemData>(m.transform);
+        pick.m_OperationName = "GetM4Hummer";
+        pick.m_ItemName = "M4Hummer";
+        var candle = Layout.Child<OperationBase>(m.transform);
+        candle.m_OperationName = "SetM5Candle";
+        candle.m_NeedItemName = "M4Hummer";
+        candle.m_ItemDestroy = false;
+        m.m_OperationDatas[0].m_ChapterOperationDatas = new OperationBase[] { pick, candle };
+        GameManager.Instance.StartMission(MissionName.Mission4);
+    }
+
+    [Fact]
+    public void Operations_NeedTheItemSelectedTakeOneTapAndComeBackAfterARestart()
+    {
+        Play.Start();
+        CandleScene();
+        var mission = (Mission4)MissionManager.Instance.m_MissionNow;
+        var ops = mission.m_OperationDatas[0].m_ChapterOperationDatas;
+        var bag = Game.Window<Window_Bag>(WindowName.Window_Bag);
+        ops[1].Btn_Operation();
+        ops[0].Btn_Operation();
+        Host.Run(0.5f);
+        ops[1].Btn_Operation();
+        Assert.False(GameDataManager.Instance.GetOpreationData("SetM5Candle"));
+        bag.GetItem("M4Hummer", out var hummer);
+        hummer.Btn_ItemClick();
+        ops[1].Btn_Operation();
+        Assert.True(GameDataManager.Instance.GetOpreationData("SetM5Candle"));
+        Assert.True(bag.GetItem("M4Hummer", out _));
+        Host.Run(1.1f);
+        Assert.Equal(-120f, mission.m_HandTrans.anchoredPosition.y, 2);
+        mission.m_HandTrans.anchoredPosition = Vector2.zero;
+        ops[1].Btn_Operation();
+        Host.Run(1.1f);
+        Assert.Equal(0f, mission.m_HandTrans.anchoredPosition.y);
+
+        Play.Start(true);
+        CandleScene();
+        mission = (Mission4)MissionManager.Instance.m_MissionNow;
+        Assert.False(mission.m_OperationDatas[0].m_ChapterOperationDatas[0].gameObject.activeSelf);
+        Assert.Equal(-120f, mission.m_HandTrans.anchoredPosition.y);
+        Assert.True(Game.Window<Window_Bag>(WindowName.Window_Bag).GetItem("M4Hummer", out _));
+        Assert.Empty(Play.Exceptions());
+    }
 }

@@ -1,6 +1,7 @@
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
@@ -43,9 +44,10 @@ static class Play
         return MissionManager.Instance.m_MissionNow;
     }
 
-    /// <summary>Taps the dialog's yes button and waits until its scroll has rolled up.</summary>
+    /// <summary>Waits for the dialog's scroll to unroll, taps yes and waits until it has rolled up.</summary>
     public static void Yes()
     {
+        Host.Run(0.3f);
         Game.Window<Window_CW>(WindowName.Window_CW).Btn_CWYes();
         Host.Run(0.3f);
     }
@@ -235,6 +237,7 @@ public class WindowTests
         box.m_ItemDatas = new[] { paper };
         box.m_Triggers = new Image[0];
         var skip = Layout.Child<SkipItem>(box.transform);
+        box.m_SkipGo = skip.gameObject;
         skip.m_Lock = box;
         skip.m_Consume = 3;
         return skip;
@@ -318,6 +321,329 @@ public class WindowTests
         gear.Btn_ItemClick();
         bag.Btn_BigIconClick();
         Assert.Equal(new[] { "M6Bow", "M6Bow" }, GameDataManager.Instance.m_BagData);
+        Assert.Empty(Play.Exceptions());
+    }
+
+    [Fact]
+    public void Job18_Chat_TypesTheLineThenCloseRunsTheCallbackAndSaves()
+    {
+        Play.Start();
+        foreach (var go in Play.Prefab<Window_Chat>().m_ChGo) go.SetActive(false);
+        Play.Mission<Mission4>();
+        GameManager.Instance.StartMission(MissionName.Mission4);
+        var chat = Game.Window<Window_Chat>(WindowName.Window_Chat);
+        bool finished = false;
+        Assert.True(chat.StartChat("3"));
+        chat.SetFinishCallBack(() => finished = true);
+        Assert.True(chat.gameObject.activeSelf);
+        Host.Frames(2);
+        Assert.Equal(Play.Text("XXYNormal"), chat.m_ChNameText.text);
+        Assert.True(chat.m_ChGo[0].activeSelf);
+        Assert.NotEqual(Play.Text("Chat3_1"), chat.m_ContentText.text);
+        chat.Btn_ContentClick();
+        Assert.Equal(Play.Text("Chat3_1"), chat.m_ContentText.text);
+        Assert.True(chat.gameObject.activeSelf);
+        chat.Btn_ContentClick();
+        Assert.False(chat.gameObject.activeSelf);
+        Assert.True(finished);
+        Assert.True(GameDataManager.Instance.GetOpreationData("WatchChat3"));
+        Assert.Empty(Play.Exceptions());
+    }
+
+    [Fact]
+    public void Chat_AWatchedOrUnknownChatDoesNotOpenAndAnUnsavedOneCanReplay()
+    {
+        Play.InMission();
+        var chat = Game.Window<Window_Chat>(WindowName.Window_Chat);
+        GameDataManager.Instance.SaveOperationData("WatchChat3");
+        Assert.False(chat.StartChat("3"));
+        Assert.False(chat.StartChat("9999"));
+        Assert.False(chat.gameObject.activeSelf);
+        Assert.True(chat.StartChat("4", false));
+        Host.Run(1f);
+        chat.Btn_ContentClick();
+        Assert.False(chat.gameObject.activeSelf);
+        Assert.False(GameDataManager.Instance.GetOpreationData("WatchChat4"));
+        Assert.True(chat.StartChat("4"));
+    }
+
+    [Fact]
+    public void Job19_Tips_HintBoughtWithGoldOpensAndStaysBought()
+    {
+        Play.InMission();
+        Game.Window<Window_Common>(WindowName.Window_Common).Btn_ShowTip();
+        var tips = Game.Window<Window_Tips>(WindowName.Window_Tips);
+        var items = tips.m_TipItemContent.GetComponentsInChildren<TipItem>();
+        Assert.Equal(new[] { "5", "10", "15" }, items.Select(i => i.m_ConsumeText.text));
+        tips.Btn_ItemClick(0);
+        var cw = Game.Window<Window_CW>(WindowName.Window_CW);
+        Assert.Equal(Play.Text("115").Replace("[consume]", "5"), cw.m_CWContent.text);
+        Play.Yes();
+        Assert.Equal(0, GameDataManager.Instance.GoldCount);
+        Assert.Equal("0", Game.Window<Window_Common>(WindowName.Window_Common).m_GoldText.text);
+        Assert.True(GameDataManager.Instance.GetPurchaseInfo("Level0Tip0"));
+        Assert.True(tips.m_TipPanel.activeSelf);
+        Assert.Equal("Level1Tip0", tips.m_TipImage.sprite.name);
+        Assert.False(items[0].m_ConsumeText.enabled);
+        tips.Btn_CloseTip();
+        tips.Btn_ItemClick(0);
+        Assert.True(tips.m_TipPanel.activeSelf);
+        Assert.False(cw.gameObject.activeSelf);
+        Assert.Empty(Play.Exceptions());
+    }
+
+    [Fact]
+    public void Tips_TooLittleGoldOffersGoldAndFreeGoldComesFromAnAdOrARating()
+    {
+        Play.InMission();
+        GameDataManager.Instance.ServerTime = 1000;
+        GameDataManager.Instance.SaveDiscountTime = true;
+        GameDataManager.Instance.DiscountTime = 1000;
+        GameDataManager.Instance.SavePurchaseInfo("BuyAd");
+        var tips = WindowManager.Instance.OpenWindow<Window_Tips>(WindowName.Window_Tips);
+        Assert.False(tips.m_RemoveAdPurchase.activeSelf);
+        Assert.True(tips.m_DiscountPurchase.activeSelf);
+        Host.Step();
+        Assert.StartsWith("07:59:", tips.m_TimeText.text);
+        tips.Btn_ItemClick(1);
+        var cw = Game.Window<Window_CW>(WindowName.Window_CW);
+        Assert.Equal(Play.Text("129").Replace("[num]", "5"), cw.m_CWContent.text);
+        Play.Yes();
+        Assert.False(GameDataManager.Instance.GetPurchaseInfo("Level0Tip1"));
+        Assert.Equal(5, GameDataManager.Instance.GoldCount);
+        Assert.True(tips.m_BuyPanel.activeSelf);
+
+        tips.Btn_FreeGold();
+        Assert.True(tips.m_AdSelectPanel.activeSelf);
+        tips.Btn_WatchAd();
+        Play.Yes();
+        Assert.Equal(5 + AppConst.WatchAdReward, GameDataManager.Instance.GoldCount);
+        Assert.Equal(1, GameDataManager.Instance.WatchAdCount);
+        Play.Yes();
+        tips.Btn_Apprise();
+        Play.Yes();
+        Assert.Equal(8 + AppConst.WatchAdReward, GameDataManager.Instance.GoldCount);
+        Assert.Contains(AppConst.LikeUrl, Application.OpenedUrls);
+        Assert.False(tips.m_AdSelectPanel.activeSelf);
+        Play.Yes();
+        tips.Btn_FreeGold();
+        Assert.Equal(Play.Text("114").Replace("[num]", AppConst.WatchAdReward.ToString()), cw.m_CWContent.text);
+        Assert.Empty(Play.Exceptions());
+    }
+
+    [Fact]
+    public void Job20_Dialog_YesAndCancelRunTheirCallbacksOnceTheScrollRollsUp()
+    {
+        Play.InMission();
+        var cw = WindowManager.Instance.OpenWindow<Window_CW>(WindowName.Window_CW);
+        int yes = 0;
+        bool cancelled = false;
+        cw.ShowSkipConfirm(2, () => yes++);
+        Assert.Equal(Play.Text("128").Replace("[consume]", "2"), cw.m_CWContent.text);
+        Assert.Equal(Play.Text("127"), cw.m_CWYesText.text);
+        Assert.True(cw.m_CWYNGo.activeSelf);
+        Host.Run(0.3f);
+        cw.Btn_CWYes();
+        Host.Run(0.1f);
+        Assert.Equal(0, yes);
+        Host.Run(0.2f);
+        Assert.Equal(1, yes);
+        Assert.False(cw.gameObject.activeSelf);
+        Assert.Equal("3", Game.Window<Window_Common>(WindowName.Window_Common).m_GoldText.text);
+
+        WindowManager.Instance.OpenWindow<Window_CW>(WindowName.Window_CW).ShowSkipFight(1, () => yes++, () => cancelled = true);
+        Assert.Equal(Play.Text("137"), cw.m_CWNoText.text);
+        Assert.False(cw.m_Mask.raycastTarget);
+        Host.Run(0.3f);
+        cw.Btn_CWCancel();
+        Host.Run(0.3f);
+        Assert.True(cancelled);
+        Assert.Equal(1, yes);
+        Assert.Equal(3, GameDataManager.Instance.GoldCount);
+
+        WindowManager.Instance.OpenWindow<Window_CW>(WindowName.Window_CW).ShowUnLock("2071");
+        Assert.True(cw.m_CWOkGo.activeSelf);
+        Assert.False(cw.m_CWYNGo.activeSelf);
+        Assert.Equal(Play.Text("138"), cw.m_CWTitleText.text);
+        Assert.Equal(Play.Text("2071"), cw.m_CWContent.text);
+        Play.Yes();
+        Assert.False(cw.gameObject.activeSelf);
+        Assert.Empty(Play.Exceptions());
+    }
+
+    [Fact]
+    public void Job21_Skip_PaysGoldAndOpensTheLock()
+    {
+        Play.InMission();
+        BoxWithSkip();
+        Game.Window<Window_Bag>(WindowName.Window_Bag).GetItem(Info("M1Box")).Btn_ItemClick();
+        var box = UIRoot.Instance.m_PopPanel.GetComponentInChildren<M1Box>();
+        var skip = box.GetComponentInChildren<SkipItem>();
+        Assert.Equal("3", skip.m_GoldText.text);
+        Assert.Equal(Play.Text("127"), skip.m_SkipText.text);
+        skip.Btn_Skip();
+        Play.Yes();
+        Assert.True(GameDataManager.Instance.GetOpreationData("OpenM1Box"));
+        Assert.Equal(2, GameDataManager.Instance.GoldCount);
+        Assert.False(skip.gameObject.activeSelf);
+        Assert.True(box.m_OpenGo.activeSelf);
+        Assert.Empty(Play.Exceptions());
+    }
+
+    [Fact]
+    public void Skip_WithTooLittleGoldOffersGoldAndLeavesTheLockShut()
+    {
+        Play.InMission();
+        BoxWithSkip();
+        GameDataManager.Instance.GoldCount = 2;
+        Game.Window<Window_Bag>(WindowName.Window_Bag).GetItem(Info("M1Box")).Btn_ItemClick();
+        var skip = UIRoot.Instance.m_PopPanel.GetComponentInChildren<SkipItem>();
+        skip.Btn_Skip();
+        Assert.Equal(Play.Text("129").Replace("[num]", "2"), Game.Window<Window_CW>(WindowName.Window_CW).m_CWContent.text);
+        Play.Yes();
+        Assert.True(Game.Window<Window_Tips>(WindowName.Window_Tips).m_BuyPanel.activeSelf);
+        Assert.False(GameDataManager.Instance.GetOpreationData("OpenM1Box"));
+        Assert.Equal(2, GameDataManager.Instance.GoldCount);
+        Assert.True(skip.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void Job22_Map_HighlightsTheRoomAndExchangeGoesToThePairedScene()
+    {
+        var mission = Play.InMission();
+        Play.Mission<Mission9>();
+        Game.Window<Window_Common>(WindowName.Window_Common).Btn_OpenMap();
+        var map = Game.Window<Window_Map>(WindowName.Window_Map);
+        Assert.Same(map.m_NameSprites[1], map.m_NamesBg[4].sprite);
+        Assert.Same(map.m_NameSprites[0], map.m_NamesBg[3].sprite);
+        Assert.Equal(Color.white, map.m_Names[4].color);
+        Assert.Equal(Play.Text("203"), map.m_Names[3].text);
+        map.Btn_Exchange();
+        Assert.True(UIRoot.Instance.m_LoadImage.raycastTarget);
+        Host.Run(0.45f);
+        Assert.Same(mission, MissionManager.Instance.m_MissionNow);
+        Host.Run(0.2f);
+        Assert.IsType<Mission9>(MissionManager.Instance.m_MissionNow);
+        Assert.False(map.gameObject.activeSelf);
+        Assert.False(mission.gameObject.activeSelf);
+        Assert.Equal((int)MissionName.Mission9, GameDataManager.Instance.GetMissionData(AppConst.LastSceneTag));
+        Assert.Empty(Play.Exceptions());
+    }
+
+    [Fact]
+    public void Map_InTheRoomWithoutAPairTellsAChatInstead()
+    {
+        var gm = Play.Start();
+        Play.Mission<Mission11>();
+        gm.StartMission(MissionName.Mission11);
+        var map = WindowManager.Instance.OpenWindow<Window_Map>(WindowName.Window_Map);
+        Assert.Same(map.m_NameSprites[1], map.m_NamesBg[5].sprite);
+        map.Btn_Exchange();
+        Host.Run(1f);
+        Assert.IsType<Mission11>(MissionManager.Instance.m_MissionNow);
+        Assert.Equal(Play.Text("Chat60_1"), Game.Window<Window_Chat>(WindowName.Window_Chat).m_ContentText.text);
+        Assert.False(UIRoot.Instance.m_LoadImage.raycastTarget);
+    }
+
+    [Fact]
+    public void Job23_Settings_SoundLanguageLinksPurchaseAndBackToStart()
+    {
+        Play.InMission();
+        var common = Game.Window<Window_Common>(WindowName.Window_Common);
+        common.Btn_ShowCloseConfirm();
+        var setting = Game.Window<Window_Setting>(WindowName.Window_Setting);
+        Assert.Equal(Play.Text("133"), setting.m_TitleText.text);
+        Assert.Same(setting.m_SoundOnSprites[0], setting.m_SoundImage.sprite);
+        setting.Btn_Sound();
+        Assert.False(GameDataManager.Instance.IsOpenSound);
+        Assert.Same(setting.m_SoundOffSprites[0], setting.m_SoundImage.sprite);
+        Assert.False(GameManager.Instance.GetComponents<AudioSource>()[0].isPlaying);
+
+        setting.Btn_ChangeLanguage(1);
+        Assert.Equal(3, GameDataManager.Instance.Language);
+        Assert.EndsWith(" de", Play.Text("133"));
+        Assert.Equal(Play.Text("133"), setting.m_TitleText.text);
+        Assert.Equal(Play.Text("204"), common.m_MissionNameText.text);
+
+        setting.Btn_Like();
+        Assert.Contains(AppConst.LikeUrl, Application.OpenedUrls);
+        setting.Btn_RemoveAdClick();
+        Assert.True(setting.m_AdRemoveGo.activeSelf);
+        setting.Btn_RemoveAd();
+        Host.Run(0.5f);
+        Assert.False(GameDataManager.Instance.GetPurchaseInfo("BuyAd"));
+        Assert.False(UIRoot.Instance.m_LoadIconGo.activeSelf);
+
+        setting.Btn_BackToStart();
+        Assert.False(setting.gameObject.activeSelf);
+        Assert.Null(MissionManager.Instance.m_MissionNow);
+        Assert.True(Game.Window<Window_Start>(WindowName.Window_Start).gameObject.activeSelf);
+        Assert.Empty(Play.Exceptions());
+    }
+
+    [Fact]
+    public void Job24_EndSelect_OffersReachedEndingsAndMailOpensTheRatingPage()
+    {
+        Play.InMission();
+        foreach (var go in Play.Prefab<Window_EndSelect>().m_EndGos) go.SetActive(false);
+        Play.Prefab<Window_Mail>().m_AppriseTrigger.raycastTarget = false;
+        Play.Mission<Mission12>();
+        GameDataManager.Instance.SaveOperationData("CompleteJigsaw1Part");
+        var end = WindowManager.Instance.OpenWindow<Window_EndSelect>(WindowName.Window_EndSelect);
+        Assert.True(end.m_EndGos[0].activeSelf);
+        Assert.False(end.m_EndGos[1].activeSelf);
+        Assert.Equal(Play.Text("144"), end.m_Texts[1].text);
+        end.Btn_EndSlect(2);
+        Assert.False(end.gameObject.activeSelf);
+        Assert.IsType<Mission12>(MissionManager.Instance.m_MissionNow);
+        Assert.Equal(2, Play.Internal<GameDataManager>("m_EndIndex").GetValue(GameDataManager.Instance));
+
+        var mail = WindowManager.Instance.OpenWindow<Window_Mail>(WindowName.Window_Mail);
+        Host.Run(0.9f);
+        Assert.Equal(Play.Text("2078"), mail.m_Title.text);
+        Assert.False(mail.m_AppriseTrigger.raycastTarget);
+        Host.Run(0.2f);
+        Assert.True(mail.m_AppriseTrigger.raycastTarget);
+        mail.Btn_MailClick();
+        Assert.Contains(AppConst.LikeUrl, Application.OpenedUrls);
+        Assert.False(mail.gameObject.activeSelf);
+        Assert.Empty(Play.Exceptions());
+    }
+
+    [Fact]
+    public void Job26_Helpers_TapShowsTextPlaysSoundTipPicFitsAndLogReopens()
+    {
+        var gm = Play.Start();
+        var prefab = Play.Mission<Mission4>();
+        Layout.Child<ShowFloating>(prefab.transform).m_TextId = "2071";
+        Layout.Child<UIPlaySound>(prefab.transform);
+        Layout.Child<TipPic>(prefab.transform).gameObject.SetActive(false);
+        Layout.Child<LogToScreen>(prefab.transform).m_DrawWindow = false;
+        gm.StartMission(MissionName.Mission4);
+        var scene = MissionManager.Instance.m_MissionNow;
+        var tap = new PointerEventData(null);
+
+        scene.GetComponentInChildren<ShowFloating>().OnPointerClick(tap);
+        Assert.True(Game.Window<Window_Common>(WindowName.Window_Common).m_FloatingGo.activeSelf);
+        Assert.Equal(Play.Text("2071"), Game.Window<Window_Common>(WindowName.Window_Common).m_FloatingText.text);
+
+        var sound = scene.GetComponentInChildren<UIPlaySound>();
+        ((IPointerClickHandler)sound).OnPointerClick(tap);
+        Assert.Same(sound.m_AudioClip, GameManager.Instance.GetComponents<AudioSource>()[2].OneShots.Last());
+
+        var pic = scene.GetComponentsInChildren<TipPic>(true).Single();
+        pic.m_Fitter.aspectRatio = 2f;
+        var sprite = new Sprite();
+        pic.Init(sprite);
+        Assert.True(pic.gameObject.activeSelf);
+        Assert.Same(sprite, pic.m_Image.sprite);
+        Assert.Equal(1f, pic.m_Fitter.aspectRatio);
+
+        var log = scene.GetComponentInChildren<LogToScreen>();
+        Debug.Log("note");
+        Assert.False(log.m_DrawWindow);
+        Debug.LogError("fault");
+        Assert.True(log.m_DrawWindow);
         Assert.Empty(Play.Exceptions());
     }
 }
