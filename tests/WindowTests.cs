@@ -11,7 +11,9 @@ static class Play
     public static GameManager Start(bool keepSave = false)
     {
         var gm = Game.Start(keepSave);
-        Prefab<Window_Common>().m_ClickEffectTrans.gameObject.AddComponent<Image>();
+        var common = Prefab<Window_Common>();
+        common.m_ClickEffectTrans.gameObject.AddComponent<Image>();
+        common.m_FloatingGo.SetActive(false);
         var tips = Prefab<Window_Tips>();
         tips.m_PriceTexts = tips.m_PriceTexts.Take(5).ToArray();
         tips.m_BuyNumTexts = tips.m_BuyNumTexts.Take(5).ToArray();
@@ -365,6 +367,16 @@ public class WindowTests
         Assert.False(chat.gameObject.activeSelf);
         Assert.False(GameDataManager.Instance.GetOpreationData("WatchChat4"));
         Assert.True(chat.StartChat("4"));
+
+        // The next chat's name plate grows from nothing: the last plate's tween is killed.
+        Host.Frames(3);
+        chat.Btn_ContentClick();
+        chat.Btn_ContentClick();
+        Assert.True(chat.StartChat("5"));
+        Host.Frames(2);
+        float first = chat.m_ChNameBgTrans.sizeDelta.x;
+        Host.Run(0.3f);
+        Assert.Equal(chat.m_ChNameBgTrans.sizeDelta.x * Host.FrameStep / 0.25f, first, 0.5);
     }
 
     [Fact]
@@ -593,10 +605,10 @@ public class WindowTests
         Assert.True(end.m_EndGos[0].activeSelf);
         Assert.False(end.m_EndGos[1].activeSelf);
         Assert.Equal(Play.Text("144"), end.m_Texts[1].text);
-        end.Btn_EndSlect(2);
+        end.Btn_EndSlect(1);
         Assert.False(end.gameObject.activeSelf);
         Assert.IsType<Mission12>(MissionManager.Instance.m_MissionNow);
-        Assert.Equal(2, Play.Internal<GameDataManager>("m_EndIndex").GetValue(GameDataManager.Instance));
+        Assert.Equal(1, Play.Internal<GameDataManager>("m_EndIndex").GetValue(GameDataManager.Instance));
 
         var mail = WindowManager.Instance.OpenWindow<Window_Mail>(WindowName.Window_Mail);
         Host.Run(0.9f);
