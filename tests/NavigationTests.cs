@@ -53,17 +53,8 @@ public class NavigationTests
     [Fact]
     public void Job28_Operations_PickedItemIsUsedOnTheSceneAndCallsTheMission()
     {
-        var gm = Play.Start();
-        var m = Play.Mission<Mission8>();
-        var pick = Layout.Child<ItemData>(m.transform);
-        pick.m_OperationName = "GetM8Fish";
-        pick.m_ItemName = "M8Fish";
-        var hook = Layout.Child<OperationBase>(m.transform);
-        hook.m_OperationName = "HookBukkit";
-        hook.m_NeedItemName = "M8Fish";
-        m.m_OperationDatas[0].m_ChapterOperationDatas = new OperationBase[] { pick, hook };
-        gm.StartMission(MissionName.Mission8);
-        var mission = (Mission8)MissionManager.Instance.m_MissionNow;
+        Play.Start();
+        var mission = Scene<Mission8>("M8Fish", "HookBukkit");
         var ops = mission.m_OperationDatas[0].m_ChapterOperationDatas;
         var bag = Game.Window<Window_Bag>(WindowName.Window_Bag);
 
@@ -135,27 +126,27 @@ public class NavigationTests
         Assert.Same(eleven, MissionManager.Instance.m_MissionNow);
     }
 
-    /// <summary>Mission4 with a hammer lying in it and the candle spot that needs the hammer, which is kept.</summary>
-    static void CandleScene()
+    /// <summary>Starts in the mission with an item lying in it ("Get" + item) and a spot that needs the item.</summary>
+    static T Scene<T>(string item, string operation, bool itemDestroy = true) where T : MissionBase
     {
-        var m = Play.Mission<Mission4>();
+        var m = Play.Mission<T>();
         var pick = Layout.Child<ItemData>(m.transform);
-        pick.m_OperationName = "GetM4Hummer";
-        pick.m_ItemName = "M4Hummer";
-        var candle = Layout.Child<OperationBase>(m.transform);
-        candle.m_OperationName = "SetM5Candle";
-        candle.m_NeedItemName = "M4Hummer";
-        candle.m_ItemDestroy = false;
-        m.m_OperationDatas[0].m_ChapterOperationDatas = new OperationBase[] { pick, candle };
-        GameManager.Instance.StartMission(MissionName.Mission4);
+        pick.m_OperationName = "Get" + item;
+        pick.m_ItemName = item;
+        var spot = Layout.Child<OperationBase>(m.transform);
+        spot.m_OperationName = operation;
+        spot.m_NeedItemName = item;
+        spot.m_ItemDestroy = itemDestroy;
+        m.m_OperationDatas[0].m_ChapterOperationDatas = new OperationBase[] { pick, spot };
+        GameManager.Instance.StartMission(System.Enum.Parse<MissionName>(typeof(T).Name));
+        return (T)MissionManager.Instance.m_MissionNow;
     }
 
     [Fact]
     public void Operations_NeedTheItemSelectedTakeOneTapAndComeBackAfterARestart()
     {
         Play.Start();
-        CandleScene();
-        var mission = (Mission4)MissionManager.Instance.m_MissionNow;
+        var mission = Scene<Mission4>("M4Hummer", "SetM5Candle", false);
         var ops = mission.m_OperationDatas[0].m_ChapterOperationDatas;
         var bag = Game.Window<Window_Bag>(WindowName.Window_Bag);
         ops[1].Btn_Operation();
@@ -176,8 +167,7 @@ public class NavigationTests
         Assert.Equal(0f, mission.m_HandTrans.anchoredPosition.y);
 
         Play.Start(true);
-        CandleScene();
-        mission = (Mission4)MissionManager.Instance.m_MissionNow;
+        mission = Scene<Mission4>("M4Hummer", "SetM5Candle", false);
         Assert.False(mission.m_OperationDatas[0].m_ChapterOperationDatas[0].gameObject.activeSelf);
         Assert.Equal(-120f, mission.m_HandTrans.anchoredPosition.y);
         Assert.True(Game.Window<Window_Bag>(WindowName.Window_Bag).GetItem("M4Hummer", out _));
