@@ -16,10 +16,28 @@ public class MissionTests
         return m;
     }
 
+    /// <summary>Gives the mission's first chapter a tap operation of each name, needing no item.</summary>
+    static void Ops(MissionBase m, params string[] names)
+    {
+        m.m_OperationDatas[0].m_ChapterOperationDatas = names.Select(o =>
+        {
+            var op = Layout.Child<OperationBase>(m.transform, o);
+            op.m_OperationName = o;
+            op.m_NeedItemName = "";
+            return op;
+        }).ToArray();
+    }
+
     /// <summary>Starts the game with the save keys set, registers the mission's layout and opens it.</summary>
     static T Open<T>(MissionName name, Action<T> layout, params string[] saved) where T : MissionBase
     {
-        Game.Start();
+        return Open(false, name, layout, saved);
+    }
+
+    /// <summary>The same with the save of the last run kept, as a restart finds it.</summary>
+    static T Open<T>(bool keepSave, MissionName name, Action<T> layout, params string[] saved) where T : MissionBase
+    {
+        Game.Start(keepSave);
         Host.Log.Clear();
         Host.FindPrefab("prefabs", "Window_Common").GetComponent<Window_Common>().m_ClickEffectTrans.gameObject.AddComponent<Image>();
         var m = Prefab<T>(name);
@@ -28,6 +46,12 @@ public class MissionTests
         GameManager.Instance.StartMission(name);
         Host.Frames(2);
         return (T)MissionManager.Instance.m_MissionNow;
+    }
+
+    /// <summary>Taps the current mission's operation of that name.</summary>
+    static void Tap(string operation)
+    {
+        Now.m_OperationDatas.SelectMany(c => c.m_ChapterOperationDatas).First(o => o.m_OperationName == operation).Btn_Operation();
     }
 
     static MissionBase Now { get { return MissionManager.Instance.m_MissionNow; } }
@@ -199,6 +223,169 @@ public class MissionTests
         Host.Run(1.2f);
         Assert.IsType<Mission14>(Now);
         Assert.True(GameDataManager.Instance.GetPurchaseInfo("UnlockEnd1"));
+        NoFaults();
+    }
+
+    [Fact]
+    public void Mission2_MillTurnsKeyTakesTheBroomPaintLeadsIntoChapter2()
+    {
+        var m = Open<Mission2>(MissionName.Mission2, x =>
+        {
+            Ops(x, "MillM2BeanPowder", "GetM2Key", "DrawM2Paint");
+            Prefab<Mission7>(MissionName.Mission7);
+            GameDataManager.Instance.SaveGetBagData("M3Broom");
+        }, "WatchCh1", "WatchChat2", "WatchChat6", "WatchChat7");
+        Tap("MillM2BeanPowder");
+        Host.Run(1f);
+        Assert.NotEqual(0f, m.m_MillRotateTrans.localEulerAngles.z);
+        Assert.Equal(360f - m.m_MillRotateTrans.localEulerAngles.z, m.m_MillHandleTrans.localEulerAngles.z, 1);
+        var frame = m.m_MillRotate.GetComponent<Image>().sprite;
+        Host.Run(0.5f);
+        Assert.NotEqual(frame, m.m_MillRotate.GetComponent<Image>().sprite);
+        Host.Run(2f);
+        frame = m.m_MillRotate.GetComponent<Image>().sprite;
+        Host.Run(0.5f);
+        Assert.Equal(frame, m.m_MillRotate.GetComponent<Image>().sprite);
+        Tap("GetM2Key");
+        Assert.DoesNotContain("M3Broom", GameDataManager.Instance.m_BagData);
+        Tap("DrawM2Paint");
+        Host.Run(0.6f);
+        Assert.Equal(new Vector2(134, 53), m.m_PenImage.rectTransform.anchoredPosition);
+        Assert.False(Chat.gameObject.activeSelf);
+        Host.Run(0.6f);
+        EndChat();
+        Assert.True(Saved("WatchChat9"));
+        Assert.Equal(2, GameDataManager.Instance.ChapterIndex);
+        Assert.IsType<Mission7>(Now);
+        NoFaults();
+    }
+
+    [Fact]
+    public void Job31_Mission3_BeanPowderAndShovelDrawTheChickenThenChat7()
+    {
+        var m = Open<Mission3>(MissionName.Mission3, x =>
+        {
+            Ops(x, "SetM3BeanPowder", "ShovelM3Ground1");
+            x.m_Chicken.m_MaxPos = new Vector2(100, 100);
+            Layout.Child<PlayFrameBySprites>(x.m_Chicken.transform);
+            Layout.Child<PlayFrameBySprites>(x.m_Chicken.transform);
+        }, "GetM2YanTai", "GetM1XuanPaper");
+        var chicken = m.m_Chicken.GetComponent<RectTransform>();
+        Tap("SetM3BeanPowder");
+        Host.Run(0.6f);
+        Assert.Equal(new Vector2(458, 106.5f), chicken.anchoredPosition);
+        Tap("ShovelM3Ground1");
+        Host.Run(0.6f);
+        Assert.Equal(new Vector2(298, 148), chicken.anchoredPosition);
+        Assert.Equal(new Vector2(-13.75f, -174.9f), m.m_ShovelImage.rectTransform.anchoredPosition);
+        Host.Run(3f);
+        Assert.Equal(new Vector2(298, 148), chicken.anchoredPosition);
+        Assert.False(Chat.gameObject.activeSelf);
+        GameDataManager.Instance.SaveOperationData("GetM3InkStick");
+        Host.Frames(2);
+        EndChat();
+        Assert.True(Saved("WatchChat7"));
+        NoFaults();
+    }
+
+    [Fact]
+    public void Job32_Mission4_CandleLowersTheHandAndARestartKeepsItLow()
+    {
+        var m = Open<Mission4>(MissionName.Mission4, x => Ops(x, "SetM5Candle"));
+        Assert.Equal("bgm_dreamscene", Bgm);
+        Tap("SetM5Candle");
+        Host.Run(1.1f);
+        Assert.Equal(-120f, m.m_HandTrans.anchoredPosition.y);
+        m = Open<Mission4>(true, MissionName.Mission4, null);
+        Assert.Equal(-120f, m.m_HandTrans.anchoredPosition.y);
+        NoFaults();
+    }
+
+    [Fact]
+    public void Job33_Mission5_ChatBookOpensTheMemoryChats()
+    {
+        var m = Open<Mission5>(MissionName.Mission5, x => x.m_MemoryGo.SetActive(false));
+        m.m_Pops[0].Btn_Open();
+        Host.Frames(3);
+        Assert.False(Chat.gameObject.activeSelf);
+        GameDataManager.Instance.SaveOperationData("GetM5ChatBook");
+        Host.Frames(2);
+        Assert.True(Chat.gameObject.activeSelf);
+        Assert.False(m.m_Pops[0].gameObject.activeSelf);
+        EndChat();
+        Assert.True(Saved("WatchChat21"));
+        Assert.Equal("bgm_normalmemory", Bgm);
+        Host.Run(1f);
+        Assert.Equal("Book_en", Common.m_TitleImage.sprite.name);
+        Assert.False(m.m_MemoryGo.activeSelf);
+        Host.Run(3.2f);
+        Assert.True(m.m_MemoryGo.activeSelf);
+        EndChat();
+        Assert.True(Saved("WatchChat22"));
+        Assert.False(Chat.gameObject.activeSelf);
+        Host.Run(0.5f);
+        EndChat();
+        Assert.True(Saved("WatchChat23"));
+        Assert.False(m.m_MemoryGo.activeSelf);
+        Assert.Equal("bgm_dreamscene", Bgm);
+        Host.Frames(3);
+        Assert.False(Chat.gameObject.activeSelf);
+        NoFaults();
+    }
+
+    [Fact]
+    public void Mission5_HandsWashAndWipeAndARestartHidesThem()
+    {
+        Action<Mission5> layout = x =>
+        {
+            foreach (var t in x.m_WashVatHandTrans.Concat(x.m_WipeHandTrans).Append(x.m_RagTrans)) t.gameObject.AddComponent<Image>();
+            Ops(x, "M5WashHand", "M5WipeHand", "M5Kneel");
+        };
+        var m = Open(MissionName.Mission5, layout);
+        m.Btn_MoveGrass();
+        Assert.False(m.m_FlowerDampImage.raycastTarget);
+        Tap("M5WashHand");
+        Assert.Equal(1f, m.m_WipeHandTrans[0].GetComponent<Image>().color.a);
+        Host.Run(6f);
+        Assert.Equal(new Vector2(-100, -425), m.m_WashVatHandTrans[0].anchoredPosition);
+        Tap("M5WipeHand");
+        Host.Run(4.2f);
+        Assert.Equal(new Vector2(-100, -330), m.m_RagTrans.anchoredPosition);
+        Assert.Equal(m.m_RagTrans.parent, m.m_WipeHandTrans[1].parent);
+        Tap("M5Kneel");
+        Host.Run(6.2f);
+        Assert.Equal(new Vector2(154, 75), m.m_BookTrans.anchoredPosition);
+        m = Open(true, MissionName.Mission5, layout);
+        Assert.Equal(0f, m.m_WashVatHandTrans[1].GetComponent<Image>().color.a);
+        Assert.Equal(0f, m.m_WipeHandTrans[1].GetComponent<Image>().color.a);
+        Assert.Equal(0f, m.m_RagBigImage.color.a);
+        NoFaults();
+    }
+
+    [Fact]
+    public void Job34_Mission6_TablesShareAKeyAndTheBedroomUnlocksTheDemon()
+    {
+        var m = Open<Mission6>(MissionName.Mission6, x =>
+        {
+            Ops(x, "OpenM6LeftTable", "OpenM6RightTable");
+            GameDataManager.Instance.SaveGetBagData("M6Key");
+        });
+        Assert.True(SoundManager.Instance.GetComponents<AudioSource>()[1].isPlaying);
+        EndChat();
+        Assert.True(Saved("WatchChat11"));
+        Tap("OpenM6LeftTable");
+        Assert.Contains("M6Key", GameDataManager.Instance.m_BagData);
+        Tap("OpenM6RightTable");
+        Assert.DoesNotContain("M6Key", GameDataManager.Instance.m_BagData);
+        m.Btn_EnterBedRoom();
+        EndChat();
+        Assert.True(GameDataManager.Instance.GetPurchaseInfo("UnLockXXYDemon"));
+        Host.Frames(3);
+        Assert.False(Chat.gameObject.activeSelf);
+        GameDataManager.Instance.SaveOperationData("GetM11Map");
+        Host.Frames(2);
+        EndChat();
+        Assert.True(Saved("WatchChat25"));
         NoFaults();
     }
 }
