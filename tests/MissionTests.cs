@@ -388,4 +388,190 @@ public class MissionTests
         Assert.True(Saved("WatchChat25"));
         NoFaults();
     }
+
+    [Fact]
+    public void Job35_Mission7_ChapterCardThenTheHallChatsLeadToMission13()
+    {
+        var m = Open<Mission7>(MissionName.Mission7, x =>
+        {
+            Ops(x, "OpenM6Room");
+            x.m_MainHallTrigger.raycastTarget = false;
+            Prefab<Mission13>(MissionName.Mission13);
+        });
+        Assert.Equal("Ch2_en", Common.m_TitleImage.sprite.name);
+        Assert.False(Chat.gameObject.activeSelf);
+        Host.Run(3.2f);
+        Assert.True(Saved("WatchCh2"));
+        Assert.Equal(2, GameDataManager.Instance.GetMissionData("ScriptChapter"));
+        EndChat();
+        Assert.True(Saved("WatchChat10"));
+        Host.Frames(3);
+        Assert.False(Chat.gameObject.activeSelf);
+        Assert.False(m.m_MainHallTrigger.raycastTarget);
+        GameDataManager.Instance.SaveOperationData("WatchChat12");
+        Host.Frames(2);
+        Assert.True(m.m_MainHallTrigger.raycastTarget);
+        EndChat();
+        Assert.True(Saved("WatchChat13"));
+        Tap("OpenM6Room");
+        Host.Run(1.6f);
+        Assert.Equal(93f, m.m_KeyTrans.anchoredPosition.x);
+        Assert.Equal(60f, m.m_KeyTrans.localEulerAngles.x, 1);
+        GameDataManager.Instance.SaveOperationData("GetM11Map");
+        Host.Frames(2);
+        EndChat();
+        Assert.True(Saved("WatchChat26"));
+        GameDataManager.Instance.SaveOperationData("FightBoss");
+        Host.Frames(2);
+        EndChat();
+        Assert.IsType<Mission13>(Now);
+        Assert.Equal((int)MissionName.Mission13, GameDataManager.Instance.GetMissionData("LastScene"));
+        NoFaults();
+    }
+
+    [Fact]
+    public void Mission7_FightBeforeTheBossNeedsChapter3AndTheFiveSpells()
+    {
+        var m = Open<Mission7>(MissionName.Mission7, x =>
+        {
+            x.m_Panels[0] = x.m_PanelFight;
+            Prefab<Mission10>(MissionName.Mission10);
+        }, "WatchCh2", "WatchChat10");
+        m.Btn_Fight();
+        Assert.False(Chat.gameObject.activeSelf);
+        GameDataManager.Instance.ChapterIndex = 3;
+        for (int i = 1; i <= 5; i++) GameDataManager.Instance.SaveGetBagData("M5Spell" + i);
+        m.Btn_Fight();
+        EndChat();
+        Assert.True(Chat.gameObject.activeSelf);
+        EndChat();
+        Assert.True(m.m_PanelFight.gameObject.activeSelf);
+        UIRoot.Instance.ClosePanel();
+        GameDataManager.Instance.SaveUseBagData("M5Spell5");
+        m.Btn_Fight();
+        EndChat();
+        Assert.Equal(4, GameDataManager.Instance.ChapterIndex);
+        Assert.IsType<Mission10>(Now);
+        NoFaults();
+    }
+
+    [Fact]
+    public void Mission7_FightAfterTheBossPicksTheEndingByTheJigsawParts()
+    {
+        var m = Open<Mission7>(MissionName.Mission7, x =>
+        {
+            Prefab<Mission12>(MissionName.Mission12);
+            GameDataManager.Instance.SavePurchaseInfo("UnlockEnd2");
+        }, "WatchCh2", "FightBoss", "CompleteJigsaw1Part");
+        m.Btn_Fight();
+        var select = Game.Window<Window_EndSelect>(WindowName.Window_EndSelect);
+        Assert.True(select.gameObject.activeSelf);
+        Assert.True(select.m_EndGos[0].activeSelf);
+        Assert.IsType<Mission7>(Now);
+        GameDataManager.Instance.SaveOperationData("CompleteJigsaw2Part");
+        m.Btn_Fight();
+        Host.Frames(2);
+        Assert.Equal(3, Get(GameDataManager.Instance, "m_EndIndex"));
+        Assert.IsType<Mission12>(Now);
+        NoFaults();
+    }
+
+    [Fact]
+    public void Job36_Mission8_HookLowersTheBucketAndTheWaterPlays()
+    {
+        var m = Open<Mission8>(MissionName.Mission8, x => Ops(x, "HookBukkit", "SetM8BukkitRope", "PullM8Bukkit"));
+        Assert.True(SoundManager.Instance.GetComponents<AudioSource>()[1].isPlaying);
+        Assert.Equal("bgm_realscene", Bgm);
+        Tap("HookBukkit");
+        Host.Run(0.9f);
+        Assert.NotEqual(m.m_HookRopeTrans, m.m_HookBukkitTrans.parent);
+        Host.Run(1.2f);
+        Assert.Equal(m.m_HookRopeTrans, m.m_HookBukkitTrans.parent);
+        Assert.Equal(-50f, m.m_HookRopeTrans.anchoredPosition.y);
+        var water = m.m_WaterAnim.GetComponent<Image>();
+        Tap("SetM8BukkitRope");
+        Assert.Equal("m_Sprites0", water.sprite.name);
+        Host.Run(0.35f);
+        Assert.NotEqual("m_Sprites0", water.sprite.name);
+        Tap("PullM8Bukkit");
+        Assert.Equal("m_Sprites0", water.sprite.name);
+        Assert.True(Saved("PullM8Bukkit"));
+        NoFaults();
+    }
+
+    [Fact]
+    public void Job37_Mission9_OpenedDoorShowsThePaintingsWhoseChatLeadsToMission2()
+    {
+        var m = Open<Mission9>(MissionName.Mission9, x =>
+        {
+            x.m_PaintImage.color = x.m_Paint2Image.color = Color.clear;
+            Prefab<Mission2>(MissionName.Mission2);
+        }, "WatchCh1", "WatchChat2", "WatchChat6", "WatchChat7");
+        EndChat();
+        Assert.True(Saved("WatchChat14"));
+        Host.Frames(3);
+        Assert.Equal(0f, m.m_PaintImage.color.a);
+        m.OpenDoor();
+        Host.Run(1.1f);
+        Assert.Equal(0f, m.m_DoorCloseImages[0].color.a);
+        Assert.False(m.m_DoorCloseTrigger.gameObject.activeSelf);
+        Assert.Equal(1f, m.m_PaintImage.color.a);
+        GameDataManager.Instance.SaveOperationData("OpenM9Door");
+        Host.Run(1.5f);
+        Assert.False(Chat.gameObject.activeSelf);
+        Host.Run(0.6f);
+        EndChat();
+        Assert.True(Saved("WatchChat15"));
+        m.Btn_PaintClick();
+        EndChat();
+        Assert.IsType<Mission2>(Now);
+        Assert.Equal((int)MissionName.Mission2, GameDataManager.Instance.GetMissionData("LastScene"));
+        NoFaults();
+    }
+
+    [Fact]
+    public void Job38_Mission10_ChapterCardThenTheMapGuideThenChat59()
+    {
+        var m = Open<Mission10>(MissionName.Mission10, null);
+        Assert.Equal("Ch4_en", Common.m_TitleImage.sprite.name);
+        Host.Run(3.2f);
+        Assert.True(Saved("WatchCh4"));
+        Assert.Equal(4, GameDataManager.Instance.GetMissionData("ScriptChapter"));
+        var cw = Game.Window<Window_CW>(WindowName.Window_CW);
+        Assert.True(cw.gameObject.activeSelf);
+        cw.Btn_CWYes();
+        Host.Run(0.5f);
+        TapGuide(-370, 300);
+        Assert.True(GameDataManager.Instance.GetPurchaseInfo("WatchGuidMap1"));
+        TapGuide(480, 0);
+        Assert.True(GameDataManager.Instance.GetPurchaseInfo("WatchGuidMap2"));
+        Host.Frames(3);
+        Assert.False(Chat.gameObject.activeSelf);
+        GameDataManager.Instance.SaveOperationData("GetM10Book");
+        Host.Frames(2);
+        EndChat();
+        Assert.True(Saved("WatchChat59"));
+        NoFaults();
+    }
+
+    [Fact]
+    public void Job39_Mission11_MapChatsOpenTheMapThenCrossToMission6()
+    {
+        var m = Open<Mission11>(MissionName.Mission11, x => Prefab<Mission6>(MissionName.Mission6));
+        Host.Frames(3);
+        Assert.False(Chat.gameObject.activeSelf);
+        GameDataManager.Instance.SaveOperationData("GetM11Map");
+        Host.Frames(2);
+        EndChat();
+        var map = Game.Window<Window_Map>(WindowName.Window_Map);
+        Assert.True(map.gameObject.activeSelf);
+        Assert.Equal("m_NameSprites1", map.m_NamesBg[5].sprite.name);
+        EndChat();
+        Assert.True(Saved("WatchChat46"));
+        Host.Run(1.5f);
+        Assert.IsType<Mission6>(Now);
+        Assert.False(map.gameObject.activeSelf);
+        Assert.Equal((int)MissionName.Mission6, GameDataManager.Instance.GetMissionData("LastScene"));
+        NoFaults();
+    }
 }
