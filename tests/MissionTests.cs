@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Reflection;
+using DG.Tweening;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -37,15 +38,23 @@ public class MissionTests
     /// <summary>The same with the save of the last run kept, as a restart finds it.</summary>
     static T Open<T>(bool keepSave, MissionName name, Action<T> layout, params string[] saved) where T : MissionBase
     {
-        Game.Start(keepSave);
-        Host.Log.Clear();
-        Host.FindPrefab("prefabs", "Window_Common").GetComponent<Window_Common>().m_ClickEffectTrans.gameObject.AddComponent<Image>();
+        Begin(keepSave);
         var m = Prefab<T>(name);
         if (layout != null) layout(m);
         foreach (var k in saved) GameDataManager.Instance.SaveOperationData(k);
         GameManager.Instance.StartMission(name);
         Host.Frames(2);
         return (T)MissionManager.Instance.m_MissionNow;
+    }
+
+    /// <summary>Starts the game, with what the common windows' layouts hold beyond Layout's.</summary>
+    static void Begin(bool keepSave)
+    {
+        Game.Start(keepSave);
+        Host.Log.Clear();
+        Host.FindPrefab("prefabs", "Window_Common").GetComponent<Window_Common>().m_ClickEffectTrans.gameObject.AddComponent<Image>();
+        var start = Game.Window<Window_Start>(WindowName.Window_Start);
+        Set(start, "m_SoundButton", start.gameObject.AddComponent<Button>());
     }
 
     /// <summary>Taps the current mission's operation of that name.</summary>
@@ -572,6 +581,117 @@ public class MissionTests
         Assert.IsType<Mission6>(Now);
         Assert.False(map.gameObject.activeSelf);
         Assert.Equal((int)MissionName.Mission6, GameDataManager.Instance.GetMissionData("LastScene"));
+        NoFaults();
+    }
+
+    [Fact]
+    public void Job41_Mission13_MemoryUsesItsOwnBagAndTheGauzeCuresTheFox()
+    {
+        var m = Open<Mission13>(MissionName.Mission13, x =>
+        {
+            Ops(x, "SetM13Gauze");
+            Prefab<Mission7>(MissionName.Mission7);
+            GameDataManager.Instance.SaveGetBagData("M7Sword");
+        }, "WatchCh2");
+        Assert.Empty(GameDataManager.Instance.m_BagData);
+        Assert.Equal("Ch5_en", Common.m_TitleImage.sprite.name);
+        Assert.Equal("bgm_normalmemory", Bgm);
+        Host.Run(3.2f);
+        Assert.True(Saved("WatchCh5"));
+        Assert.Equal(6, GameDataManager.Instance.GetMissionData("ScriptChapter"));
+        Tap("SetM13Gauze");
+        Host.Frames(2);
+        Assert.True(Saved("CureM13Fox"));
+        Assert.Equal(new[] { "M7Sword" }, GameDataManager.Instance.m_BagData);
+        Assert.IsType<Mission7>(Now);
+        NoFaults();
+    }
+
+    [Fact]
+    public void Job42_Mission14_EndingVerseFadesInThenTheTapGoesBackToStart()
+    {
+        var m = Open<Mission14>(MissionName.Mission14, x =>
+        {
+            Set(GameDataManager.Instance, "m_IsEndTime", true);
+            Set(GameDataManager.Instance, "m_EndIndex", 3);
+        });
+        Assert.Equal(7, GameDataManager.Instance.GetMissionData("ScriptChapter"));
+        Assert.True(GameDataManager.Instance.GetPurchaseInfo("UnlockEnd3"));
+        Assert.True(m.m_EndBgs[2].enabled);
+        Assert.False(m.m_EndBgs[0].enabled);
+        Assert.False(m.m_Trigger.raycastTarget);
+        Host.Run(5.5f);
+        Assert.False(m.m_Trigger.raycastTarget);
+        Host.Run(0.6f);
+        Assert.Equal(1f, m.m_EndVerses[2].color.a);
+        Assert.True(m.m_Trigger.raycastTarget);
+        m.Btn_End();
+        Host.Run(1.1f);
+        Assert.True(Game.Window<Window_Start>(WindowName.Window_Start).gameObject.activeSelf);
+        Assert.False(m.gameObject.activeSelf);
+        Assert.Equal(false, Get(GameDataManager.Instance, "m_IsEndTime"));
+        Assert.Equal(0, Get(GameDataManager.Instance, "m_EndIndex"));
+        NoFaults();
+    }
+
+    /// <summary>Starts the game and enters the extra mission from the start window.</summary>
+    static T Extra<T>(MissionName name, Action<T> layout = null) where T : MissionBase
+    {
+        Begin(false);
+        var m = Prefab<T>(name);
+        if (layout != null) layout(m);
+        Game.Window<Window_Start>(WindowName.Window_Start).Btn_EnterExtra((int)name);
+        Host.Frames(2);
+        Assert.False(Game.Window<Window_Start>(WindowName.Window_Start).gameObject.activeSelf);
+        return (T)Now;
+    }
+
+    [Fact]
+    public void Job43_Mission15_BlockEscapeStopsTheDragsAndBackReturnsToStart()
+    {
+        var m = Extra<Mission15>(MissionName.Mission15);
+        m.ChargeCaoCaoEscape();
+        Assert.True(m.m_Triggers[0].raycastTarget);
+        m.m_CaoCaoHero.m_PosX = 1;
+        m.m_CaoCaoHero.m_PosY = 3;
+        m.ChargeCaoCaoEscape();
+        Assert.All(m.m_Triggers, t => Assert.False(t.raycastTarget));
+        NoFaults();
+        // Entered from a fresh start the common window was never made, and BackToStart's last line,
+        // hiding its black screen, throws; the engine logs that and the start window is up already.
+        Assert.Throws<NullReferenceException>(() => m.Btn_BackToStart());
+        Assert.False(m.gameObject.activeSelf);
+        Assert.True(Game.Window<Window_Start>(WindowName.Window_Start).gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void Job44_Mission16_ArrowReloadsThenAShotDownsTheBirdItLandsOn()
+    {
+        var m = Extra<Mission16>(MissionName.Mission16, x =>
+        {
+            x.m_ShotTrigger.raycastTarget = false;
+            foreach (var a in x.m_ShotArraws) a.color = Color.clear;
+        });
+        Assert.False(m.m_ShotTrigger.raycastTarget);
+        Host.Run(1.6f);
+        Assert.True(m.m_ShotTrigger.raycastTarget);
+        Set(m, "m_SleepTimer", Enumerable.Repeat(99f, 8).ToArray());
+        foreach (var b in m.m_BirdTrans)
+        {
+            b.DOKill();
+            b.anchoredPosition = new Vector2(-750, 0);
+        }
+        m.m_BirdTrans[0].anchoredPosition = new Vector2(100, 70);
+        Input.mousePosition = new Vector3(Screen.width / 2f + 100, Screen.height / 2f);
+        m.Btn_Shot();
+        Assert.False(m.m_ShotTrigger.raycastTarget);
+        Host.Run(0.4f);
+        Assert.Equal(1f, m.m_ShotArraws[0].color.a);
+        Assert.Equal(0f, m.m_ShotArraws[1].color.a);
+        Host.Run(1.5f);
+        Assert.Equal(new Vector2(-750, 0), m.m_BirdTrans[0].anchoredPosition);
+        Assert.Equal(0f, m.m_ShotArraws[0].color.a);
+        Assert.True(m.m_ShotTrigger.raycastTarget);
         NoFaults();
     }
 }
