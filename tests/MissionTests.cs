@@ -96,6 +96,17 @@ public class MissionTests
         Host.Frames(2);
     }
 
+    /// <summary>No chat starts until the key is saved; then the chat starts and is watched to its end.</summary>
+    static void ChatWaitsFor(string key, string chat)
+    {
+        Host.Frames(3);
+        Assert.False(Chat.gameObject.activeSelf);
+        GameDataManager.Instance.SaveOperationData(key);
+        Host.Frames(2);
+        EndChat();
+        Assert.True(Saved("WatchChat" + chat));
+    }
+
     /// <summary>Exceptions the game logged, but the preload callbacks of prefabs no test registered.</summary>
     static void NoFaults()
     {
@@ -127,12 +138,38 @@ public class MissionTests
         Assert.False(Saved("WatchChat54"));
         Host.Frames(5);
         Assert.False(Chat.gameObject.activeSelf);
+        TapGuide(-332 + 60, 150);
+        Assert.False(GameDataManager.Instance.GetPurchaseInfo("Guide1"));
         TapGuide(-332, 150);
         Assert.True(GameDataManager.Instance.GetPurchaseInfo("Guide1"));
         Host.Frames(2);
         Assert.True(m.m_PopVase.gameObject.activeSelf);
         Assert.True(guide.gameObject.activeSelf);
         Assert.Equal(new Vector2(-128, 15), guide.m_HoleTrans.anchoredPosition);
+        NoFaults();
+    }
+
+    [Fact]
+    public void Mission1_ChainedGuideStepsShowTheSecondOnTheFirstClick()
+    {
+        var m = Open<Mission1>(MissionName.Mission1, x =>
+        {
+            for (int i = 1; i <= 9; i++) GameDataManager.Instance.SavePurchaseInfo("Guide" + i);
+        }, "WatchChat3", "WatchChat4", "WatchChat45");
+        Assert.True(m.m_PopTable.gameObject.activeSelf);
+        EndChat();
+        var guide = UIRoot.Instance.m_Guide;
+        Assert.Equal(new Vector2(505, -32), guide.m_HoleTrans.anchoredPosition);
+        TapGuide(505, -32);
+        Assert.True(GameDataManager.Instance.GetPurchaseInfo("Guide10"));
+        Assert.True(guide.gameObject.activeSelf);
+        Assert.Equal(new Vector2(-150, 96), guide.m_HoleTrans.anchoredPosition);
+        Host.Frames(3);
+        Assert.False(Chat.gameObject.activeSelf);
+        TapGuide(-150, 96);
+        Host.Frames(2);
+        Assert.True(GameDataManager.Instance.GetPurchaseInfo("Guide11"));
+        Assert.Equal(new Vector2(505, 83), guide.m_HoleTrans.anchoredPosition);
         NoFaults();
     }
 
@@ -155,7 +192,11 @@ public class MissionTests
     [Fact]
     public void Mission1_PaintedRoomShakesIntoChat5ThenChat7WaitsForTheThreeItems()
     {
-        var m = Open<Mission1>(MissionName.Mission1, x => SaveGuides(), "WatchChat3", "WatchChat4", "WatchChat45", "DrawM1Paint", "GetM2YanTai", "GetM1XuanPaper");
+        var m = Open<Mission1>(MissionName.Mission1, x =>
+        {
+            SaveGuides();
+            x.m_PanelBed.gameObject.SetActive(false);
+        }, "WatchChat3", "WatchChat4", "WatchChat45", "DrawM1Paint", "GetM2YanTai", "GetM1XuanPaper");
         Assert.True(m.m_ForeTrigger.raycastTarget);
         Assert.Equal(1f, m.m_DoorOpenImage.color.a);
         Host.Run(0.5f);
@@ -166,12 +207,14 @@ public class MissionTests
         Assert.True(Chat.gameObject.activeSelf);
         EndChat();
         Assert.True(Saved("WatchChat5"));
-        Host.Frames(3);
-        Assert.False(Chat.gameObject.activeSelf);
-        GameDataManager.Instance.SaveOperationData("GetM3InkStick");
+        ChatWaitsFor("GetM3InkStick", "7");
+        Assert.False(m.m_PanelBed.gameObject.activeSelf);
+        GameDataManager.Instance.ServerTime = 1;
+        GameDataManager.Instance.SaveOperationData("WatchChat17");
         Host.Frames(2);
+        Assert.True(m.m_PanelBed.gameObject.activeSelf);
         EndChat();
-        Assert.True(Saved("WatchChat7"));
+        Assert.True(Game.Window<Window_Mail>(WindowName.Window_Mail).gameObject.activeSelf);
         NoFaults();
     }
 
@@ -218,7 +261,9 @@ public class MissionTests
             "GetM5ChatBook", "WatchChat21", "WatchChat22", "WatchChat23", "WatchChat26", "GetM11Map", "WatchChat24", "WatchChat46");
         Assert.Equal("Ch6_en", Common.m_TitleImage.sprite.name);
         Assert.Equal(1, Get(GameDataManager.Instance, "m_EndIndex"));
-        Host.Run(3.2f);
+        Host.Run(2.5f);
+        Assert.False(Chat.gameObject.activeSelf);
+        Host.Run(0.7f);
         foreach (var next in new[] { typeof(Mission2), typeof(Mission4), typeof(Mission3), typeof(Mission1), typeof(Mission5), typeof(Mission11), typeof(Mission2), typeof(Mission12) })
         {
             Assert.True(Chat.gameObject.activeSelf, Now.GetType().Name);
@@ -270,6 +315,23 @@ public class MissionTests
     }
 
     [Fact]
+    public void Mission2_MeetMemoryShowsOnceThenChat20EntersChapter3()
+    {
+        var m = Open<Mission2>(MissionName.Mission2, x => Prefab<Mission5>(MissionName.Mission5),
+            "WatchCh1", "WatchChat2", "WatchChat6", "WatchChat7", "DrawM2Paint", "WatchChat9", "WatchChat15", "WatchChat17", "WatchChat19");
+        Assert.Equal("Meet_en", Common.m_TitleImage.sprite.name);
+        Assert.True(m.m_MemoryBg.activeSelf);
+        Assert.False(Chat.gameObject.activeSelf);
+        Host.Run(3.2f);
+        Assert.True(Saved("WatchMeet"));
+        EndChat();
+        Assert.True(Saved("WatchChat20"));
+        Assert.Equal(3, GameDataManager.Instance.ChapterIndex);
+        Assert.IsType<Mission5>(Now);
+        NoFaults();
+    }
+
+    [Fact]
     public void Job31_Mission3_BeanPowderAndShovelDrawTheChickenThenChat7()
     {
         var m = Open<Mission3>(MissionName.Mission3, x =>
@@ -289,11 +351,7 @@ public class MissionTests
         Assert.Equal(new Vector2(-13.75f, -174.9f), m.m_ShovelImage.rectTransform.anchoredPosition);
         Host.Run(3f);
         Assert.Equal(new Vector2(298, 148), chicken.anchoredPosition);
-        Assert.False(Chat.gameObject.activeSelf);
-        GameDataManager.Instance.SaveOperationData("GetM3InkStick");
-        Host.Frames(2);
-        EndChat();
-        Assert.True(Saved("WatchChat7"));
+        ChatWaitsFor("GetM3InkStick", "7");
         NoFaults();
     }
 
@@ -326,8 +384,9 @@ public class MissionTests
         Assert.Equal("bgm_normalmemory", Bgm);
         Host.Run(1f);
         Assert.Equal("Book_en", Common.m_TitleImage.sprite.name);
+        Host.Run(2f);
         Assert.False(m.m_MemoryGo.activeSelf);
-        Host.Run(3.2f);
+        Host.Run(1.2f);
         Assert.True(m.m_MemoryGo.activeSelf);
         EndChat();
         Assert.True(Saved("WatchChat22"));
@@ -389,12 +448,7 @@ public class MissionTests
         m.Btn_EnterBedRoom();
         EndChat();
         Assert.True(GameDataManager.Instance.GetPurchaseInfo("UnLockXXYDemon"));
-        Host.Frames(3);
-        Assert.False(Chat.gameObject.activeSelf);
-        GameDataManager.Instance.SaveOperationData("GetM11Map");
-        Host.Frames(2);
-        EndChat();
-        Assert.True(Saved("WatchChat25"));
+        ChatWaitsFor("GetM11Map", "25");
         NoFaults();
     }
 
@@ -426,10 +480,7 @@ public class MissionTests
         Host.Run(1.6f);
         Assert.Equal(93f, m.m_KeyTrans.anchoredPosition.x);
         Assert.Equal(60f, m.m_KeyTrans.localEulerAngles.x, 1);
-        GameDataManager.Instance.SaveOperationData("GetM11Map");
-        Host.Frames(2);
-        EndChat();
-        Assert.True(Saved("WatchChat26"));
+        ChatWaitsFor("GetM11Map", "26");
         GameDataManager.Instance.SaveOperationData("FightBoss");
         Host.Frames(2);
         EndChat();
@@ -543,7 +594,9 @@ public class MissionTests
     {
         var m = Open<Mission10>(MissionName.Mission10, null);
         Assert.Equal("Ch4_en", Common.m_TitleImage.sprite.name);
-        Host.Run(3.2f);
+        Host.Run(2.5f);
+        Assert.False(Saved("WatchCh4"));
+        Host.Run(0.7f);
         Assert.True(Saved("WatchCh4"));
         Assert.Equal(4, GameDataManager.Instance.GetMissionData("ScriptChapter"));
         var cw = Game.Window<Window_CW>(WindowName.Window_CW);
@@ -554,12 +607,7 @@ public class MissionTests
         Assert.True(GameDataManager.Instance.GetPurchaseInfo("WatchGuidMap1"));
         TapGuide(480, 0);
         Assert.True(GameDataManager.Instance.GetPurchaseInfo("WatchGuidMap2"));
-        Host.Frames(3);
-        Assert.False(Chat.gameObject.activeSelf);
-        GameDataManager.Instance.SaveOperationData("GetM10Book");
-        Host.Frames(2);
-        EndChat();
-        Assert.True(Saved("WatchChat59"));
+        ChatWaitsFor("GetM10Book", "59");
         NoFaults();
     }
 
@@ -567,11 +615,7 @@ public class MissionTests
     public void Job39_Mission11_MapChatsOpenTheMapThenCrossToMission6()
     {
         var m = Open<Mission11>(MissionName.Mission11, x => Prefab<Mission6>(MissionName.Mission6));
-        Host.Frames(3);
-        Assert.False(Chat.gameObject.activeSelf);
-        GameDataManager.Instance.SaveOperationData("GetM11Map");
-        Host.Frames(2);
-        EndChat();
+        ChatWaitsFor("GetM11Map", "24");
         var map = Game.Window<Window_Map>(WindowName.Window_Map);
         Assert.True(map.gameObject.activeSelf);
         Assert.Equal("m_NameSprites1", map.m_NamesBg[5].sprite.name);
@@ -596,7 +640,9 @@ public class MissionTests
         Assert.Empty(GameDataManager.Instance.m_BagData);
         Assert.Equal("Ch5_en", Common.m_TitleImage.sprite.name);
         Assert.Equal("bgm_normalmemory", Bgm);
-        Host.Run(3.2f);
+        Host.Run(2.5f);
+        Assert.False(Saved("WatchCh5"));
+        Host.Run(0.7f);
         Assert.True(Saved("WatchCh5"));
         Assert.Equal(6, GameDataManager.Instance.GetMissionData("ScriptChapter"));
         Tap("SetM13Gauze");
