@@ -60,6 +60,49 @@ static class Play
         return SoundManager.Instance.GetComponents<AudioSource>();
     }
 
+    /// <summary>The hint window, laid out with one buy label a product, opened as the HUD does.</summary>
+    public static Window_Tips OpenTips()
+    {
+        var prefab = Host.FindPrefab("prefabs", "Window_Tips").GetComponent<Window_Tips>();
+        prefab.m_BuyNumTexts = prefab.m_BuyNumTexts.Take(Enum.GetValues<ProductName>().Length).ToArray();
+        prefab.m_TipItemPrefab = Layout.Child<TipItem>(prefab.transform).gameObject;
+        return WindowManager.Instance.OpenWindow<Window_Tips>(WindowName.Window_Tips);
+    }
+
+    /// <summary>Opens the brew drawer and shakes the phone once it stands open.</summary>
+    public static void Brew(Window_Start start)
+    {
+        start.Btn_DrewClick();
+        Host.Run(0.5f);
+        Shake();
+    }
+
+    /// <summary>Tilts the phone up for one frame.</summary>
+    public static void Shake()
+    {
+        Input.acceleration = new Vector3(0f, 1f, 0f);
+        Host.Step();
+        Input.acceleration = Vector3.zero;
+    }
+
+    public static string Text(TextID id)
+    {
+        return LanguageManager.Instance.GetText(((int)id).ToString());
+    }
+
+    public static Window_CW Dialog()
+    {
+        return Game.Window<Window_CW>(WindowName.Window_CW);
+    }
+
+    /// <summary>Taps Yes on the dialog once it has opened, and runs until it has closed.</summary>
+    public static void Yes()
+    {
+        Host.Run(0.3f);
+        Dialog().Btn_CWYes();
+        Host.Run(0.3f);
+    }
+
     public static void WriteSave(string file, string text)
     {
         File.WriteAllText(Path.Combine(Game.DataPath, file), text);
