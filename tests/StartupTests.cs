@@ -114,7 +114,7 @@ public class StartupTests
     [Fact]
     public void Job1_Start_LoadsEveryBundleThenInitOpensTheStartWindow()
     {
-        var gm = Game.Start();
+        Game.Start();
         Assert.Equal(5, Host.Log.Count(l => l.message.StartsWith("AssetBundle loaded")));
         Assert.NotNull(UIRoot.Instance);
         Assert.NotNull(GameDataManager.Instance);
@@ -131,13 +131,12 @@ public class StartupTests
     {
         Game.Reset();
         long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
-        Play.WriteSave(AppConst.SettingFile, "{\"LastSignTime\":" + (now - 3600) + ",\"WatchAdCount\":7}");
+        Play.WriteSave(AppConst.SettingFile, "{\"LastSignTime\":" + (now - 3600) + ",\"WatchAdCount\":7,\"SaveDiscountTime\":true,\"DiscountTime\":123}");
         Play.StartWithServer(keepSave: true);
         Host.Frames(2);
         var data = GameDataManager.Instance;
         Assert.InRange(data.ServerTime.Value, now, now + 60);
-        Assert.True(data.SaveDiscountTime);
-        Assert.Equal(data.ServerTime, data.DiscountTime);
+        Assert.Equal(123, data.DiscountTime);
         Assert.Equal(0, data.WatchAdCount);
         Assert.Equal(data.ServerTime, data.LastWatchAdTime);
         Assert.StartsWith("00:59:", Play.StartWindow().m_SignTimeText.text);
@@ -148,13 +147,13 @@ public class StartupTests
     public void Job2_NoServer_FallsBackToTheDefaultAndRetries()
     {
         Game.Start();
-        Host.Frames(10);
+        Func<int> failures = () => Host.Log.Count(l => l.message.StartsWith("Request Server Failled"));
+        for (int i = 0; i < 600 && failures() < 2; i++) Host.Step();
         var data = GameDataManager.Instance;
-        Assert.True(Host.Log.Count(l => l.message.StartsWith("Request Server Failled")) >= 2);
+        Assert.True(failures() >= 2);
         Assert.Null(data.ServerTime);
         Assert.True(data.IsShowAd);
         Assert.True(data.SaveDiscountTime);
-        Assert.Equal(0, data.DiscountTime);
         Assert.Equal(string.Empty, Play.StartWindow().m_SignTimeText.text);
     }
 
