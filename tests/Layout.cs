@@ -127,8 +127,6 @@ static class Game
         {
             typeof(Layout).GetMethod("Prefab").MakeGenericMethod(w).Invoke(null, new object[] { null, new Type[0] });
         }
-        // Window_Start's sound icon sits on its sound button.
-        Host.FindPrefab("prefabs", "Window_Start").AddComponent<Button>();
         Layout.Prefab<ChXXYNormal>("XXYNormal");
         Layout.Prefab<ChXXYDemon>("XXYDemon");
         Layout.Prefab<ChBaiHu>("BaiHu");
@@ -140,6 +138,7 @@ static class Game
         bag.m_CombiInfos = new CSInfo[0];
         bag.m_SplitInfos = new CSInfo[0];
         var start = Host.FindPrefab("prefabs", "Window_Start").GetComponent<Window_Start>();
+        // Window_Start's sound icon sits on its sound button; Window_Common's click ripple is an image.
         start.m_SoundImage.transform.SetParent(Layout.Child<Button>(start.transform, "SoundButton").transform, false);
         Host.FindPrefab("prefabs", "Window_Common").GetComponent<Window_Common>().m_ClickEffectTrans.gameObject.AddComponent<Image>();
     }

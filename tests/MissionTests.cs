@@ -52,9 +52,6 @@ public class MissionTests
     {
         Game.Start(keepSave);
         Host.Log.Clear();
-        Host.FindPrefab("prefabs", "Window_Common").GetComponent<Window_Common>().m_ClickEffectTrans.gameObject.AddComponent<Image>();
-        var start = Game.Window<Window_Start>(WindowName.Window_Start);
-        Set(start, "m_SoundButton", start.gameObject.AddComponent<Button>());
     }
 
     /// <summary>Taps the current mission's operation of that name.</summary>

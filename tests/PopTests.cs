@@ -34,7 +34,6 @@ public class PopTests
             image.raycastTarget = image.name.Contains("Trigger");
         }
         layout?.Invoke(pop, mission);
-        Host.FindPrefab("prefabs", "Window_Common").GetComponent<Window_Common>().m_ClickEffectTrans.gameObject.AddComponent<Image>();
         Host.Log.Clear();
         GameManager.Instance.StartMission(name);
         Host.Frames(3);

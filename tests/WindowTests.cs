@@ -12,7 +12,6 @@ static class Play
     {
         var gm = Game.Start(keepSave);
         var common = Prefab<Window_Common>();
-        common.m_ClickEffectTrans.gameObject.AddComponent<Image>();
         common.m_FloatingGo.SetActive(false);
         var tips = Prefab<Window_Tips>();
         tips.m_PriceTexts = tips.m_PriceTexts.Take(5).ToArray();
