@@ -6,7 +6,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>What the start-up, services and start window tests share.</summary>
-static class Play
+static partial class Play
 {
     /// <summary>The exceptions the game logged, less the preload noise of the prefabs no test registered.</summary>
     public static string[] Exceptions()

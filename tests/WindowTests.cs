@@ -6,7 +6,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>Starts the game with the window layouts these tests read, and registers missions.</summary>
-static class Play
+static partial class Play
 {
     public static GameManager Start(bool keepSave = false)
     {
@@ -45,14 +45,6 @@ static class Play
         return MissionManager.Instance.m_MissionNow;
     }
 
-    /// <summary>Waits for the dialog's scroll to unroll, taps yes and waits until it has rolled up.</summary>
-    public static void Yes()
-    {
-        Host.Run(0.3f);
-        Game.Window<Window_CW>(WindowName.Window_CW).Btn_CWYes();
-        Host.Run(0.3f);
-    }
-
     public static string Text(string id)
     {
         return LanguageManager.Instance.GetText(id);
@@ -62,12 +54,6 @@ static class Play
     public static FieldInfo Internal<T>(string name)
     {
         return typeof(T).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic);
-    }
-
-    /// <summary>Exceptions the game logged, less the preload of the prefabs a test did not register.</summary>
-    public static string[] Exceptions()
-    {
-        return Host.Log.Where(l => l.type == LogType.Exception && !l.message.Contains("Manager.<Init>")).Select(l => l.message).ToArray();
     }
 }
 
