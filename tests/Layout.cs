@@ -137,6 +137,7 @@ static class Game
         bag.m_VerticalTrans.gameObject.AddComponent<VerticalLayoutGroup>();
         bag.m_CombiInfos = new CSInfo[0];
         bag.m_SplitInfos = new CSInfo[0];
+        Host.FindPrefab("prefabs", "Window_Common").GetComponent<Window_Common>().m_ClickEffectTrans.gameObject.AddComponent<Image>();
     }
 
     /// <summary>Resets, registers the common layouts, creates the first scene and runs until Init has run.</summary>
