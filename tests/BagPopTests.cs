@@ -199,14 +199,19 @@ public class BagPopTests
         draw.m_LineTrans = Layout.Child<RectTransform>(draw.m_Trans);
     }
 
+    /// <summary>The screen point over a point of the rect's local space.</summary>
+    internal static Vector2 ScreenOf(Transform rect, float x, float y)
+    {
+        return (Vector2)rect.TransformPoint(new Vector3(x, y, 0)) + new Vector2(Screen.width / 2f, Screen.height / 2f);
+    }
+
     /// <summary>Drags the pen through the grid points (x, y in -1..1) as the player's finger does.</summary>
     static void Draw(DrawSpell draw, params int[] points)
     {
         var e = new PointerEventData(null);
         for (int i = 0; i < points.Length; i += 2)
         {
-            Vector2 p = draw.m_Trans.TransformPoint(new Vector3(points[i] * 150, points[i + 1] * 100, 0));
-            Input.mousePosition = e.position = p + new Vector2(Screen.width / 2f, Screen.height / 2f);
+            Input.mousePosition = e.position = ScreenOf(draw.m_Trans, points[i] * 150, points[i + 1] * 100);
             if (i == 0) draw.OnBeginDrag(e);
             else draw.OnDrag(e);
         }

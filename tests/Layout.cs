@@ -138,6 +138,8 @@ static class Game
         bag.m_CombiInfos = new CSInfo[0];
         bag.m_SplitInfos = new CSInfo[0];
         Host.FindPrefab("prefabs", "Window_Common").GetComponent<Window_Common>().m_ClickEffectTrans.gameObject.AddComponent<Image>();
+        var start = Host.FindPrefab("prefabs", "Window_Start").GetComponent<Window_Start>();
+        start.m_SoundImage.transform.SetParent(Layout.Child<Button>(start.transform).transform, false);
     }
 
     /// <summary>Resets, registers the common layouts, creates the first scene and runs until Init has run.</summary>

@@ -1,0 +1,380 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>Scene pieces, panels, the extra missions and the puzzle components, each in the scene prefab that holds it.</summary>
+public class ComponentTests
+{
+    static int s_Mark;
+
+    static Window_Bag Bag { get { return Game.Window<Window_Bag>(WindowName.Window_Bag); } }
+
+    static bool Saved(string key) { return GameDataManager.Instance.GetOpreationData(key); }
+
+    static void AssertClean() { Assert.DoesNotContain(Host.Log.Skip(s_Mark), l => l.type == LogType.Exception); }
+
+    static void Hold(string name)
+    {
+        GameDataManager.Instance.GetItemInfo(name, out var info);
+        Bag.GetItem(info, false).Btn_ItemClick();
+    }
+
+    /// <summary>Starts the game in a scene whose prefab (in Mission3's slot) holds a T that layout sets up, and returns the T of the open scene.</summary>
+    static T Place<T>(Action<T, MissionBase> layout = null, bool keepSave = false) where T : Component
+    {
+        Game.Start(keepSave);
+        var scene = Layout.Prefab<MissionBase>("Mission3");
+        scene.m_Pops = new PopBase[0];
+        scene.m_Panels = new PanelBase[0];
+        scene.m_OperationDatas = new[] { new ChapterOperationDatas { m_ChapterOperationDatas = new OperationBase[0] } };
+        scene.m_ChapterLocks = new[] { new ChapterLocks { m_Locks = new ChapterLock[0] } };
+        var piece = Layout.Child<T>(scene.transform);
+        layout?.Invoke(piece, scene);
+        s_Mark = Host.Log.Count;
+        GameManager.Instance.StartMission(MissionName.Mission3);
+        Host.Frames(3);
+        return MissionManager.Instance.m_MissionNow.GetComponentInChildren<T>(true);
+    }
+
+    static void UIDETBLayout(UIDETB d, MissionBase scene, UIDETB.DrawType type)
+    {
+        d.gameObject.AddComponent<Image>().sprite = new Sprite();
+        d.m_OperationName = "DrawM1Paint";
+        d.m_NeedItemName = "M2Pen";
+        d.m_DrawType = type;
+        d.m_FloatingText = "2067";
+        d.m_GetItems = new[] { "M1XuanPaper" };
+        scene.m_OperationDatas[0].m_ChapterOperationDatas = new OperationBase[] { d };
+    }
+
+    /// <summary>Presses at the first point, moves through the others a frame each and lifts.</summary>
+    static void Stroke(UIDETB d, params int[] points)
+    {
+        var e = new PointerEventData(null);
+        for (int i = 0; i < points.Length; i += 2)
+        {
+            Input.mousePosition = BagPopTests.ScreenOf(d.transform, points[i], points[i + 1]);
+            if (i == 0) d.OnPointerDown(e);
+            Host.Step();
+        }
+        d.OnPointerUp(e);
+    }
+
+    [Fact]
+    public void Job79_UIDETB_PaintingOverThePictureWithThePenFinishesIt()
+    {
+        var d = Place<UIDETB>((p, s) => UIDETBLayout(p, s, UIDETB.DrawType.Draw));
+        Hold("M2Pen");
+        Stroke(d, -30, -30, 30, -30, 30, 30, -30, 30);
+        Assert.True(Saved("DrawM1Paint"));
+        Assert.False(Bag.GetItem("M2Pen", out _));
+        Assert.True(Bag.GetItem("M1XuanPaper", out _));
+        Assert.Same(d.GetComponent<Image>().sprite.texture, d.m_Image.material.GetTexture("_RendTex"));
+        Assert.False(d.m_Image.raycastTarget);
+        AssertClean();
+    }
+
+    [Fact]
+    public void UIDETB_WithoutThePenAHint_APartialWipeIsNotEnough_ADoneWipeStaysDone()
+    {
+        Action<UIDETB, MissionBase> eraser = (p, s) => UIDETBLayout(p, s, UIDETB.DrawType.Eraser);
+        var d = Place(eraser);
+        d.OnPointerDown(new PointerEventData(null));
+        Assert.Equal(LanguageManager.Instance.GetText("2067"), Game.Window<Window_Common>(WindowName.Window_Common).m_FloatingText.text);
+        Hold("M2Pen");
+        Stroke(d, -30, -30, 30, -30);
+        Assert.False(Saved("DrawM1Paint"));
+        var tex = (Texture2D)d.m_Image.material.GetTexture("_RendTex");
+        Assert.Equal(0f, tex.GetPixel(20, 20).a);
+        Assert.Equal(1f, tex.GetPixel(50, 90).a);
+        Stroke(d, 30, 30, -30, 30);
+        Assert.True(Saved("DrawM1Paint"));
+        d = Place(eraser, keepSave: true);
+        Assert.False(d.m_Image.enabled);
+        AssertClean();
+    }
+
+    static Panel2_Tree Tree(bool keepSave = false)
+    {
+        var tree = Place<Panel2_Tree>((p, s) =>
+        {
+            s.m_Panels = new PanelBase[] { p };
+            p.m_BirdTrans.gameObject.AddComponent<Image>();
+        }, keepSave);
+        tree.Btn_Open();
+        return tree;
+    }
+
+    /// <summary>Once the arrow is loaded, shoots at the point (in the shot area's space) that aim gives.</summary>
+    static void Fire(Image area, Action shot, Func<Vector2> aim)
+    {
+        for (int i = 0; i < 100 && !area.raycastTarget; i++) Host.Step();
+        var at = aim();
+        Input.mousePosition = BagPopTests.ScreenOf(area.transform, at.x, at.y);
+        shot();
+        Host.Run(0.4f);
+    }
+
+    /// <summary>Waits until the bird rests between flights.</summary>
+    static Vector2 Resting(RectTransform bird)
+    {
+        Vector2 last;
+        do
+        {
+            last = bird.anchoredPosition;
+            Host.Step();
+        }
+        while (last != bird.anchoredPosition);
+        return last;
+    }
+
+    [Fact]
+    public void Job80_Panel2_Tree_TheBowIsMountedAndTheArrowBringsDownTheBird()
+    {
+        var tree = Tree();
+        Hold("M6Bow");
+        tree.Btn_SetBow();
+        Assert.True(Saved("SetM2Bow"));
+        Assert.True(GameDataManager.Instance.GetPurchaseInfo("SetM2Bow"));
+        Assert.False(Bag.GetItem("M6Bow", out _));
+        for (int i = 0; i < 20 && !Saved("ShotM2Bird"); i++) Fire(tree.m_ShotTrigger, tree.Btn_Shot, () => Resting(tree.m_BirdTrans));
+        Assert.True(Saved("ShotM2Bird"));
+        Host.Run(2.5f);
+        Assert.Equal(-360f, tree.m_BirdTrans.anchoredPosition.y, 1);
+        Assert.Same(tree.m_BirdTrans, tree.m_ArrawTrans.parent);
+        Assert.Equal(1f, tree.m_BirdImage.color.a);
+        AssertClean();
+    }
+
+    [Fact]
+    public void Panel2_Tree_NoShotBeforeTheBow_AMissReloadsTheArrow_AFallenBirdStaysDown()
+    {
+        var tree = Tree();
+        tree.Btn_Shot();
+        Assert.True(tree.m_ShotTrigger.raycastTarget);
+        Hold("M6Bow");
+        tree.Btn_SetBow();
+        Fire(tree.m_ShotTrigger, tree.Btn_Shot, () => new Vector2(0, -300));
+        Assert.False(Saved("ShotM2Bird"));
+        Assert.False(tree.m_ShotTrigger.raycastTarget);
+        Host.Run(1.6f);
+        Assert.True(tree.m_ShotTrigger.raycastTarget);
+        GameDataManager.Instance.SaveOperationData("ShotM2Bird");
+        tree = Tree(keepSave: true);
+        var bird = tree.m_BirdTrans.anchoredPosition;
+        Host.Run(3f);
+        Assert.Equal(bird, tree.m_BirdTrans.anchoredPosition);
+        Assert.Equal(1f, tree.m_BirdImage.color.a);
+        AssertClean();
+    }
+
+    static Panel7_Fight Fight()
+    {
+        var fight = Place<Panel7_Fight>((p, s) =>
+        {
+            s.m_Panels = new PanelBase[] { p };
+            p.m_LifeImages = Enumerable.Range(0, 9).Select(i => Layout.Child<Image>(p.transform)).ToArray();
+        });
+        fight.Btn_Open();
+        return fight;
+    }
+
+    static void Cast(Panel7_Fight fight, bool right)
+    {
+        int sign = Array.IndexOf(fight.m_SignSprites, fight.m_SignImage.sprite);
+        fight.Btn_SelectSpell(right ? sign : (sign + 1) % fight.m_SignSprites.Length);
+        Host.Run(0.3f);
+    }
+
+    [Fact]
+    public void Job81_Panel7_Fight_TheRightSpellForEverySignBeatsTheBoss()
+    {
+        var fight = Fight();
+        foreach (var item in new[] { "M7Sword", "M5Spell1", "M10RedPen" }) Hold(item);
+        Assert.False(Game.Window<Window_Bag>(WindowName.Window_Bag).gameObject.activeSelf);
+        for (int i = 0; i < 26; i++) Cast(fight, true);
+        Assert.False(Saved("FightBoss"));
+        Cast(fight, true);
+        Assert.True(Saved("FightBoss"));
+        Assert.True(GameDataManager.Instance.GetPurchaseInfo("UnLockBaiHu"));
+        Assert.False(Bag.GetItem("M7Sword", out _) || Bag.GetItem("M5Spell1", out _) || Bag.GetItem("M10RedPen", out _));
+        Assert.Equal(Color.red, fight.m_MyLifeImages[2].color);
+        AssertClean();
+    }
+
+    [Fact]
+    public void Panel7_Fight_ThreeMissesOfferTheSkip_TooLittleGoldKeepsTheFight_TwentyGoldSkipsIt()
+    {
+        var fight = Fight();
+        Cast(fight, false);
+        Host.Run(1f);
+        Assert.Equal(Color.black, fight.m_MyLifeImages[2].color);
+        Cast(fight, false);
+        Host.Run(3f);
+        Assert.True(fight.m_FailedPanel.activeSelf);
+        var cw = Game.Window<Window_CW>(WindowName.Window_CW);
+        cw.Btn_CWYes();
+        Host.Run(1f);
+        Assert.False(Saved("FightBoss"));
+        Assert.Equal(5, GameDataManager.Instance.GoldCount);
+        cw.Btn_CWCancel();
+        Host.Run(1f);
+        Assert.False(fight.m_FailedPanel.activeSelf);
+        GameDataManager.Instance.GoldCount = 25;
+        fight.ShowFaildPanel();
+        Host.Run(1f);
+        cw.Btn_CWYes();
+        Host.Run(1f);
+        Assert.True(Saved("FightBoss"));
+        Assert.Equal(5, GameDataManager.Instance.GoldCount);
+        AssertClean();
+    }
+
+    /// <summary>Starts the game and enters the extra mission from the start window, its prefab set up by layout.</summary>
+    static T Extra<T>(Action<T> layout) where T : MissionBase
+    {
+        Game.Start();
+        layout(Layout.Prefab<T>(typeof(T).Name));
+        s_Mark = Host.Log.Count;
+        Game.Window<Window_Start>(WindowName.Window_Start).Btn_EnterExtra((int)Enum.Parse<MissionName>(typeof(T).Name));
+        Host.Frames(3);
+        return (T)MissionManager.Instance.m_MissionNow;
+    }
+
+    static HeroChessExtra Block(Mission15 m, int type, int x, int y)
+    {
+        var b = Layout.Child<Image>(m.transform).gameObject.AddComponent<HeroChessExtra>();
+        b.m_Mission = m;
+        b.m_Type = type;
+        b.m_PosX = x;
+        b.m_PosY = y;
+        ((RectTransform)b.transform).anchoredPosition = new Vector2(x * 75, -y * 75);
+        return b;
+    }
+
+    static Vector2 Drag(DragBase block, float x, float y)
+    {
+        var e = new PointerEventData(null) { delta = new Vector2(x, y) };
+        block.OnBeginDrag(e);
+        block.OnDrag(e);
+        block.OnEndDrag(e);
+        return ((RectTransform)block.transform).anchoredPosition;
+    }
+
+    [Fact]
+    public void Job82_Mission15_TheBigBlockSlidesOutAndTheBoardLocks()
+    {
+        var m = Extra<Mission15>(p =>
+        {
+            p.m_CaoCaoHero = Block(p, 1, 1, 2);
+            p.m_Triggers = new[] { p.m_CaoCaoHero.GetComponent<Image>() };
+        });
+        Assert.Equal(new Vector2(75, -225), Drag(m.m_CaoCaoHero, 0, -75));
+        Assert.Equal(3, m.m_CaoCaoHero.m_PosY);
+        Assert.False(m.m_Triggers[0].raycastTarget);
+        AssertClean();
+    }
+
+    [Fact]
+    public void Mission15_BlocksEnterOnlyFreeCells_ATapSnapsBack()
+    {
+        var m = Extra<Mission15>(p =>
+        {
+            p.m_CaoCaoHero = Block(p, 1, 1, 2);
+            Block(p, 3, 0, 4);
+            Block(p, 3, 3, 4);
+        });
+        var blocks = m.GetComponentsInChildren<HeroChessExtra>().Where(h => h.m_Mission == m).ToArray();
+        var (a, b) = (blocks[1], blocks[2]);
+        Assert.Equal(new Vector2(0, -300), Drag(a, 0, -75));
+        Assert.Equal(new Vector2(0, -300), Drag(a, 3, 0));
+        Assert.Equal(new Vector2(75, -300), Drag(a, 75, 0));
+        Assert.Equal(new Vector2(150, -300), Drag(b, -75, 0));
+        Assert.Equal(new Vector2(75, -300), Drag(a, 75, 0));
+        Assert.Equal(new Vector2(75, -150), Drag(m.m_CaoCaoHero, 0, -75));
+        Assert.Equal(2, m.m_CaoCaoHero.m_PosY);
+        AssertClean();
+    }
+
+    [Fact]
+    public void Job83_Mission16_AnArrowBringsDownABirdThatFliesAgainLater()
+    {
+        var m = Extra<Mission16>(p =>
+        {
+            p.m_BirdTrans = p.m_BirdTrans.Take(1).ToArray();
+            p.m_ShotArraws = p.m_ShotArraws.Take(1).ToArray();
+            p.m_ShotArraws[0].color = Color.clear;
+            p.m_ShotTrigger.raycastTarget = false;
+        });
+        for (int i = 0; i < 20 && m.m_ShotArraws[0].color.a < 1; i++) Fire(m.m_ShotTrigger, m.Btn_Shot, () => Resting(m.m_BirdTrans[0]) - new Vector2(0, 70));
+        Assert.Equal(1f, m.m_ShotArraws[0].color.a);
+        for (int i = 0; i < 60 && m.m_ShotArraws[0].color.a > 0; i++) Host.Step();
+        Assert.Equal(new Vector2(-750, 0), m.m_BirdTrans[0].anchoredPosition);
+        Assert.Equal(0f, m.m_ShotArraws[0].color.a);
+        Host.Run(2.5f);
+        Assert.NotEqual(new Vector2(-750, 0), m.m_BirdTrans[0].anchoredPosition);
+        AssertClean();
+    }
+
+    static Image Frames(PlayFrameBySprites anim)
+    {
+        anim.m_Sprites = new[] { new Sprite(), new Sprite(), new Sprite() };
+        return anim.GetComponent<Image>();
+    }
+
+    /// <summary>Whether the animation's image changes frame within the next 0.2 s.</summary>
+    static bool Playing(Image anim)
+    {
+        var sprite = anim.sprite;
+        Host.Run(0.2f);
+        return sprite != anim.sprite;
+    }
+
+    static Image[] Anims(ChickenControl c) { return c.GetComponentsInChildren<PlayFrameBySprites>().Select(a => a.GetComponent<Image>()).ToArray(); }
+
+    static ChickenControl Chicken(bool keepSave = false)
+    {
+        return Place<ChickenControl>((c, s) =>
+        {
+            c.m_MaxPos = new Vector2(600, 200);
+            Frames(Layout.Child<PlayFrameBySprites>(c.transform));
+            Frames(Layout.Child<PlayFrameBySprites>(c.transform));
+        }, keepSave);
+    }
+
+    [Fact]
+    public void Job84_ChickenControl_WandersThenWalksToTheBeansAndPecks()
+    {
+        var chicken = Chicken();
+        var anims = Anims(chicken);
+        var trans = (RectTransform)chicken.transform;
+        Host.Run(1.2f);
+        Assert.True(Playing(anims[0]));
+        Assert.NotEqual(Vector2.zero, trans.anchoredPosition);
+        chicken.MoveAndEat(new Vector2(458, 100), 0.5f);
+        Host.Run(0.6f);
+        Assert.Equal(new Vector2(458, 100), trans.anchoredPosition);
+        Assert.Equal(-0.85f, trans.localScale.x, 3);
+        Assert.True(Playing(anims[1]));
+        Assert.False(Playing(anims[0]));
+        Host.Run(8f);
+        Assert.Equal(new Vector2(458, 100), trans.anchoredPosition);
+        AssertClean();
+    }
+
+    [Fact]
+    public void ChickenControl_BeansSetBeforeARestartFindItPeckingAtTheShoveledGround()
+    {
+        Chicken();
+        GameDataManager.Instance.SaveOperationData("SetM3BeanPowder");
+        GameDataManager.Instance.SaveOperationData("ShovelM3Ground1");
+        var chicken = Chicken(keepSave: true);
+        Host.Run(3f);
+        Assert.Equal(new Vector2(298, 148), ((RectTransform)chicken.transform).anchoredPosition);
+        Assert.True(Playing(Anims(chicken)[1]));
+        AssertClean();
+    }
+}
