@@ -255,13 +255,14 @@ public class ComponentTests
         return b;
     }
 
-    static Vector2 Drag(DragBase block, float x, float y)
+    /// <summary>One drag by (x, y) on the piece; returns where it rests.</summary>
+    static Vector2 Drag(Component piece, float x, float y)
     {
         var e = new PointerEventData(null) { delta = new Vector2(x, y) };
-        block.OnBeginDrag(e);
-        block.OnDrag(e);
-        block.OnEndDrag(e);
-        return ((RectTransform)block.transform).anchoredPosition;
+        (piece as IBeginDragHandler)?.OnBeginDrag(e);
+        ((IDragHandler)piece).OnDrag(e);
+        ((IEndDragHandler)piece).OnEndDrag(e);
+        return ((RectTransform)piece.transform).anchoredPosition;
     }
 
     [Fact]
@@ -376,5 +377,251 @@ public class ComponentTests
         Assert.Equal(new Vector2(298, 148), ((RectTransform)chicken.transform).anchoredPosition);
         Assert.True(Playing(Anims(chicken)[1]));
         AssertClean();
+    }
+
+    [Fact]
+    public void Job85_RockerBase_TheRightPathLightsGreen_AWrongOneSendsTheKnobBack()
+    {
+        var rocker = Place<RockerBase>((p, s) =>
+        {
+            p.gameObject.AddComponent<Image>();
+            p.m_CorrectKey = "587";
+        });
+        Drag(rocker, 100, 0);
+        Drag(rocker, 0, 100);
+        Assert.Equal(Vector2.zero, Drag(rocker, -100, 0));
+        Assert.Equal(new Vector2(100, 0), Drag(rocker, 100, 0));
+        Assert.Equal(new Vector2(100, 0), Drag(rocker, 10, 0));
+        Drag(rocker, 0, -100);
+        Assert.Equal(new Vector2(100, -100), Drag(rocker, 50, 0));
+        Assert.Equal(new Vector2(0, -100), Drag(rocker, -100, 0));
+        Assert.Equal(Color.green, rocker.m_TipLightImage.color);
+        Assert.False(rocker.m_ResetTrigger.raycastTarget);
+        AssertClean();
+    }
+
+    [Fact]
+    public void Job85_RouletteBase_DialledDigitsMatchingTheKeySucceed_FullSlotsFlashAndClear()
+    {
+        var dial = Place<RouletteBase>((p, s) =>
+        {
+            p.gameObject.AddComponent<Image>();
+            p.m_Texts = p.m_Texts.Take(3).ToArray();
+            p.m_CorrectKey = "123";
+        });
+        foreach (var angle in new[] { 5, 32, 64, 128 })
+        {
+            Drag(dial, angle, 0);
+            Host.Run(0.2f);
+        }
+        Assert.Equal("124", string.Concat(dial.m_Texts.Select(t => t.text)));
+        Assert.False(dial.GetComponent<Image>().raycastTarget);
+        Host.Run(1f);
+        Assert.Equal("", dial.m_Texts[0].text);
+        Assert.True(dial.m_ResetTrigger.raycastTarget);
+        foreach (var angle in new[] { 32, 64, 96 })
+        {
+            Drag(dial, angle, 0);
+            Host.Run(0.2f);
+        }
+        Assert.False(dial.m_ResetTrigger.raycastTarget);
+        AssertClean();
+    }
+
+    /// <summary>A pop-up of the scene, opened by its button.</summary>
+    static T Pop<T>(Action<T> layout) where T : PopBase
+    {
+        var pop = Place<T>((p, s) =>
+        {
+            s.m_Pops = new PopBase[] { p };
+            layout(p);
+        });
+        pop.Btn_Open();
+        return pop;
+    }
+
+    [Fact]
+    public void Job85_SPMBase_ColumnsShowingTheKeyCloseThePopUp_LabelsWrapRound()
+    {
+        var spm = Pop<SPMBase>(p =>
+        {
+            p.m_ChooseNum = new[] { "A", "B", "C" };
+            p.m_myKey = new int[2];
+            p.m_ItemSpace = 10;
+            p.m_CorrectKey = "BC";
+        });
+        for (int i = 0; i < 4; i++) spm.Btn_ItemClick(0);
+        Host.Run(0.2f);
+        Assert.Equal(10, spm.m_ContentTrans[0].anchoredPosition.y);
+        Assert.True(spm.gameObject.activeSelf);
+        spm.Btn_ItemClick(1);
+        spm.Btn_ItemClick(1);
+        Host.Run(0.2f);
+        Assert.Equal(-10, spm.m_ContentTrans[1].anchoredPosition.y);
+        Assert.False(spm.m_ItemTriggers[0].raycastTarget);
+        Assert.False(spm.gameObject.activeSelf);
+        AssertClean();
+    }
+
+    [Fact]
+    public void Job85_PMBase_TheTypedCodeIsCheckedWithoutCase_BackAndClearEditIt()
+    {
+        var pm = Pop<PMBase>(p =>
+        {
+            p.m_ClickTriggers = p.m_ClickTriggers.Take(2).ToArray();
+            foreach (var t in p.m_ClickTriggers) Layout.Child<Text>(t.transform);
+            p.m_CorrectKeys = "Ab1";
+            p.m_IsAutoSuccess = true;
+        });
+        foreach (var key in new[] { "x", "y" }) pm.Btn_SetNum(key);
+        pm.Btn_Clear();
+        foreach (var key in new[] { "a", "B", "2" }) pm.Btn_SetNum(key);
+        pm.Btn_Back();
+        Assert.Equal("aB", pm.m_ContentText.text);
+        Assert.True(pm.m_ClickTriggers[0].raycastTarget);
+        pm.Btn_SetNum("1");
+        Assert.False(pm.m_ClickTriggers[0].raycastTarget);
+        Host.Run(1.6f);
+        Assert.Equal("✓", pm.m_ContentText.text);
+        Assert.Equal(0f, pm.m_ContentText.color.a);
+        Assert.Equal(0f, pm.m_ClickTriggers[1].GetComponentInChildren<Text>().color.a);
+        AssertClean();
+    }
+
+    [Fact]
+    public void Job85_BoxLockBase_TheIndexKeyOpensTheBoxAndClosesThePopUp()
+    {
+        var box = Pop<BoxLockBase>(p =>
+        {
+            p.m_NumCount = 10;
+            p.m_myKey = new int[3];
+            p.m_ChooseNum = Enumerable.Range(0, 10).Select(i => "N" + i).ToArray();
+            p.m_BoxLockTexts = p.m_BoxLockTexts.Take(3).ToArray();
+            p.m_CorrectKey = "120";
+            p.m_PasswordGo.SetActive(false);
+            p.m_BoxOpenImage.color = Color.clear;
+        });
+        box.Btn_OpenPasswords();
+        Assert.True(box.m_PasswordGo.activeSelf);
+        for (int i = 0; i < 11; i++) box.Btn_PasswordItemClick(0);
+        box.Btn_PasswordOver();
+        Assert.True(box.gameObject.activeSelf);
+        box.Btn_PasswordItemClick(1);
+        box.Btn_PasswordItemClick(1);
+        Assert.Equal("N2", box.m_BoxLockTexts[1].text);
+        Host.Run(1.2f);
+        Assert.True(box.m_IsPasswordOver);
+        Assert.Equal(1f, box.m_BoxOpenImage.color.a);
+        Assert.False(box.gameObject.activeSelf);
+        AssertClean();
+    }
+
+    [Fact]
+    public void Job85_MagnifierBase_ThePictureMovesAgainstTheGlassWithinItsEdges()
+    {
+        var glass = Place<MagnifierBase>((p, s) =>
+        {
+            p.m_PixelRate = new Vector2(2, 2);
+            p.m_BigPicTrans.sizeDelta = new Vector2(1000, 1000);
+            p.m_MaskTrans.sizeDelta = new Vector2(200, 200);
+        });
+        Drag(glass, 50, -20);
+        Assert.Equal(new Vector2(50, -20), glass.m_MaskTrans.anchoredPosition);
+        Assert.Equal(new Vector2(-100, 40), glass.m_BigPicTrans.anchoredPosition);
+        Assert.Equal(new Vector2(200, -200), Drag(glass, 500, -500));
+        Assert.Equal(new Vector2(-400, 400), glass.m_BigPicTrans.anchoredPosition);
+        AssertClean();
+    }
+
+    [Fact]
+    public void Job86_ChBaiHu_TailsRockWhileShownAndHoldStillWhileHidden()
+    {
+        var tail = Place<ChBaiHu>().m_TailTrans[0];
+        var rotation = tail.localEulerAngles;
+        Host.Run(0.5f);
+        Assert.NotEqual(rotation, tail.localEulerAngles);
+        tail.parent.gameObject.SetActive(false);
+        rotation = tail.localEulerAngles;
+        Host.Run(0.5f);
+        Assert.Equal(rotation, tail.localEulerAngles);
+        tail.parent.gameObject.SetActive(true);
+        Host.Run(0.5f);
+        Assert.NotEqual(rotation, tail.localEulerAngles);
+        AssertClean();
+    }
+
+    /// <summary>The sprites the image shows over the seconds, each change once.</summary>
+    static Sprite[] Shown(Image image, float seconds)
+    {
+        var shown = new System.Collections.Generic.List<Sprite>();
+        for (float t = 0; t < seconds; t += Host.FrameStep)
+        {
+            Host.Step();
+            if (image.sprite != null && (shown.Count == 0 || shown[^1] != image.sprite)) shown.Add(image.sprite);
+        }
+        return shown.ToArray();
+    }
+
+    [Fact]
+    public void Job86_ChXXYNormal_ChXXYDemon_EyesBlinkThroughTheirSpritesAndBackAfterThreeSeconds()
+    {
+        var normal = Place<ChXXYNormal>((p, s) => p.m_WinkInterval = 0.03f);
+        var blink = normal.m_EyeSprites.Concat(normal.m_EyeSprites.Reverse().Skip(1));
+        Assert.Empty(Shown(normal.m_EyeImage, 2.8f));
+        Assert.Equal(blink, Shown(normal.m_EyeImage, 0.9f));
+        var demon = Place<ChXXYDemon>((p, s) => p.m_WinkInterval = 0.03f);
+        Assert.Equal(demon.m_EyeSprites.Concat(demon.m_EyeSprites.Reverse().Skip(1)), Shown(demon.m_EyeImage, 3.8f));
+        AssertClean();
+    }
+
+    [Fact]
+    public void Job86_RainAnim_EachStreakShowsItsRainFramesBetweenHiddenPauses()
+    {
+        var sprites = new[] { new Sprite(), new Sprite(), new Sprite(), new Sprite() };
+        var rain = Place<RainAnim>((p, s) => p.m_Rains = new[] { new RainInfo { m_RainSprites = sprites.Take(2).ToArray() }, new RainInfo { m_RainSprites = sprites.Skip(2).ToArray() } });
+        var shown = new bool[8];
+        var hidden = new bool[8];
+        for (int f = 0; f < 300; f++)
+        {
+            Host.Step();
+            for (int i = 0; i < 8; i++)
+            {
+                var image = rain.m_MyImage[i];
+                shown[i] |= image.enabled;
+                hidden[i] |= !image.enabled;
+                Assert.True(!image.enabled || sprites.Contains(image.sprite));
+            }
+        }
+        Assert.All(shown.Concat(hidden), Assert.True);
+        AssertClean();
+    }
+
+    [Fact]
+    public void Job86_PlayFrameBySprites_PingPongOnceFromEnableThenDisablesItsObject()
+    {
+        var anim = Place<PlayFrameBySprites>((p, s) =>
+        {
+            Frames(p);
+            p.m_PlayType = PlayFrameType.PingPong;
+            p.m_Loop = false;
+            p.m_EndType = PlayFrameEndType.Disable;
+            p.m_PlayOnEnable = true;
+        });
+        var frames = anim.m_Sprites;
+        anim.gameObject.SetActive(false);
+        anim.gameObject.SetActive(true);
+        Assert.Equal(new[] { frames[0], frames[1], frames[2], frames[1], frames[0] }, Shown(anim.GetComponent<Image>(), 0.6f));
+        Assert.False(anim.gameObject.activeSelf);
+        AssertClean();
+    }
+
+    [Fact]
+    public void Job86_ParticleMask_TheStartWindowsRainIsClippedToItsRect()
+    {
+        Game.Start();
+        var mask = Game.Window<Window_Start>(WindowName.Window_Start).m_RainMask;
+        var min = mask.transform.TransformPoint(new Vector3(-50, -50, 0));
+        var max = mask.transform.TransformPoint(new Vector3(50, 50, 0));
+        Assert.Equal(new[] { min.x, min.y, max.x, max.y }, new[] { "_MinX", "_MinY", "_MaxX", "_MaxY" }.Select(mask.m_Material.GetFloat));
     }
 }
