@@ -8,11 +8,12 @@ using Xunit;
 /// <summary>The bag pop-ups, opened as the player does: the item is clicked in the bag during a mission.</summary>
 public class BagPopTests
 {
-    static int s_Mark;
+    /// <summary>The log's length when the code under test began; exceptions after it fail the test.</summary>
+    internal static int s_Mark;
 
-    static Window_Bag Bag { get { return Game.Window<Window_Bag>(WindowName.Window_Bag); } }
+    internal static Window_Bag Bag { get { return Game.Window<Window_Bag>(WindowName.Window_Bag); } }
 
-    static string Hint { get { return Game.Window<Window_Common>(WindowName.Window_Common).m_FloatingText.text; } }
+    internal static string Hint { get { return Game.Window<Window_Common>(WindowName.Window_Common).m_FloatingText.text; } }
 
     /// <summary>Starts the game in a mission, registers the pop-up's layout under its item's name and clicks the item in the bag.</summary>
     static T Open<T>(string item, Action<T> layout = null, bool keepSave = false) where T : BagPopBase
@@ -41,15 +42,15 @@ public class BagPopTests
     }
 
     /// <summary>Gives the item and selects it in the bag.</summary>
-    static void Hold(string name) { Give(name).Btn_ItemClick(); }
+    internal static void Hold(string name) { Give(name).Btn_ItemClick(); }
 
-    static bool Has(string name) { return Bag.GetItem(name, out _); }
+    internal static bool Has(string name) { return Bag.GetItem(name, out _); }
 
-    static bool Saved(string key) { return GameDataManager.Instance.GetOpreationData(key); }
+    internal static bool Saved(string key) { return GameDataManager.Instance.GetOpreationData(key); }
 
     static int Value(string key) { return GameDataManager.Instance.GetMissionData(key, -1); }
 
-    static void AssertClean() { Assert.DoesNotContain(Host.Log.Skip(s_Mark), l => l.type == LogType.Exception); }
+    internal static void AssertClean() { Assert.DoesNotContain(Host.Log.Skip(s_Mark), l => l.type == LogType.Exception); }
 
     /// <summary>The first n images, each with the button its prefab gives it.</summary>
     static Image[] Buttons(Image[] images, int n)
@@ -419,14 +420,16 @@ public class BagPopTests
         AssertClean();
     }
 
+    static void M9Layout(M9Box p)
+    {
+        p.m_CandyImages = Enumerable.Range(0, 48).Select(i => Layout.Child<Button>(p.transform).gameObject.AddComponent<Image>()).ToArray();
+        p.m_CandySprites = Enumerable.Range(0, 12).Select(i => new Sprite()).ToArray();
+    }
+
     [Fact]
     public void Job75_M9Box_WheelKeyThenEveryCandyPairOpensTheBox()
     {
-        var box = Open<M9Box>("M9Box", p =>
-        {
-            p.m_CandyImages = Enumerable.Range(0, 48).Select(i => Layout.Child<Button>(p.transform).gameObject.AddComponent<Image>()).ToArray();
-            p.m_CandySprites = Enumerable.Range(0, 12).Select(i => new Sprite()).ToArray();
-        });
+        var box = Open<M9Box>("M9Box", M9Layout);
         Give("M2Bird");
         foreach (var (wheel, taps) in new[] { (0, 1), (1, 1), (2, 2), (3, 2), (4, 1) }) for (int k = 0; k < taps; k++) box.Btn_ItemClick(wheel);
         Assert.True(Saved("OpenM9Box1"));
@@ -446,11 +449,7 @@ public class BagPopTests
     [Fact]
     public void M9Box_ADifferentCandyMovesTheSelection_TheSameCandyAgainDropsIt()
     {
-        var box = Open<M9Box>("M9Box", p =>
-        {
-            p.m_CandyImages = Enumerable.Range(0, 48).Select(i => Layout.Child<Button>(p.transform).gameObject.AddComponent<Image>()).ToArray();
-            p.m_CandySprites = Enumerable.Range(0, 12).Select(i => new Sprite()).ToArray();
-        });
+        var box = Open<M9Box>("M9Box", M9Layout);
         var candies = box.m_CandyImages;
         var other = candies.First(c => c.sprite != candies[0].sprite);
         Tap(candies[0]);

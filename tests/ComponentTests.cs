@@ -4,24 +4,11 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
+using static BagPopTests;
 
 /// <summary>Scene pieces, panels, the extra missions and the puzzle components, each in the scene prefab that holds it.</summary>
 public class ComponentTests
 {
-    static int s_Mark;
-
-    static Window_Bag Bag { get { return Game.Window<Window_Bag>(WindowName.Window_Bag); } }
-
-    static bool Saved(string key) { return GameDataManager.Instance.GetOpreationData(key); }
-
-    static void AssertClean() { Assert.DoesNotContain(Host.Log.Skip(s_Mark), l => l.type == LogType.Exception); }
-
-    static void Hold(string name)
-    {
-        GameDataManager.Instance.GetItemInfo(name, out var info);
-        Bag.GetItem(info, false).Btn_ItemClick();
-    }
-
     /// <summary>Starts the game in a scene whose prefab (in Mission3's slot) holds a T that layout sets up, and returns the T of the open scene.</summary>
     static T Place<T>(Action<T, MissionBase> layout = null, bool keepSave = false) where T : Component
     {
@@ -56,7 +43,7 @@ public class ComponentTests
         var e = new PointerEventData(null);
         for (int i = 0; i < points.Length; i += 2)
         {
-            Input.mousePosition = BagPopTests.ScreenOf(d.transform, points[i], points[i + 1]);
+            Input.mousePosition = ScreenOf(d.transform, points[i], points[i + 1]);
             if (i == 0) d.OnPointerDown(e);
             Host.Step();
         }
@@ -70,8 +57,8 @@ public class ComponentTests
         Hold("M2Pen");
         Stroke(d, -30, -30, 30, -30, 30, 30, -30, 30);
         Assert.True(Saved("DrawM1Paint"));
-        Assert.False(Bag.GetItem("M2Pen", out _));
-        Assert.True(Bag.GetItem("M1XuanPaper", out _));
+        Assert.False(Has("M2Pen"));
+        Assert.True(Has("M1XuanPaper"));
         Assert.Same(d.GetComponent<Image>().sprite.texture, d.m_Image.material.GetTexture("_RendTex"));
         Assert.False(d.m_Image.raycastTarget);
         AssertClean();
@@ -83,7 +70,7 @@ public class ComponentTests
         Action<UIDETB, MissionBase> eraser = (p, s) => UIDETBLayout(p, s, UIDETB.DrawType.Eraser);
         var d = Place(eraser);
         d.OnPointerDown(new PointerEventData(null));
-        Assert.Equal(LanguageManager.Instance.GetText("2067"), Game.Window<Window_Common>(WindowName.Window_Common).m_FloatingText.text);
+        Assert.Equal(LanguageManager.Instance.GetText("2067"), Hint);
         Hold("M2Pen");
         Stroke(d, -30, -30, 30, -30);
         Assert.False(Saved("DrawM1Paint"));
@@ -113,7 +100,7 @@ public class ComponentTests
     {
         for (int i = 0; i < 100 && !area.raycastTarget; i++) Host.Step();
         var at = aim();
-        Input.mousePosition = BagPopTests.ScreenOf(area.transform, at.x, at.y);
+        Input.mousePosition = ScreenOf(area.transform, at.x, at.y);
         shot();
         Host.Run(0.4f);
     }
@@ -139,7 +126,7 @@ public class ComponentTests
         tree.Btn_SetBow();
         Assert.True(Saved("SetM2Bow"));
         Assert.True(GameDataManager.Instance.GetPurchaseInfo("SetM2Bow"));
-        Assert.False(Bag.GetItem("M6Bow", out _));
+        Assert.False(Has("M6Bow"));
         for (int i = 0; i < 20 && !Saved("ShotM2Bird"); i++) Fire(tree.m_ShotTrigger, tree.Btn_Shot, () => Resting(tree.m_BirdTrans));
         Assert.True(Saved("ShotM2Bird"));
         Host.Run(2.5f);
@@ -200,7 +187,7 @@ public class ComponentTests
         Cast(fight, true);
         Assert.True(Saved("FightBoss"));
         Assert.True(GameDataManager.Instance.GetPurchaseInfo("UnLockBaiHu"));
-        Assert.False(Bag.GetItem("M7Sword", out _) || Bag.GetItem("M5Spell1", out _) || Bag.GetItem("M10RedPen", out _));
+        Assert.False(Has("M7Sword") || Has("M5Spell1") || Has("M10RedPen"));
         Assert.Equal(Color.red, fight.m_MyLifeImages[2].color);
         AssertClean();
     }
@@ -616,12 +603,17 @@ public class ComponentTests
     }
 
     [Fact]
-    public void Job86_ParticleMask_TheStartWindowsRainIsClippedToItsRect()
+    public void Job86_ParticleMask_ClipsToTheWorldCornersOfItsRect()
     {
-        Game.Start();
-        var mask = Game.Window<Window_Start>(WindowName.Window_Start).m_RainMask;
-        var min = mask.transform.TransformPoint(new Vector3(-50, -50, 0));
-        var max = mask.transform.TransformPoint(new Vector3(50, 50, 0));
+        var mask = Place<ParticleMask>((p, s) =>
+        {
+            ((RectTransform)p.transform).anchoredPosition = new Vector2(100, 50);
+            ((RectTransform)p.transform).sizeDelta = new Vector2(200, 100);
+        });
+        mask.Init();
+        var min = mask.transform.TransformPoint(new Vector3(-100, -50, 0));
+        var max = mask.transform.TransformPoint(new Vector3(100, 50, 0));
         Assert.Equal(new[] { min.x, min.y, max.x, max.y }, new[] { "_MinX", "_MinY", "_MaxX", "_MaxY" }.Select(mask.m_Material.GetFloat));
+        AssertClean();
     }
 }
