@@ -71,6 +71,7 @@ public class IAPManager : MonoBehaviour, IStoreListener
 
         m_extensions.GetExtension<IAppleExtensions>().RestoreTransactions((result) =>
         {
+            CoroutineManager.Instance.RemoveCoroutine("PurchaseFailed");
             if (result)
             {
                 UIRoot.Instance.ShowFloatingText(TextID.RestorePurchaseSuccess, true);

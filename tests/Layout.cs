@@ -123,6 +123,7 @@ static class Game
     {
         var root = Layout.Prefab<UIRoot>("UIRoot", typeof(Canvas), typeof(CanvasScaler));
         root.GetComponent<CanvasScaler>().referenceResolution = new Vector2(1136, 640);
+        root.m_FloatingTrans.gameObject.AddComponent<Image>();
         foreach (var w in new[] { typeof(Window_Start), typeof(Window_Bag), typeof(Window_Common), typeof(Window_Chat), typeof(Window_CW), typeof(Window_Tips), typeof(Window_Setting), typeof(Window_Map), typeof(Window_MoreGame), typeof(Window_EndSelect), typeof(Window_Mail) })
         {
             typeof(Layout).GetMethod("Prefab").MakeGenericMethod(w).Invoke(null, new object[] { null, new Type[0] });

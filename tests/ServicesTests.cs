@@ -108,6 +108,8 @@ public class ServicesTests
         IAPManager.Instance.RestoreTransaction();
         Assert.Equal(Play.Text(TextID.RestorePurchaseFailed), UIRoot.Instance.m_FloatingText.text);
         Assert.False(UIRoot.Instance.m_LoadIconGo.activeSelf);
+        Host.Run(31f);
+        Assert.Null(Play.Dialog());
         Assert.Empty(Play.Exceptions());
     }
 

@@ -30,14 +30,8 @@ namespace UnityEngine.Advertisements
 
         public static bool isInitialized { get; private set; }
 
-        public static string gameId { get; private set; }
-
-        public static bool testMode { get; private set; }
-
         public static void Initialize(string gameId, bool testMode = false)
         {
-            Advertisement.gameId = gameId;
-            Advertisement.testMode = testMode;
             isInitialized = true;
         }
 
