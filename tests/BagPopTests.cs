@@ -4,6 +4,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
+using static Game;
 
 /// <summary>The bag pop-ups, opened as the player does: the item is clicked in the bag during a mission.</summary>
 public class BagPopTests
@@ -11,7 +12,6 @@ public class BagPopTests
     /// <summary>The log's length when the code under test began; exceptions after it fail the test.</summary>
     internal static int s_Mark;
 
-    internal static Window_Bag Bag { get { return Game.Window<Window_Bag>(WindowName.Window_Bag); } }
 
     internal static string Hint { get { return Game.Window<Window_Common>(WindowName.Window_Common).m_FloatingText.text; } }
 
@@ -35,18 +35,6 @@ public class BagPopTests
         return UIRoot.Instance.m_PopPanel.GetComponentInChildren<T>();
     }
 
-    static BagItem Give(string name)
-    {
-        GameDataManager.Instance.GetItemInfo(name, out var info);
-        return Bag.GetItem(info, false);
-    }
-
-    /// <summary>Gives the item and selects it in the bag.</summary>
-    internal static void Hold(string name) { Give(name).Btn_ItemClick(); }
-
-    internal static bool Has(string name) { return Bag.GetItem(name, out _); }
-
-    internal static bool Saved(string key) { return GameDataManager.Instance.GetOpreationData(key); }
 
     static int Value(string key) { return GameDataManager.Instance.GetMissionData(key, -1); }
 
@@ -150,7 +138,7 @@ public class BagPopTests
     public void Job68_M4Box_SwordCutsTheRopes_SwitchesInOrderOpenTheRightBox_TheBlockEscapesLeft()
     {
         var box = Open<M4Box>("M4Box", M4Layout);
-        Hold("M7Sword");
+        Select("M7Sword");
         for (int i = 0; i < 5; i++) box.Btn_CutStrings(i);
         Assert.True(Enumerable.Range(0, 5).All(i => Saved("CutM4String" + i)));
         Assert.False(box.m_RightBoxCloseMask.raycastTarget);
@@ -223,7 +211,7 @@ public class BagPopTests
     public void Job69_M5SpellPaper_RedPenDrawsASpellThatIsCollectedIntoTheBag()
     {
         var paper = Open<M5SpellPaper>("M5SpellPaper", M5Layout);
-        Hold("M10RedPen");
+        Select("M10RedPen");
         paper.Btn_GetSpell();
         Assert.True(paper.m_DrawPanel.activeSelf);
         Draw(paper.m_DrawPanel.GetComponent<DrawSpell>(), -1, 0, 0, 1, 1, 0, 0, -1, -1, 0);
@@ -244,7 +232,7 @@ public class BagPopTests
         paper.Btn_GetSpell();
         Assert.False(paper.m_DrawPanel.activeSelf);
         Assert.Equal(LanguageManager.Instance.GetText("2067"), Hint);
-        Hold("M10RedPen");
+        Select("M10RedPen");
         paper.Btn_GetSpell();
         var draw = paper.m_DrawPanel.GetComponent<DrawSpell>();
         Draw(draw, -1, 0, 0, 1, 1, 0);
@@ -264,7 +252,7 @@ public class BagPopTests
         var box = Open<M6TableBox>("M6TableBox", M6Layout);
         for (int i = 0; i < 4; i++)
         {
-            Hold(s_Blocks[i]);
+            Select(s_Blocks[i]);
             box.Btn_BlockClick(i);
         }
         Host.Run(1.1f);
@@ -284,7 +272,7 @@ public class BagPopTests
         var box = Open<M6TableBox>("M6TableBox", M6Layout);
         for (int i = 0; i < 4; i++)
         {
-            Hold(s_Blocks[3 - i]);
+            Select(s_Blocks[3 - i]);
             box.Btn_BlockClick(i);
         }
         Assert.Equal(-1, Value("OpenM6TableBoxPaint"));
@@ -308,7 +296,7 @@ public class BagPopTests
     public void Job71_M7LampBox_GearIsSet_ThreeDialsAtFourOpenTheLamp()
     {
         var box = Open<M7LampBox>("M7LampBox", M7Layout);
-        Hold("M6Gear");
+        Select("M6Gear");
         box.Btn_SetM7Gear();
         Assert.True(Saved("SetM7Gear"));
         Assert.False(Has("M6Gear"));
@@ -359,14 +347,14 @@ public class BagPopTests
     public void Job73_M8Pestle_AFlowerIsGroundAndTheBowlOfWaterTakesItsPowder()
     {
         var pestle = Open<M8Pestle>("M8Pestle", M8Layout);
-        Hold("M4FlowerBlue");
+        Select("M4FlowerBlue");
         pestle.Btn_SetFlower();
         Assert.False(Has("M4FlowerBlue"));
         Assert.Equal(0, Value("SetM8Item"));
         Host.Run(1.1f);
         Assert.True(pestle.m_GetTrigger.raycastTarget);
         Assert.Equal(new Color(0, 0, 1, 1), pestle.m_PowderImage.color);
-        Hold("M5BowlWater");
+        Select("M5BowlWater");
         pestle.Btn_GetPowder();
         Assert.True(Has("M8BlueBowl"));
         Assert.False(Has("M5BowlWater"));
@@ -380,7 +368,7 @@ public class BagPopTests
     public void M8Pestle_NoBowlGivesAHint_GroundPowderIsRestored_ThePestleLeavesOnlyWhenAllFourAreTaken()
     {
         var pestle = Open<M8Pestle>("M8Pestle", M8Layout);
-        Hold("M1FlowerPurple");
+        Select("M1FlowerPurple");
         pestle.Btn_SetFlower();
         Host.Run(1.1f);
         pestle.Btn_GetPowder();
@@ -392,7 +380,7 @@ public class BagPopTests
         pestle = Open<M8Pestle>("M8Pestle", M8Layout, keepSave: true);
         Assert.True(pestle.m_GetTrigger.raycastTarget);
         Assert.False(pestle.m_SetTrigger.raycastTarget);
-        Hold("M5BowlWater");
+        Select("M5BowlWater");
         pestle.Btn_GetPowder();
         Assert.True(Has("M8PurpleBowl"));
         UIRoot.Instance.Btn_PopClose();
@@ -409,7 +397,7 @@ public class BagPopTests
         foreach (var bowl in new[] { "M3Paint", "M8BlueBowl", "M8PurpleBowl", "M8YellowBowl", "M8WhiteBowl" }) Give(bowl);
         for (int i = 0; i < 5; i++)
         {
-            Hold(s_Pens[i]);
+            Select(s_Pens[i]);
             box.Btn_ButterFlyClick(i);
         }
         Assert.Equal(Color.green, box.m_ButterFlyImages[2].color);
@@ -491,7 +479,7 @@ public class BagPopTests
     public void Job77_M10Bowl_APenDippedInTheBowlTakesItsColour()
     {
         var bowl = Open<M10Bowl>("M10Bowl", p => p.m_ColorIndex = 1);
-        Hold("M2Pen");
+        Select("M2Pen");
         BowlClick(bowl);
         Assert.False(Has("M2Pen"));
         Assert.True(Has("M10RedPen"));
@@ -505,7 +493,7 @@ public class BagPopTests
         Give("M2Pen");
         BowlClick(bowl);
         Assert.True(Has("M2Pen"));
-        Hold("M10RedPen");
+        Select("M10RedPen");
         BowlClick(bowl);
         Assert.True(Bag.IsSelect("M10RedPen"));
         AssertClean();
@@ -515,7 +503,7 @@ public class BagPopTests
     public void Job78_M13Pestle_MedicineIsGroundIntoOintmentWhichIsTaken()
     {
         var pestle = Open<M13Pestle>("M13Pestle", p => { p.m_OintmentImage.color = Color.clear; p.m_OintmentImage.raycastTarget = false; });
-        Hold("M13Medicine");
+        Select("M13Medicine");
         pestle.Btn_SetMedicine();
         Assert.True(Saved("SetM13Medicine"));
         Assert.False(Has("M13Medicine"));
@@ -537,7 +525,7 @@ public class BagPopTests
         var pestle = Open("M13Pestle", layout);
         pestle.Btn_SetMedicine();
         Assert.False(Saved("SetM13Medicine"));
-        Hold("M13Medicine");
+        Select("M13Medicine");
         pestle.Btn_SetMedicine();
         pestle = Open("M13Pestle", layout, keepSave: true);
         Assert.Equal(1f, pestle.m_OintmentImage.color.a);

@@ -5,6 +5,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 using static BagPopTests;
+using static Game;
 
 /// <summary>Scene pieces, panels, the extra missions and the puzzle components, each in the scene prefab that holds it.</summary>
 public class ComponentTests
@@ -54,7 +55,7 @@ public class ComponentTests
     public void Job79_UIDETB_PaintingOverThePictureWithThePenFinishesIt()
     {
         var d = Place<UIDETB>((p, s) => UIDETBLayout(p, s, UIDETB.DrawType.Draw));
-        Hold("M2Pen");
+        Select("M2Pen");
         Stroke(d, -30, -30, 30, -30, 30, 30, -30, 30);
         Assert.True(Saved("DrawM1Paint"));
         Assert.False(Has("M2Pen"));
@@ -71,7 +72,7 @@ public class ComponentTests
         var d = Place(eraser);
         d.OnPointerDown(new PointerEventData(null));
         Assert.Equal(LanguageManager.Instance.GetText("2067"), Hint);
-        Hold("M2Pen");
+        Select("M2Pen");
         Stroke(d, -30, -30, 30, -30);
         Assert.False(Saved("DrawM1Paint"));
         var tex = (Texture2D)d.m_Image.material.GetTexture("_RendTex");
@@ -122,7 +123,7 @@ public class ComponentTests
     public void Job80_Panel2_Tree_TheBowIsMountedAndTheArrowBringsDownTheBird()
     {
         var tree = Tree();
-        Hold("M6Bow");
+        Select("M6Bow");
         tree.Btn_SetBow();
         Assert.True(Saved("SetM2Bow"));
         Assert.True(GameDataManager.Instance.GetPurchaseInfo("SetM2Bow"));
@@ -142,7 +143,7 @@ public class ComponentTests
         var tree = Tree();
         tree.Btn_Shot();
         Assert.True(tree.m_ShotTrigger.raycastTarget);
-        Hold("M6Bow");
+        Select("M6Bow");
         tree.Btn_SetBow();
         Fire(tree.m_ShotTrigger, tree.Btn_Shot, () => new Vector2(0, -300));
         Assert.False(Saved("ShotM2Bird"));
@@ -180,7 +181,7 @@ public class ComponentTests
     public void Job81_Panel7_Fight_TheRightSpellForEverySignBeatsTheBoss()
     {
         var fight = Fight();
-        foreach (var item in new[] { "M7Sword", "M5Spell1", "M10RedPen" }) Hold(item);
+        foreach (var item in new[] { "M7Sword", "M5Spell1", "M10RedPen" }) Select(item);
         Assert.False(Game.Window<Window_Bag>(WindowName.Window_Bag).gameObject.activeSelf);
         for (int i = 0; i < 26; i++) Cast(fight, true);
         Assert.False(Saved("FightBoss"));

@@ -164,6 +164,22 @@ static class Game
         return WindowManager.Instance.GetWindow<T>(name);
     }
 
+    public static Window_Bag Bag { get { return Window<Window_Bag>(WindowName.Window_Bag); } }
+
+    public static bool Saved(string key) { return GameDataManager.Instance.GetOpreationData(key); }
+
+    public static bool Has(string item) { return Bag.GetItem(item, out _); }
+
+    /// <summary>Puts the item in the bag, as a pick-up does.</summary>
+    public static BagItem Give(string item)
+    {
+        GameDataManager.Instance.GetItemInfo(item, out var info);
+        return Bag.GetItem(info, false, true);
+    }
+
+    /// <summary>Gives the item and taps it in the bag, as a player selects what they picked up.</summary>
+    public static void Select(string item) { Give(item).Btn_ItemClick(); }
+
     /// <summary>Every error or exception the game logged.</summary>
     public static string[] Errors()
     {

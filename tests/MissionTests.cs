@@ -6,6 +6,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
+using static Game;
 
 public class MissionTests
 {
@@ -80,8 +81,6 @@ public class MissionTests
     {
         for (int i = 1; i <= 18; i++) GameDataManager.Instance.SavePurchaseInfo("Guide" + i);
     }
-
-    static bool Saved(string key) { return GameDataManager.Instance.GetOpreationData(key); }
 
     static string Bgm { get { return SoundManager.Instance.GetComponents<AudioSource>()[0].clip.name; } }
 

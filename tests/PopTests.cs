@@ -4,6 +4,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
+using static Game;
 
 /// <summary>Jobs 45-65: the pop-up puzzles, each opened from its mission as the player does.</summary>
 public class PopTests
@@ -48,22 +49,7 @@ public class PopTests
         return Open<T, MissionBase>((p, m) => layout?.Invoke(p), keepSave);
     }
 
-    static Window_Bag Bag => Game.Window<Window_Bag>(WindowName.Window_Bag);
-
-    static bool Saved(string key) => GameDataManager.Instance.GetOpreationData(key);
-
     static int Value(string key) => GameDataManager.Instance.GetMissionData(key);
-
-    static bool Has(string item) => Bag.GetItem(item, out BagItem _);
-
-    static BagItem Give(string item)
-    {
-        GameDataManager.Instance.GetItemInfo(item, out ItemInfo info);
-        return Bag.GetItem(info, false, true);
-    }
-
-    /// <summary>Puts the item in the bag and taps it, as a player selects what they picked up.</summary>
-    static void Select(string item) => Give(item).Btn_ItemClick();
 
     static void Hint(string textId)
     {
