@@ -106,7 +106,7 @@ public class MissionTests
     /// <summary>Exceptions the game logged, but the preload callbacks of prefabs no test registered.</summary>
     static void NoFaults()
     {
-        var faults = Host.Log.Where(l => l.type == LogType.Exception && !l.message.Contains("Manager.<Init>")).Select(l => l.message).ToArray();
+        var faults = Play.Exceptions();
         Assert.True(faults.Length == 0, string.Join("\n", faults));
     }
 

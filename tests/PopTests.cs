@@ -61,7 +61,7 @@ public class PopTests
     /// <summary>No exception since the mission started, but the preload noise of the prefabs a test does not register.</summary>
     static void NoExceptions()
     {
-        Assert.Equal("", string.Join("\n", Host.Log.Where(l => l.type == LogType.Exception && !l.message.Contains("Manager.<Init>")).Select(l => l.message)));
+        Assert.Equal("", string.Join("\n", Play.Exceptions()));
     }
 
     static float Alpha(Image image) => image.color.a;
