@@ -114,6 +114,9 @@ static class Game
         Host.Reset();
         Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", DataPath);
         Environment.SetEnvironmentVariable("UNITY_SYSTEM_LANGUAGE", "English");
+        // The game's request stays on this machine: a closed port, unless a test maps the hosts itself.
+        if (Environment.GetEnvironmentVariable("GAME_SERVER_HOST_MAP") == null)
+            Environment.SetEnvironmentVariable("GAME_SERVER_HOST_MAP", "api.gamestudio.example=127.0.0.1:9,api.cn.gamestudio.example=127.0.0.1:9");
         if (!keepSave && Directory.Exists(DataPath)) Directory.Delete(DataPath, true);
         Directory.CreateDirectory(DataPath);
     }
