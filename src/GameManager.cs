@@ -88,10 +88,15 @@ public class GameManager : MonoBehaviour
     public void BackToStart()
     {
         m_MissionManager.CloseMissionNow();
-        m_WindowManager.CloseWindow(WindowName.Window_Bag);
-        m_WindowManager.CloseWindow(WindowName.Window_Common);
+        //从开始界面直接进入的额外关卡没有打开背包和公共界面
+        var common = WindowManager.Instance.GetWindow<Window_Common>(WindowName.Window_Common);
+        if (common != null)
+        {
+            m_WindowManager.CloseWindow(WindowName.Window_Bag);
+            m_WindowManager.CloseWindow(WindowName.Window_Common);
+            common.HideBlackScreen(true);
+        }
         m_WindowManager.OpenWindow<Window_Start>(WindowName.Window_Start);
-        WindowManager.Instance.GetWindow<Window_Common>(WindowName.Window_Common).HideBlackScreen(true);
     }
 
     public bool GoTo(MissionName name, bool IsSave = true, GameObject PreScene = null)

@@ -36,8 +36,6 @@ public class BagPopTests
     }
 
 
-    static int Value(string key) { return GameDataManager.Instance.GetMissionData(key, -1); }
-
     internal static void AssertClean() { Assert.DoesNotContain(Host.Log.Skip(s_Mark), l => l.type == LogType.Exception); }
 
     /// <summary>The first n images, each with the button its prefab gives it.</summary>

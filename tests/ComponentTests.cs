@@ -14,11 +14,9 @@ public class ComponentTests
     static T Place<T>(Action<T, MissionBase> layout = null, bool keepSave = false) where T : Component
     {
         Game.Start(keepSave);
-        var scene = Layout.Prefab<MissionBase>("Mission3");
+        var scene = Mission<MissionBase>("Mission3");
         scene.m_Pops = new PopBase[0];
         scene.m_Panels = new PanelBase[0];
-        scene.m_OperationDatas = new[] { new ChapterOperationDatas { m_ChapterOperationDatas = new OperationBase[0] } };
-        scene.m_ChapterLocks = new[] { new ChapterLocks { m_Locks = new ChapterLock[0] } };
         var piece = Layout.Child<T>(scene.transform);
         layout?.Invoke(piece, scene);
         s_Mark = Host.Log.Count;
@@ -221,17 +219,6 @@ public class ComponentTests
         AssertClean();
     }
 
-    /// <summary>Starts the game and enters the extra mission from the start window, its prefab set up by layout.</summary>
-    static T Extra<T>(Action<T> layout) where T : MissionBase
-    {
-        Game.Start();
-        layout(Layout.Prefab<T>(typeof(T).Name));
-        s_Mark = Host.Log.Count;
-        Game.Window<Window_Start>(WindowName.Window_Start).Btn_EnterExtra((int)Enum.Parse<MissionName>(typeof(T).Name));
-        Host.Frames(3);
-        return (T)MissionManager.Instance.m_MissionNow;
-    }
-
     static HeroChessExtra Block(Mission15 m, int type, int x, int y)
     {
         var b = Layout.Child<Image>(m.transform).gameObject.AddComponent<HeroChessExtra>();
@@ -254,7 +241,7 @@ public class ComponentTests
     }
 
     [Fact]
-    public void Job82_Mission15_TheBigBlockSlidesOutAndTheBoardLocks()
+    public void Job43_Mission15_TheBigBlockSlidesOutLocksTheBoardAndBackReturnsToStart()
     {
         var m = Extra<Mission15>(p =>
         {
@@ -264,11 +251,14 @@ public class ComponentTests
         Assert.Equal(new Vector2(75, -225), Drag(m.m_CaoCaoHero, 0, -75));
         Assert.Equal(3, m.m_CaoCaoHero.m_PosY);
         Assert.False(m.m_Triggers[0].raycastTarget);
-        AssertClean();
+        m.Btn_BackToStart();
+        Assert.False(m.gameObject.activeSelf);
+        Assert.True(Window<Window_Start>(WindowName.Window_Start).gameObject.activeSelf);
+        Assert.Empty(Play.Errors());
     }
 
     [Fact]
-    public void Mission15_BlocksEnterOnlyFreeCells_ATapSnapsBack()
+    public void Job82_Mission15_BlocksEnterOnlyFreeCells_ATapSnapsBack()
     {
         var m = Extra<Mission15>(p =>
         {
@@ -285,7 +275,7 @@ public class ComponentTests
         Assert.Equal(new Vector2(75, -300), Drag(a, 75, 0));
         Assert.Equal(new Vector2(75, -150), Drag(m.m_CaoCaoHero, 0, -75));
         Assert.Equal(2, m.m_CaoCaoHero.m_PosY);
-        AssertClean();
+        Assert.Empty(Play.Exceptions());
     }
 
     [Fact]
@@ -305,7 +295,7 @@ public class ComponentTests
         Assert.Equal(0f, m.m_ShotArraws[0].color.a);
         Host.Run(2.5f);
         Assert.NotEqual(new Vector2(-750, 0), m.m_BirdTrans[0].anchoredPosition);
-        AssertClean();
+        Assert.Empty(Play.Exceptions());
     }
 
     static Image Frames(PlayFrameBySprites anim)

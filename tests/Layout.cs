@@ -162,6 +162,46 @@ static class Game
         return gm;
     }
 
+    /// <summary>The mission's prefab (under name, else its own) with one chapter, no operations and no locks.</summary>
+    public static T Mission<T>(string name = null) where T : MissionBase
+    {
+        var m = Layout.Prefab<T>(name ?? typeof(T).Name);
+        m.m_OperationDatas = new[] { new ChapterOperationDatas { m_ChapterOperationDatas = new OperationBase[0] } };
+        m.m_ChapterLocks = new[] { new ChapterLocks { m_Locks = new ChapterLock[0] } };
+        return m;
+    }
+
+    /// <summary>Starts the game and enters the extra mission from the start window, its prefab set up by layout.</summary>
+    public static T Extra<T>(Action<T> layout = null) where T : MissionBase
+    {
+        Start();
+        var m = Mission<T>();
+        layout?.Invoke(m);
+        Window<Window_Start>(WindowName.Window_Start).Btn_EnterExtra((int)Enum.Parse<MissionName>(typeof(T).Name));
+        Host.Frames(3);
+        Assert.False(Window<Window_Start>(WindowName.Window_Start).gameObject.activeSelf);
+        return (T)MissionManager.Instance.m_MissionNow;
+    }
+
+    /// <summary>A tap at a position of the UI (its centre is 0, 0) on the tutorial mask.</summary>
+    public static void TapGuide(float x, float y)
+    {
+        UIRoot.Instance.m_Guide.OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null) { position = new Vector2(x + Screen.width / 2f, y + Screen.height / 2f) });
+    }
+
+    /// <summary>A saved mission value, -1 when none was saved.</summary>
+    public static int Value(string key) { return GameDataManager.Instance.GetMissionData(key, -1); }
+
+    /// <summary>A field the game keeps internal, read or set as its own code does.</summary>
+    static FieldInfo Field(object target, string field)
+    {
+        return target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+    }
+
+    public static void Set(object target, string field, object value) { Field(target, field).SetValue(target, value); }
+
+    public static object Get(object target, string field) { return Field(target, field).GetValue(target); }
+
     public static T Window<T>(WindowName name) where T : WindowBase
     {
         return WindowManager.Instance.GetWindow<T>(name);

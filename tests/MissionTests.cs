@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Reflection;
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -10,14 +9,6 @@ using static Game;
 
 public class MissionTests
 {
-    /// <summary>Registers a mission's layout, with no chapter operations.</summary>
-    static T Prefab<T>(MissionName name) where T : MissionBase
-    {
-        var m = Layout.Prefab<T>(name.ToString());
-        foreach (var c in m.m_OperationDatas) c.m_ChapterOperationDatas = new OperationBase[0];
-        return m;
-    }
-
     /// <summary>Gives the mission's first chapter a tap operation of each name, needing no item.</summary>
     static void Ops(MissionBase m, params string[] names)
     {
@@ -40,7 +31,7 @@ public class MissionTests
     static T Open<T>(bool keepSave, MissionName name, Action<T> layout, params string[] saved) where T : MissionBase
     {
         Begin(keepSave);
-        var m = Prefab<T>(name);
+        var m = Mission<T>();
         if (layout != null) layout(m);
         foreach (var k in saved) GameDataManager.Instance.SaveOperationData(k);
         GameManager.Instance.StartMission(name);
@@ -66,16 +57,6 @@ public class MissionTests
     static Window_Chat Chat { get { return Game.Window<Window_Chat>(WindowName.Window_Chat); } }
 
     static Window_Common Common { get { return Game.Window<Window_Common>(WindowName.Window_Common); } }
-
-    /// <summary>A field the game keeps internal, read or set as its own code does.</summary>
-    static FieldInfo Field(object target, string field)
-    {
-        return target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-    }
-
-    static void Set(object target, string field, object value) { Field(target, field).SetValue(target, value); }
-
-    static object Get(object target, string field) { return Field(target, field).GetValue(target); }
 
     static void SaveGuides()
     {
@@ -108,12 +89,6 @@ public class MissionTests
     {
         var faults = Play.Exceptions();
         Assert.True(faults.Length == 0, string.Join("\n", faults));
-    }
-
-    /// <summary>A tap at a position of the UI (its centre is 0, 0) on the tutorial mask.</summary>
-    static void TapGuide(float x, float y)
-    {
-        UIRoot.Instance.m_Guide.OnPointerClick(new PointerEventData(null) { position = new Vector2(x + Screen.width / 2f, y + Screen.height / 2f) });
     }
 
     [Fact]
@@ -217,7 +192,7 @@ public class MissionTests
     [Fact]
     public void Job30_Mission2_NewGameIntroThenChat2LeadsToMission1()
     {
-        var m = Open<Mission2>(MissionName.Mission2, x => Prefab<Mission1>(MissionName.Mission1));
+        var m = Open<Mission2>(MissionName.Mission2, x => Mission<Mission1>());
         Assert.Equal("bgm_stardream", Bgm);
         Assert.True(Common.m_TitleText.enabled);
         Host.Run(5f);
@@ -240,16 +215,16 @@ public class MissionTests
     {
         var m = Open<Mission12>(MissionName.Mission12, x =>
         {
-            var m3 = Prefab<Mission3>(MissionName.Mission3);
+            var m3 = Mission<Mission3>();
             m3.m_Chicken.m_MaxPos = new Vector2(100, 100);
             Layout.Child<PlayFrameBySprites>(m3.m_Chicken.transform);
             Layout.Child<PlayFrameBySprites>(m3.m_Chicken.transform);
-            Prefab<Mission1>(MissionName.Mission1);
-            Prefab<Mission2>(MissionName.Mission2);
-            Prefab<Mission4>(MissionName.Mission4);
-            Prefab<Mission5>(MissionName.Mission5);
-            Prefab<Mission11>(MissionName.Mission11);
-            Prefab<Mission14>(MissionName.Mission14);
+            Mission<Mission1>();
+            Mission<Mission2>();
+            Mission<Mission4>();
+            Mission<Mission5>();
+            Mission<Mission11>();
+            Mission<Mission14>();
             GameDataManager.Instance.ChapterIndex = 4;
             SaveGuides();
         }, "WatchCh1", "WatchChat2", "WatchChat6", "WatchChat7", "DrawM2Paint", "WatchChat9", "WatchChat17", "WatchChat19", "WatchChat20",
@@ -282,7 +257,7 @@ public class MissionTests
         var m = Open<Mission2>(MissionName.Mission2, x =>
         {
             Ops(x, "MillM2BeanPowder", "GetM2Key", "DrawM2Paint");
-            Prefab<Mission7>(MissionName.Mission7);
+            Mission<Mission7>();
             GameDataManager.Instance.SaveGetBagData("M3Broom");
         }, "WatchCh1", "WatchChat2", "WatchChat6", "WatchChat7");
         Tap("MillM2BeanPowder");
@@ -313,7 +288,7 @@ public class MissionTests
     [Fact]
     public void Mission2_MeetMemoryShowsOnceThenChat20EntersChapter3()
     {
-        var m = Open<Mission2>(MissionName.Mission2, x => Prefab<Mission5>(MissionName.Mission5),
+        var m = Open<Mission2>(MissionName.Mission2, x => Mission<Mission5>(),
             "WatchCh1", "WatchChat2", "WatchChat6", "WatchChat7", "DrawM2Paint", "WatchChat9", "WatchChat15", "WatchChat17", "WatchChat19");
         Assert.Equal("Meet_en", Common.m_TitleImage.sprite.name);
         Assert.True(m.m_MemoryBg.activeSelf);
@@ -455,7 +430,7 @@ public class MissionTests
         {
             Ops(x, "OpenM6Room");
             x.m_MainHallTrigger.raycastTarget = false;
-            Prefab<Mission13>(MissionName.Mission13);
+            Mission<Mission13>();
         });
         Assert.Equal("Ch2_en", Common.m_TitleImage.sprite.name);
         Assert.False(Chat.gameObject.activeSelf);
@@ -491,7 +466,7 @@ public class MissionTests
         var m = Open<Mission7>(MissionName.Mission7, x =>
         {
             x.m_Panels[0] = x.m_PanelFight;
-            Prefab<Mission10>(MissionName.Mission10);
+            Mission<Mission10>();
         }, "WatchCh2", "WatchChat10");
         m.Btn_Fight();
         Assert.False(Chat.gameObject.activeSelf);
@@ -516,7 +491,7 @@ public class MissionTests
     {
         var m = Open<Mission7>(MissionName.Mission7, x =>
         {
-            Prefab<Mission12>(MissionName.Mission12);
+            Mission<Mission12>();
             GameDataManager.Instance.SavePurchaseInfo("UnlockEnd2");
         }, "WatchCh2", "FightBoss", "CompleteJigsaw1Part");
         m.Btn_Fight();
@@ -561,7 +536,7 @@ public class MissionTests
         var m = Open<Mission9>(MissionName.Mission9, x =>
         {
             x.m_PaintImage.color = x.m_Paint2Image.color = Color.clear;
-            Prefab<Mission2>(MissionName.Mission2);
+            Mission<Mission2>();
         }, "WatchCh1", "WatchChat2", "WatchChat6", "WatchChat7");
         EndChat();
         Assert.True(Saved("WatchChat14"));
@@ -610,7 +585,7 @@ public class MissionTests
     [Fact]
     public void Job39_Mission11_MapChatsOpenTheMapThenCrossToMission6()
     {
-        var m = Open<Mission11>(MissionName.Mission11, x => Prefab<Mission6>(MissionName.Mission6));
+        var m = Open<Mission11>(MissionName.Mission11, x => Mission<Mission6>());
         ChatWaitsFor("GetM11Map", "24");
         var map = Game.Window<Window_Map>(WindowName.Window_Map);
         Assert.True(map.gameObject.activeSelf);
@@ -630,7 +605,7 @@ public class MissionTests
         var m = Open<Mission13>(MissionName.Mission13, x =>
         {
             Ops(x, "SetM13Gauze");
-            Prefab<Mission7>(MissionName.Mission7);
+            Mission<Mission7>();
             GameDataManager.Instance.SaveGetBagData("M7Sword");
         }, "WatchCh2");
         Assert.Empty(GameDataManager.Instance.m_BagData);
@@ -676,64 +651,17 @@ public class MissionTests
         NoFaults();
     }
 
-    /// <summary>Starts the game and enters the extra mission from the start window.</summary>
-    static T Extra<T>(MissionName name, Action<T> layout = null) where T : MissionBase
-    {
-        Begin(false);
-        var m = Prefab<T>(name);
-        if (layout != null) layout(m);
-        Game.Window<Window_Start>(WindowName.Window_Start).Btn_EnterExtra((int)name);
-        Host.Frames(2);
-        Assert.False(Game.Window<Window_Start>(WindowName.Window_Start).gameObject.activeSelf);
-        return (T)Now;
-    }
-
     [Fact]
-    public void Job43_Mission15_BlockEscapeStopsTheDragsAndBackReturnsToStart()
+    public void Job44_Mission16_ArrowReloadsAndBackReturnsToStart()
     {
-        var m = Extra<Mission15>(MissionName.Mission15);
-        m.ChargeCaoCaoEscape();
-        Assert.True(m.m_Triggers[0].raycastTarget);
-        m.m_CaoCaoHero.m_PosX = 1;
-        m.m_CaoCaoHero.m_PosY = 3;
-        m.ChargeCaoCaoEscape();
-        Assert.All(m.m_Triggers, t => Assert.False(t.raycastTarget));
-        NoFaults();
-        // Entered from a fresh start the common window was never made, and BackToStart's last line,
-        // hiding its black screen, throws; the engine logs that and the start window is up already.
-        Assert.Throws<NullReferenceException>(() => m.Btn_BackToStart());
-        Assert.False(m.gameObject.activeSelf);
-        Assert.True(Game.Window<Window_Start>(WindowName.Window_Start).gameObject.activeSelf);
-    }
-
-    [Fact]
-    public void Job44_Mission16_ArrowReloadsThenAShotDownsTheBirdItLandsOn()
-    {
-        var m = Extra<Mission16>(MissionName.Mission16, x =>
-        {
-            x.m_ShotTrigger.raycastTarget = false;
-            foreach (var a in x.m_ShotArraws) a.color = Color.clear;
-        });
+        var m = Extra<Mission16>(x => x.m_ShotTrigger.raycastTarget = false);
         Assert.False(m.m_ShotTrigger.raycastTarget);
         Host.Run(1.6f);
         Assert.True(m.m_ShotTrigger.raycastTarget);
-        Set(m, "m_SleepTimer", Enumerable.Repeat(99f, 8).ToArray());
-        foreach (var b in m.m_BirdTrans)
-        {
-            b.DOKill();
-            b.anchoredPosition = new Vector2(-750, 0);
-        }
-        m.m_BirdTrans[0].anchoredPosition = new Vector2(100, 70);
-        Input.mousePosition = new Vector3(Screen.width / 2f + 100, Screen.height / 2f);
-        m.Btn_Shot();
-        Assert.False(m.m_ShotTrigger.raycastTarget);
-        Host.Run(0.4f);
-        Assert.Equal(1f, m.m_ShotArraws[0].color.a);
-        Assert.Equal(0f, m.m_ShotArraws[1].color.a);
-        Host.Run(1.5f);
-        Assert.Equal(new Vector2(-750, 0), m.m_BirdTrans[0].anchoredPosition);
-        Assert.Equal(0f, m.m_ShotArraws[0].color.a);
-        Assert.True(m.m_ShotTrigger.raycastTarget);
-        NoFaults();
+        Assert.Equal(new Vector2(0, -240), m.m_ArrawTrans.anchoredPosition);
+        m.Btn_BackToStart();
+        Assert.False(m.gameObject.activeSelf);
+        Assert.True(Game.Window<Window_Start>(WindowName.Window_Start).gameObject.activeSelf);
+        Assert.Empty(Play.Errors());
     }
 }

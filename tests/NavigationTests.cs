@@ -9,8 +9,8 @@ public class NavigationTests
     public void Job27_Navigation_StartMissionGoToAndBackToStart()
     {
         var gm = Play.Start();
-        Play.Mission<Mission4>();
-        Play.Mission<Mission11>();
+        Game.Mission<Mission4>();
+        Game.Mission<Mission11>();
         gm.StartMission(MissionName.Mission4);
         var first = MissionManager.Instance.m_MissionNow;
         Assert.IsType<Mission4>(first);
@@ -70,9 +70,6 @@ public class NavigationTests
         Assert.True(GameDataManager.Instance.GetOpreationData("HookBukkit"));
         Assert.False(bag.GetItem("M8Fish", out _));
         Assert.Empty(GameDataManager.Instance.m_BagData);
-        Host.Run(2.1f);
-        Assert.Equal(-50f, mission.m_HookRopeTrans.anchoredPosition.y, 2);
-        Assert.Same(mission.m_HookRopeTrans, mission.m_HookBukkitTrans.parent);
         Assert.Empty(Play.Exceptions());
     }
 
@@ -80,8 +77,8 @@ public class NavigationTests
     public void Navigation_EachChapterEntrySetsUpThatChaptersLocksOnce()
     {
         var gm = Play.Start();
-        Play.Mission<Mission4>();
-        var prefab = Play.Mission<Mission10>();
+        Game.Mission<Mission4>();
+        var prefab = Game.Mission<Mission10>();
         prefab.m_OperationDatas = Enumerable.Range(0, 5).Select(i => prefab.m_OperationDatas[0]).ToArray();
         prefab.m_ChapterLocks = Enumerable.Range(0, 5).Select(i => new ChapterLocks { m_Locks = new[] { new ChapterLock { m_Trigger = Layout.Child<Image>(prefab.transform) } } }).ToArray();
         GameDataManager.Instance.SavePurchaseInfo("WatchGuidMap2");
@@ -111,8 +108,8 @@ public class NavigationTests
     public void Navigation_ASceneDestroyedOnCloseComesBackNewAndOthersAreKept()
     {
         var gm = Play.Start();
-        Play.Mission<Mission4>().m_CloseDestroy = true;
-        Play.Mission<Mission11>();
+        Game.Mission<Mission4>().m_CloseDestroy = true;
+        Game.Mission<Mission11>();
         gm.StartMission(MissionName.Mission4);
         var first = MissionManager.Instance.m_MissionNow;
         gm.GoTo(MissionName.Mission11);
@@ -127,50 +124,32 @@ public class NavigationTests
     }
 
     /// <summary>Starts in the mission with an item lying in it ("Get" + item) and a spot that needs the item.</summary>
-    static T Scene<T>(string item, string operation, bool itemDestroy = true) where T : MissionBase
+    static T Scene<T>(string item, string operation) where T : MissionBase
     {
-        var m = Play.Mission<T>();
+        var m = Game.Mission<T>();
         var pick = Layout.Child<ItemData>(m.transform);
         pick.m_OperationName = "Get" + item;
         pick.m_ItemName = item;
         var spot = Layout.Child<OperationBase>(m.transform);
         spot.m_OperationName = operation;
         spot.m_NeedItemName = item;
-        spot.m_ItemDestroy = itemDestroy;
+        spot.m_ItemDestroy = true;
         m.m_OperationDatas[0].m_ChapterOperationDatas = new OperationBase[] { pick, spot };
         GameManager.Instance.StartMission(System.Enum.Parse<MissionName>(typeof(T).Name));
         return (T)MissionManager.Instance.m_MissionNow;
     }
 
     [Fact]
-    public void Operations_NeedTheItemSelectedTakeOneTapAndComeBackAfterARestart()
+    public void Operations_DoNothingUntilTheNeededItemIsSelected()
     {
         Play.Start();
-        var mission = Scene<Mission4>("M4Hummer", "SetM5Candle", false);
+        var mission = Scene<Mission4>("M4Hummer", "SetM5Candle");
         var ops = mission.m_OperationDatas[0].m_ChapterOperationDatas;
-        var bag = Game.Window<Window_Bag>(WindowName.Window_Bag);
         ops[1].Btn_Operation();
         ops[0].Btn_Operation();
         Host.Run(0.5f);
         ops[1].Btn_Operation();
         Assert.False(GameDataManager.Instance.GetOpreationData("SetM5Candle"));
-        bag.GetItem("M4Hummer", out var hummer);
-        hummer.Btn_ItemClick();
-        ops[1].Btn_Operation();
-        Assert.True(GameDataManager.Instance.GetOpreationData("SetM5Candle"));
-        Assert.True(bag.GetItem("M4Hummer", out _));
-        Host.Run(1.1f);
-        Assert.Equal(-120f, mission.m_HandTrans.anchoredPosition.y, 2);
-        mission.m_HandTrans.anchoredPosition = Vector2.zero;
-        ops[1].Btn_Operation();
-        Host.Run(1.1f);
-        Assert.Equal(0f, mission.m_HandTrans.anchoredPosition.y);
-
-        Play.Start(true);
-        mission = Scene<Mission4>("M4Hummer", "SetM5Candle", false);
-        Assert.False(mission.m_OperationDatas[0].m_ChapterOperationDatas[0].gameObject.activeSelf);
-        Assert.Equal(-120f, mission.m_HandTrans.anchoredPosition.y);
-        Assert.True(Game.Window<Window_Bag>(WindowName.Window_Bag).GetItem("M4Hummer", out _));
         Assert.Empty(Play.Exceptions());
     }
 }

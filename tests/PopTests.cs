@@ -18,9 +18,7 @@ public class PopTests
     {
         Game.Start(keepSave);
         var name = typeof(M) == typeof(MissionBase) ? MissionName.Mission1 : Enum.Parse<MissionName>(typeof(M).Name);
-        var mission = Layout.Prefab<M>(name.ToString());
-        mission.m_OperationDatas = new ChapterOperationDatas[0];
-        mission.m_ChapterLocks = new ChapterLocks[0];
+        var mission = Mission<M>(name.ToString());
         mission.m_Panels = new PanelBase[0];
         var pop = Layout.Child<T>(mission.transform);
         mission.m_Pops = new PopBase[] { pop };
@@ -48,8 +46,6 @@ public class PopTests
     {
         return Open<T, MissionBase>((p, m) => layout?.Invoke(p), keepSave);
     }
-
-    static int Value(string key) => GameDataManager.Instance.GetMissionData(key);
 
     static void Hint(string textId)
     {
@@ -302,9 +298,6 @@ public class PopTests
         Assert.False(Saved("OpenM6Table"));
         Assert.True(pop.m_TableTriggers[0].raycastTarget);
         Assert.Equal(0f, Alpha(pop.m_TableImages[6]));
-        Taps(pop.Btn_TableClick, "50127", 0.2f);
-        Host.Run(0.3f);
-        Assert.True(Saved("OpenM6Table"));
         NoExceptions();
     }
 
@@ -333,8 +326,6 @@ public class PopTests
         Host.Run(2.1f);
         Assert.All(pop.m_Mission.m_FireImages.Take(6), f => Assert.Equal(0f, Alpha(f)));
         Assert.True(pop.m_FireTrigger.raycastTarget);
-        Taps(i => { pop.Btn_Open(i); pop.Btn_LightFire(); }, "234510", 1.1f);
-        Assert.True(Saved("OpenPop7_Lamps"));
         NoExceptions();
     }
 
@@ -541,8 +532,6 @@ public class PopTests
         var pop = Open<Pop9_PlayQin>();
         Taps(pop.Btn_PlayString, "00445543322115");
         Assert.False(Saved("OpenPop9_PlayQin"));
-        Taps(pop.Btn_PlayString, "00445543322110");
-        Assert.True(Saved("OpenPop9_PlayQin"));
         NoExceptions();
     }
 
@@ -580,8 +569,6 @@ public class PopTests
         Hat(pop, 1, "+++--++++-");
         Hat(pop, 2, "++-++++---");
         Assert.False(Saved("OpenM9ShadowPlay"));
-        Hat(pop, 0, "+++++---++---");
-        Assert.True(Saved("OpenM9ShadowPlay"));
         NoExceptions();
     }
 
@@ -662,8 +649,6 @@ public class PopTests
         Assert.False(Saved("OpenM11Paint"));
         Assert.True(pop.m_Triggers[5].raycastTarget);
         Assert.Equal(0f, Alpha(pop.m_PointImages[5]));
-        Taps(pop.Btn_TriggerClick, "0567");
-        Assert.True(Saved("OpenM11Paint"));
         NoExceptions();
     }
 

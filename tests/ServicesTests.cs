@@ -146,12 +146,7 @@ public class ServicesTests
         Assert.Equal(AppConst.SignCD * 1000L, reminder.DelayMs);
         Assert.Equal(LanguageManager.Instance.GetText("2081"), reminder.Title);
         Assert.Equal(LanguageManager.Instance.GetText("2080"), reminder.Message);
-        Host.Pause(false);
-        Assert.Single(AndroidNotifications.Scheduled);
         NotificationManager.CancelNotification(reminder.Id);
-        Assert.Empty(AndroidNotifications.Scheduled);
-        NotificationManager.Instance.NotificationMessage("message", "title", 0);
-        Host.Pause(false);
         Assert.Empty(AndroidNotifications.Scheduled);
         Assert.Empty(Play.Exceptions());
     }

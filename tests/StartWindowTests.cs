@@ -5,12 +5,6 @@ using Xunit;
 
 public class StartWindowTests
 {
-    /// <summary>A tap at a position of the UI, as the guide mask gets it.</summary>
-    static void TapGuide(float x, float y)
-    {
-        UIRoot.Instance.m_Guide.OnPointerClick(new PointerEventData(null) { position = new Vector2(Screen.width / 2f + x, Screen.height / 2f + y) });
-    }
-
     [Fact]
     public void Job9_Start_ClosesTheWindowAndOpensBagCommonAndMission2()
     {
@@ -62,13 +56,13 @@ public class StartWindowTests
         Assert.Equal(LanguageManager.Instance.GetText("2058"), Play.Dialog().m_CWContent.text);
         Play.Yes();
         Assert.True(guide.gameObject.activeSelf);
-        TapGuide(0f, 0f);
+        Game.TapGuide(0f, 0f);
         Assert.True(guide.gameObject.activeSelf);
-        TapGuide(300f, 80f);
-        TapGuide(-285f, 0f);
+        Game.TapGuide(300f, 80f);
+        Game.TapGuide(-285f, 0f);
         Assert.True(data.GetPurchaseInfo("GuideEnd1"));
         Assert.False(data.GetPurchaseInfo("GuideEnd"));
-        TapGuide(-190f, 0f);
+        Game.TapGuide(-190f, 0f);
         Assert.False(guide.gameObject.activeSelf);
         Assert.True(data.GetPurchaseInfo("GuideEnd"));
 

@@ -8,16 +8,26 @@ using Xunit;
 /// <summary>What the start-up, services and start window tests share.</summary>
 static partial class Play
 {
-    /// <summary>The exceptions the game logged, less the preload noise of the prefabs no test registered.</summary>
+    /// <summary>
+    /// MissionManager's preload of a mission prefab that no test registered: its callback gets no
+    /// asset (src/MissionManager.cs:31).
+    /// </summary>
+    static bool PreloadNoise(string message)
+    {
+        return message.StartsWith("System.NullReferenceException: Object reference not set to an instance of an object."
+            + Environment.NewLine + "   at MissionManager.<Init>");
+    }
+
+    /// <summary>The exceptions the game logged, less that preload noise.</summary>
     public static string[] Exceptions()
     {
-        return Host.Log.Where(l => l.type == LogType.Exception && !l.message.Contains("Manager.<Init>")).Select(l => l.message).ToArray();
+        return Host.Log.Where(l => l.type == LogType.Exception && !PreloadNoise(l.message)).Select(l => l.message).ToArray();
     }
 
     /// <summary>The errors and exceptions the game logged, less that noise and the failed server requests.</summary>
     public static string[] Errors()
     {
-        return Game.Errors().Where(e => !e.Contains("Manager.<Init>") && !e.StartsWith("Request Server Failled")).ToArray();
+        return Game.Errors().Where(e => !PreloadNoise(e) && !e.StartsWith("Request Server Failled")).ToArray();
     }
 
     /// <summary>Starts the game with the time server stand-in reachable, and runs until its answer came.</summary>
@@ -46,9 +56,7 @@ static partial class Play
     /// <summary>Btn_Start into a new save's scene, Mission2, laid out with no operations.</summary>
     public static MissionBase EnterMission2()
     {
-        var mission = Layout.Prefab<Mission2>("Mission2");
-        mission.m_OperationDatas = new ChapterOperationDatas[0];
-        mission.m_ChapterLocks = new ChapterLocks[0];
+        Game.Mission<Mission2>();
         StartWindow().Btn_Start();
         Host.Frames(3);
         return MissionManager.Instance.m_MissionNow;

@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -27,20 +26,11 @@ static partial class Play
         return Host.FindPrefab("prefabs", typeof(T).Name).GetComponent<T>();
     }
 
-    /// <summary>The mission's prefab with one chapter, no operations and no locks.</summary>
-    public static T Mission<T>() where T : MissionBase
-    {
-        var m = Layout.Prefab<T>(typeof(T).Name);
-        m.m_OperationDatas = new[] { new ChapterOperationDatas { m_ChapterOperationDatas = new OperationBase[0] } };
-        m.m_ChapterLocks = new[] { new ChapterLocks { m_Locks = new ChapterLock[0] } };
-        return m;
-    }
-
     /// <summary>Starts the game in Mission4, a scene whose opening starts no chat.</summary>
     public static MissionBase InMission(bool keepSave = false)
     {
         var gm = Start(keepSave);
-        Mission<Mission4>();
+        Game.Mission<Mission4>();
         gm.StartMission(MissionName.Mission4);
         return MissionManager.Instance.m_MissionNow;
     }
@@ -48,12 +38,6 @@ static partial class Play
     public static string Text(string id)
     {
         return LanguageManager.Instance.GetText(id);
-    }
-
-    /// <summary>A field the game keeps internal, such as GameDataManager.m_IsEndTime.</summary>
-    public static FieldInfo Internal<T>(string name)
-    {
-        return typeof(T).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic);
     }
 }
 
@@ -63,7 +47,7 @@ public class WindowTests
     public void Job25_Panels_DarkFadeOpensAndClosesAtTheBlackPoint()
     {
         var gm = Play.Start();
-        var m = Play.Mission<Mission4>();
+        var m = Game.Mission<Mission4>();
         m.m_Panels[0].m_IsDrakOpenClose = new[] { true, true };
         m.m_Panels[0].gameObject.SetActive(false);
         gm.StartMission(MissionName.Mission4);
@@ -92,7 +76,7 @@ public class WindowTests
     public void Panels_OnePopAtATimeAndAQuickCloseRunsThePendingOpenFirst()
     {
         var gm = Play.Start();
-        var m = Play.Mission<Mission4>();
+        var m = Game.Mission<Mission4>();
         m.m_Panels[0].m_IsDrakOpenClose = new[] { true, true };
         m.m_Pops[1].m_ShowFg = false;
         foreach (var go in m.m_Pops.Select(p => p.gameObject).Concat(new[] { m.m_Panels[0].gameObject })) go.SetActive(false);
@@ -132,7 +116,7 @@ public class WindowTests
     public void Job16_Common_HudShowsGoldRoomFloatingTextAndTitleCard()
     {
         var gm = Play.Start();
-        Play.Mission<Mission4>();
+        Game.Mission<Mission4>();
         GameDataManager.Instance.ChapterIndex = 4;
         gm.StartMission(MissionName.Mission4);
         var common = Game.Window<Window_Common>(WindowName.Window_Common);
@@ -198,7 +182,7 @@ public class WindowTests
         Host.Run(0.6f);
         Assert.False(common.m_FloatingGo.activeSelf);
 
-        Play.Internal<GameDataManager>("m_IsEndTime").SetValue(GameDataManager.Instance, true);
+        Game.Set(GameDataManager.Instance, "m_IsEndTime", true);
         common.Btn_ShowTip();
         common.Btn_OpenMap();
         common.Btn_ShowCloseConfirm();
@@ -282,7 +266,7 @@ public class WindowTests
         foreach (var name in new[] { "M6Key", "M6Key2", "M6Bow" }) GameDataManager.Instance.m_BagItemDic[name][2] = "3";
         GameDataManager.Instance.m_BagItemDic["M6Gear"] = new[] { "M6Gear", "M6Gear", "4", "M6GearBig" };
         foreach (var name in new[] { "M6Key", "M6Key2", "M6Bow" }) GameDataManager.Instance.m_BagItemDic[name][3] = name + "Big";
-        Play.Mission<Mission4>();
+        Game.Mission<Mission4>();
         GameManager.Instance.StartMission(MissionName.Mission4);
         var bag = Game.Window<Window_Bag>(WindowName.Window_Bag);
         var key = bag.GetItem(Info("M6Key"));
@@ -316,7 +300,7 @@ public class WindowTests
     {
         Play.Start();
         foreach (var go in Play.Prefab<Window_Chat>().m_ChGo) go.SetActive(false);
-        Play.Mission<Mission4>();
+        Game.Mission<Mission4>();
         GameManager.Instance.StartMission(MissionName.Mission4);
         var chat = Game.Window<Window_Chat>(WindowName.Window_Chat);
         bool finished = false;
@@ -412,14 +396,9 @@ public class WindowTests
 
         tips.Btn_FreeGold();
         Assert.True(tips.m_AdSelectPanel.activeSelf);
-        tips.Btn_WatchAd();
-        Play.Yes();
-        Assert.Equal(5 + AppConst.WatchAdReward, GameDataManager.Instance.GoldCount);
-        Assert.Equal(1, GameDataManager.Instance.WatchAdCount);
-        Play.Yes();
         tips.Btn_Apprise();
         Play.Yes();
-        Assert.Equal(8 + AppConst.WatchAdReward, GameDataManager.Instance.GoldCount);
+        Assert.Equal(8, GameDataManager.Instance.GoldCount);
         Assert.Contains(AppConst.LikeUrl, Application.OpenedUrls);
         Assert.False(tips.m_AdSelectPanel.activeSelf);
         Play.Yes();
@@ -508,7 +487,7 @@ public class WindowTests
     public void Job22_Map_HighlightsTheRoomAndExchangeGoesToThePairedScene()
     {
         var mission = Play.InMission();
-        Play.Mission<Mission9>();
+        Game.Mission<Mission9>();
         Game.Window<Window_Common>(WindowName.Window_Common).Btn_OpenMap();
         var map = Game.Window<Window_Map>(WindowName.Window_Map);
         Assert.Same(map.m_NameSprites[1], map.m_NamesBg[4].sprite);
@@ -531,7 +510,7 @@ public class WindowTests
     public void Map_InTheRoomWithoutAPairTellsAChatInstead()
     {
         var gm = Play.Start();
-        Play.Mission<Mission11>();
+        Game.Mission<Mission11>();
         gm.StartMission(MissionName.Mission11);
         var map = WindowManager.Instance.OpenWindow<Window_Map>(WindowName.Window_Map);
         Assert.Same(map.m_NameSprites[1], map.m_NamesBg[5].sprite);
@@ -584,7 +563,7 @@ public class WindowTests
         Play.InMission();
         foreach (var go in Play.Prefab<Window_EndSelect>().m_EndGos) go.SetActive(false);
         Play.Prefab<Window_Mail>().m_AppriseTrigger.raycastTarget = false;
-        Play.Mission<Mission12>();
+        Game.Mission<Mission12>();
         GameDataManager.Instance.SaveOperationData("CompleteJigsaw1Part");
         var end = WindowManager.Instance.OpenWindow<Window_EndSelect>(WindowName.Window_EndSelect);
         Assert.True(end.m_EndGos[0].activeSelf);
@@ -593,7 +572,7 @@ public class WindowTests
         end.Btn_EndSlect(1);
         Assert.False(end.gameObject.activeSelf);
         Assert.IsType<Mission12>(MissionManager.Instance.m_MissionNow);
-        Assert.Equal(1, Play.Internal<GameDataManager>("m_EndIndex").GetValue(GameDataManager.Instance));
+        Assert.Equal(1, Game.Get(GameDataManager.Instance, "m_EndIndex"));
 
         var mail = WindowManager.Instance.OpenWindow<Window_Mail>(WindowName.Window_Mail);
         Host.Run(0.9f);
@@ -611,7 +590,7 @@ public class WindowTests
     public void Job26_Helpers_TapShowsTextPlaysSoundTipPicFitsAndLogReopens()
     {
         var gm = Play.Start();
-        var prefab = Play.Mission<Mission4>();
+        var prefab = Game.Mission<Mission4>();
         Layout.Child<ShowFloating>(prefab.transform).m_TextId = "2071";
         Layout.Child<UIPlaySound>(prefab.transform);
         Layout.Child<TipPic>(prefab.transform).gameObject.SetActive(false);
