@@ -266,8 +266,8 @@ public class ComponentTests
             Block(p, 3, 0, 4);
             Block(p, 3, 3, 4);
         });
-        var blocks = m.GetComponentsInChildren<HeroChessExtra>().Where(h => h.m_Mission == m).ToArray();
-        var (a, b) = (blocks[1], blocks[2]);
+        var blocks = m.GetComponentsInChildren<HeroChessExtra>().Where(h => h.m_Type == 3).ToArray();
+        var (a, b) = (blocks[0], blocks[1]);
         Assert.Equal(new Vector2(0, -300), Drag(a, 0, -75));
         Assert.Equal(new Vector2(0, -300), Drag(a, 3, 0));
         Assert.Equal(new Vector2(75, -300), Drag(a, 75, 0));

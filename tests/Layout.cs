@@ -73,11 +73,19 @@ static class Layout
         }
         if (typeof(Component).IsAssignableFrom(t))
         {
+            // A field that points back at an owner (a mission, a pop-up) holds that owner, as the prefab links it.
+            for (var p = parent; p != null && t.Assembly == typeof(GameManager).Assembly; p = p.parent)
+            {
+                var owner = p.GetComponents<Component>().FirstOrDefault(t.IsInstanceOfType);
+                if (owner != null) return owner;
+            }
             if (t.IsAbstract || depth > 2 || typeof(WindowBase).IsAssignableFrom(t)) return null;
             var go = new GameObject(name);
             go.transform.SetParent(parent, false);
             if (typeof(Transform).IsAssignableFrom(t)) return go.transform;
             var c = go.AddComponent(t);
+            // A pop-up or panel stays hidden until the game opens it.
+            if (c is PopBase || c is PanelBase) go.SetActive(false);
             if (t.Assembly != typeof(GameObject).Assembly) Fill(c, go.transform, depth + 1);
             return c;
         }
