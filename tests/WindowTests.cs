@@ -608,7 +608,7 @@ public class WindowTests
     }
 
     [Fact]
-    public void Job26_Helpers_TapShowsTextPlaysSoundTipPicFitsAndLogReopens()
+    public void Job26_Helpers_TapShowsTextPlaysSoundTipPicFitsAndLogReopensClearsAndCloses()
     {
         var gm = Play.Start();
         var prefab = Play.Mission<Mission4>();
@@ -641,6 +641,19 @@ public class WindowTests
         Assert.False(log.m_DrawWindow);
         Debug.LogError("fault");
         Assert.True(log.m_DrawWindow);
+        // Ends the retries of the failing server request, whose errors would reopen the console.
+        Object.Destroy(HttpRequestManager.Instance);
+        Host.Step();
+        Assert.Contains("fault", GUILayout.Labels);
+        GUILayout.Click = "Clear";
+        Host.Frames(2);
+        Assert.Empty(GUILayout.Labels);
+        GUILayout.Click = "Close";
+        Host.Step();
+        Debug.Log("note");
+        Host.Step();
+        Assert.False(log.m_DrawWindow);
+        Assert.Empty(GUILayout.Labels);
         Assert.Empty(Play.Exceptions());
     }
 }

@@ -7,7 +7,6 @@
  *   SetRepeatingNotification(int id, long delayMs, string title, string message, long repeatMs)
  *   CancelPendingNotification(int id)       drops the reminder of that id
  *   ClearShowingNotifications()             drops the one-off reminders already shown (due)
- *   CancelAll()                             drops every reminder
  * Any other class or method throws AndroidJavaException, as the device does.
  */
 using System;
@@ -63,16 +62,13 @@ namespace UnityEngine
                 case "ClearShowingNotifications":
                     Scheduled.RemoveAll(s => s.RepeatMs == 0 && s.Due <= DateTime.Now);
                     break;
-                case "CancelAll":
-                    Scheduled.Clear();
-                    break;
                 default:
                     throw new AndroidJavaException("java.lang.NoSuchMethodError: no static method " + method + " in class " + ClassName);
             }
         }
     }
 
-    public class AndroidJavaClass : IDisposable
+    public class AndroidJavaClass
     {
         public AndroidJavaClass(string className)
         {
@@ -83,7 +79,5 @@ namespace UnityEngine
         }
 
         public void CallStatic(string methodName, params object[] args) { AndroidNotifications.Call(methodName, args); }
-
-        public void Dispose() { }
     }
 }

@@ -14,13 +14,13 @@ using System.Linq;
 
 namespace UnityEngine.Purchasing
 {
-    public enum ProductType { Consumable, NonConsumable, Subscription }
+    public enum ProductType { Consumable, NonConsumable }
 
-    public enum PurchaseProcessingResult { Complete, Pending }
+    public enum PurchaseProcessingResult { Complete }
 
-    public enum InitializationFailureReason { PurchasingUnavailable, NoProductsAvailable, AppNotKnown }
+    public enum InitializationFailureReason { }
 
-    public enum PurchaseFailureReason { PurchasingUnavailable, ExistingPurchasePending, ProductUnavailable, SignatureInvalid, UserCancelled, PaymentDeclined, DuplicateTransaction, Unknown }
+    public enum PurchaseFailureReason { ProductUnavailable, PaymentDeclined }
 
     public interface IPurchasingModule { }
 
@@ -43,31 +43,21 @@ namespace UnityEngine.Purchasing
         public ConfigurationBuilder AddProduct(string id, ProductType type)
         {
             m_Products.RemoveAll(p => p.definition.id == id);
-            m_Products.Add(new Product(new ProductDefinition(id, type), true));
+            m_Products.Add(new Product(new ProductDefinition(id), true));
             return this;
         }
     }
 
     public class ProductDefinition
     {
-        public ProductDefinition(string id, ProductType type)
-        {
-            this.id = id;
-            this.type = type;
-        }
+        public ProductDefinition(string id) { this.id = id; }
 
         public string id { get; private set; }
-
-        public ProductType type { get; private set; }
     }
 
     public class ProductMetadata
     {
         public string localizedPriceString = "";
-        public string localizedTitle = "";
-        public string localizedDescription = "";
-        public string isoCurrencyCode = "";
-        public decimal localizedPrice;
     }
 
     public class Product
@@ -116,8 +106,6 @@ namespace UnityEngine.Purchasing
     {
         ProductCollection products { get; }
 
-        void InitiatePurchase(Product product);
-
         void InitiatePurchase(string productId);
     }
 
@@ -156,7 +144,7 @@ namespace UnityEngine.Purchasing
 
             public void InitiatePurchase(string productId)
             {
-                InitiatePurchase(products.WithID(productId) ?? new Product(new ProductDefinition(productId, ProductType.Consumable), false));
+                InitiatePurchase(products.WithID(productId) ?? new Product(new ProductDefinition(productId), false));
             }
 
             public void InitiatePurchase(Product product)

@@ -1,11 +1,15 @@
 // Stand-in for the game's time server littlegametime.php: answers the current Unix time as
 // base64 of AdInfo's JSON, as HttpRequestManager decodes it (base64, UTF-8, JsonUtility).
 // Plain HTTP/1.1 on 127.0.0.1 only, one request a connection; any other path gets 404.
+// Settings (environment variables, read at each answer): GAME_TIME_SERVER_SHOW_INTERS ("false"
+// answers showInters false; default true), GAME_TIME_SERVER_CHINA_VIEW and
+// GAME_TIME_SERVER_MOREGAME (chinaView and moregame; default empty).
 using System;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using System.Text.Json;
 using System.Threading;
 
 public static class TimeServer
@@ -55,8 +59,13 @@ public static class TimeServer
                 string path = parts.Length > 1 ? parts[1].Split('?')[0] : string.Empty;
                 bool found = parts[0] == "GET" && path == "/littlegametime.php";
                 string body = found
-                    ? Convert.ToBase64String(Encoding.UTF8.GetBytes("{\"time\":" + DateTimeOffset.UtcNow.ToUnixTimeSeconds()
-                        + ",\"showInters\":true,\"chinaView\":\"\",\"moregame\":\"\"}"))
+                    ? Convert.ToBase64String(JsonSerializer.SerializeToUtf8Bytes(new
+                    {
+                        time = DateTimeOffset.UtcNow.ToUnixTimeSeconds(),
+                        showInters = !"false".Equals(Environment.GetEnvironmentVariable("GAME_TIME_SERVER_SHOW_INTERS"), StringComparison.OrdinalIgnoreCase),
+                        chinaView = Environment.GetEnvironmentVariable("GAME_TIME_SERVER_CHINA_VIEW") ?? "",
+                        moregame = Environment.GetEnvironmentVariable("GAME_TIME_SERVER_MOREGAME") ?? "",
+                    }))
                     : "Not Found";
                 byte[] bytes = Encoding.ASCII.GetBytes(body);
                 string head = "HTTP/1.1 " + (found ? "200 OK" : "404 Not Found") + "\r\nContent-Type: text/plain\r\nContent-Length: "

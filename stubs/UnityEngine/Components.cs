@@ -11,13 +11,13 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
+    public enum RenderMode { ScreenSpaceOverlay, WorldSpace }
 
     public enum HorizontalWrapMode { Wrap, Overflow }
 
     public enum VerticalWrapMode { Truncate, Overflow }
 
-    public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
+    public enum TextureFormat { RGBA32 = 4 }
 
     public sealed class Camera : Behaviour
     {
@@ -211,16 +211,10 @@ namespace UnityEngine
         public static void Blit(Texture source, RenderTexture dest, Material mat) { }
     }
 
-    /// <summary>Named shader properties as the scripts set them; color is the _Color property, white until set.</summary>
+    /// <summary>Named shader properties as the scripts set them.</summary>
     public class Material : Object
     {
         private readonly Dictionary<string, object> m_Properties = new Dictionary<string, object>();
-
-        public Color color
-        {
-            get { return m_Properties.TryGetValue("_Color", out var c) ? (Color)c : Color.white; }
-            set { m_Properties["_Color"] = value; }
-        }
 
         public void SetFloat(string name, float value) { m_Properties[name] = value; }
 

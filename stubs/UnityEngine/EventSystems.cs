@@ -17,10 +17,6 @@ namespace UnityEngine.Events
 
         public void AddListener(UnityAction call) { m_Listeners.Add(call); }
 
-        public void RemoveListener(UnityAction call) { m_Listeners.Remove(call); }
-
-        public void RemoveAllListeners() { m_Listeners.Clear(); }
-
         public void Invoke()
         {
             foreach (var call in m_Listeners.ToArray()) call();

@@ -1,21 +1,20 @@
 /*
  * Stand-in for Unity's immediate-mode GUI (GUI, GUILayout, GUISkin, GUIStyle, GUIContent), written
  * for this project's scripts (not Unity's code). Styles hold what the scripts set; nothing is
- * drawn and nothing is clicked: a window runs its function, buttons return false and toggles keep
- * their value.
+ * drawn on a screen: a window runs its function, labels are kept in GUILayout.Labels for the host
+ * side, and a button or toggle is clicked only when the host side names its text in
+ * GUILayout.Click (a button then returns true, a toggle flips). The frame loop calls OnGUI once a
+ * frame, after LateUpdate; it empties Labels before and clears Click after.
  */
+using System.Collections.Generic;
+
 namespace UnityEngine
 {
     public class GUIContent
     {
         public string text;
-        public string tooltip;
 
-        public GUIContent(string text, string tooltip)
-        {
-            this.text = text;
-            this.tooltip = tooltip;
-        }
+        public GUIContent(string text, string tooltip) { this.text = text; }
     }
 
     public class GUIStyleState
@@ -51,6 +50,12 @@ namespace UnityEngine
 
     public static class GUILayout
     {
+        /// <summary>Host side: the text of the button or toggle that the next OnGUI clicks.</summary>
+        public static string Click;
+
+        /// <summary>Host side: the labels the last OnGUI drew, in order.</summary>
+        public static readonly List<string> Labels = new List<string>();
+
         /// <summary>Runs the window's function to lay out its contents and keeps the window's rect.</summary>
         public static Rect Window(int id, Rect screenRect, GUI.WindowFunction func, string text)
         {
@@ -66,10 +71,10 @@ namespace UnityEngine
 
         public static void EndHorizontal() { }
 
-        public static void Label(string text) { }
+        public static void Label(string text) { Labels.Add(text); }
 
-        public static bool Button(GUIContent content) { return false; }
+        public static bool Button(GUIContent content) { return content.text == Click; }
 
-        public static bool Toggle(bool value, GUIContent content) { return value; }
+        public static bool Toggle(bool value, GUIContent content) { return content.text == Click ? !value : value; }
     }
 }

@@ -1,8 +1,9 @@
 /*
  * Stand-in for the Unity player's frame loop, written for this project: it keeps the scene's root
- * objects, runs Start / FixedUpdate / Update / LateUpdate, the coroutines, the DOTween stand-in's
- * update and the deferred Destroy, and advances Time by a fixed step. The host side (the example
- * and the tests) steps frames, registers prefabs under a bundle, sets Input and resets the world.
+ * objects, runs Start / FixedUpdate / Update / LateUpdate / OnGUI, the coroutines, the DOTween
+ * stand-in's update and the deferred Destroy, and advances Time by a fixed step. The host side (the
+ * example and the tests) steps frames, registers prefabs under a bundle, sets Input and resets the
+ * world.
  */
 using System;
 using System.Collections;
@@ -77,7 +78,9 @@ namespace UnityEngine
             RunCoroutines(false);
             DG.Tweening.DOTween.ManualUpdate(Time.deltaTime, Time.unscaledDeltaTime);
             Run(behaviours, "LateUpdate");
+            GUILayout.Labels.Clear();
             Run(behaviours, "OnGUI");
+            GUILayout.Click = null;
             RunCoroutines(true);
             foreach (var d in s_Destroys.Where(d => d.time <= Time.time).ToList())
             {
@@ -127,6 +130,8 @@ namespace UnityEngine
             Advertisements.Advertisement.Shown.Clear();
             Purchasing.StandardPurchasingModule.PaymentProvider = null;
             AndroidNotifications.Scheduled.Clear();
+            GUILayout.Click = null;
+            GUILayout.Labels.Clear();
         }
 
         internal static void ScheduleDestroy(Object obj, float t) { s_Destroys.Add((obj, Time.time + t)); }
@@ -148,9 +153,9 @@ namespace UnityEngine
             return co;
         }
 
-        internal static void StopCoroutine(MonoBehaviour owner, object routine)
+        internal static void StopCoroutine(MonoBehaviour owner, Coroutine routine)
         {
-            foreach (var co in s_Coroutines.Where(c => c.m_Owner == owner && (c == routine || c.m_Stack.Contains(routine))).ToList())
+            foreach (var co in s_Coroutines.Where(c => c.m_Owner == owner && c == routine).ToList())
                 Finish(co);
         }
 
@@ -182,7 +187,6 @@ namespace UnityEngine
             {
                 case WaitForEndOfFrame _: return endOfFrame;
                 case WaitForSeconds w: return !endOfFrame && Time.time >= w.m_Until;
-                case WaitForSecondsRealtime w: return !endOfFrame && Time.realtimeSinceStartup >= w.m_Until;
                 case Coroutine c: return !endOfFrame && c.m_Done;
                 case AsyncOperation a: return !endOfFrame && a.isDone;
                 default: return !endOfFrame;
@@ -212,7 +216,6 @@ namespace UnityEngine
                     continue;
                 }
                 if (current is WaitForSeconds w) w.m_Until = Time.time + w.m_Seconds;
-                if (current is WaitForSecondsRealtime r) r.m_Until = Time.realtimeSinceStartup + r.m_Seconds;
                 co.m_Wait = current;
                 return;
             }
@@ -244,13 +247,6 @@ namespace UnityEngine
         public WaitForSeconds(float seconds) { m_Seconds = seconds; }
     }
 
-    public sealed class WaitForSecondsRealtime : YieldInstruction
-    {
-        internal readonly float m_Seconds;
-        internal float m_Until;
-        public WaitForSecondsRealtime(float time) { m_Seconds = time; }
-    }
-
     public sealed class WaitForEndOfFrame : YieldInstruction { }
 
     public abstract class CustomYieldInstruction : IEnumerator
@@ -266,7 +262,5 @@ namespace UnityEngine
         internal Func<bool> m_IsDone = () => true;
         public bool isDone { get { return m_IsDone(); } }
         public float progress { get { return isDone ? 1f : 0f; } }
-        public int priority;
-        public bool allowSceneActivation = true;
     }
 }

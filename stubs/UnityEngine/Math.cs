@@ -2,7 +2,7 @@
  * Stand-in for Unity's math value types (Vector2, Vector3, Quaternion, Color, Rect) and the
  * Mathf and Random helpers, written for this project's scripts; not Unity's code. It holds only
  * the members the scripts call plus what the stand-in engine needs for transforms and tweens.
- * Vector == compares approximately; Euler angles are in degrees, applied Z, then X, then Y.
+ * Vector2 == compares approximately; Euler angles are in degrees, applied Z, then X, then Y.
  */
 using System;
 using System.Globalization;
@@ -27,9 +27,6 @@ namespace UnityEngine
         {
             return MathF.Sqrt((a.x - b.x) * (a.x - b.x) + (a.y - b.y) * (a.y - b.y));
         }
-
-        public static Vector2 Lerp(Vector2 a, Vector2 b, float t) { return LerpUnclamped(a, b, Mathf.Clamp01(t)); }
-        public static Vector2 LerpUnclamped(Vector2 a, Vector2 b, float t) { return a + (b - a) * t; }
 
         public static Vector2 operator +(Vector2 a, Vector2 b) { return new Vector2(a.x + b.x, a.y + b.y); }
         public static Vector2 operator -(Vector2 a, Vector2 b) { return new Vector2(a.x - b.x, a.y - b.y); }
@@ -71,16 +68,11 @@ namespace UnityEngine
             return MathF.Sqrt(d.x * d.x + d.y * d.y + d.z * d.z);
         }
 
-        public static Vector3 Lerp(Vector3 a, Vector3 b, float t) { return LerpUnclamped(a, b, Mathf.Clamp01(t)); }
-        public static Vector3 LerpUnclamped(Vector3 a, Vector3 b, float t) { return a + (b - a) * t; }
         public static Vector3 Scale(Vector3 a, Vector3 b) { return new Vector3(a.x * b.x, a.y * b.y, a.z * b.z); }
 
         public static Vector3 operator +(Vector3 a, Vector3 b) { return new Vector3(a.x + b.x, a.y + b.y, a.z + b.z); }
         public static Vector3 operator -(Vector3 a, Vector3 b) { return new Vector3(a.x - b.x, a.y - b.y, a.z - b.z); }
         public static Vector3 operator *(Vector3 a, float d) { return new Vector3(a.x * d, a.y * d, a.z * d); }
-        public static Vector3 operator /(Vector3 a, float d) { return new Vector3(a.x / d, a.y / d, a.z / d); }
-        public static bool operator ==(Vector3 a, Vector3 b) { return Distance(a, b) < 1e-5f; }
-        public static bool operator !=(Vector3 a, Vector3 b) { return !(a == b); }
 
         public override bool Equals(object other) { return other is Vector3 v && x == v.x && y == v.y && z == v.z; }
         public override int GetHashCode() { return HashCode.Combine(x, y, z); }
@@ -197,11 +189,6 @@ namespace UnityEngine
         public static Color yellow { get { return new Color(1f, 0.92f, 0.016f, 1f); } }
         public static Color clear { get { return new Color(0f, 0f, 0f, 0f); } }
 
-        public static Color Lerp(Color a, Color b, float t)
-        {
-            return a + (b - a) * Mathf.Clamp01(t);
-        }
-
         public static Color operator +(Color a, Color b) { return new Color(a.r + b.r, a.g + b.g, a.b + b.b, a.a + b.a); }
         public static Color operator -(Color a, Color b) { return new Color(a.r - b.r, a.g - b.g, a.b - b.b, a.a - b.a); }
         public static Color operator *(Color c, float d) { return new Color(c.r * d, c.g * d, c.b * d, c.a * d); }
@@ -240,21 +227,11 @@ namespace UnityEngine
 
         public static float Clamp(float value, float min, float max) { return value < min ? min : value > max ? max : value; }
         public static int Clamp(int value, int min, int max) { return value < min ? min : value > max ? max : value; }
-        public static float Clamp01(float value) { return Clamp(value, 0f, 1f); }
-
-        public static float Lerp(float a, float b, float t) { return LerpUnclamped(a, b, Clamp01(t)); }
-        public static float LerpUnclamped(float a, float b, float t) { return a + (b - a) * t; }
 
         // Wraps t into 0..length, e.g. Repeat(-30, 360) is 330.
         public static float Repeat(float t, float length)
         {
             return Clamp(t - MathF.Floor(t / length) * length, 0f, length);
-        }
-
-        // Runs t up to length and back down again, over and over.
-        public static float PingPong(float t, float length)
-        {
-            return length - MathF.Abs(Repeat(t, length * 2f) - length);
         }
     }
 

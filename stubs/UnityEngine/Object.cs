@@ -14,21 +14,16 @@ using System.Runtime.CompilerServices;
 
 namespace UnityEngine
 {
-    public enum HideFlags { None = 0, DontSave = 52, HideAndDontSave = 61 }
-
     public class Object
     {
         private string m_ObjectName = "";
         internal bool m_Destroyed;
-        public HideFlags hideFlags;
 
         public virtual string name
         {
             get { return m_ObjectName; }
             set { m_ObjectName = value; }
         }
-
-        public int GetInstanceID() { return RuntimeHelpers.GetHashCode(this); }
 
         public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 
@@ -46,8 +41,6 @@ namespace UnityEngine
 
         public static bool operator !=(Object a, Object b) { return !(a == b); }
 
-        public static implicit operator bool(Object o) { return !IsNull(o); }
-
         public static void Destroy(Object obj) { Destroy(obj, 0f); }
 
         public static void Destroy(Object obj, float t)
@@ -55,48 +48,13 @@ namespace UnityEngine
             if (!IsNull(obj)) Host.ScheduleDestroy(obj, t);
         }
 
-        public static void DestroyImmediate(Object obj)
-        {
-            if (!IsNull(obj)) obj.DestroyNow();
-        }
-
-        public static void DontDestroyOnLoad(Object target) { }
-
         internal virtual void DestroyNow() { m_Destroyed = true; }
 
         internal virtual Object CloneAsset() { var copy = (Object)MemberwiseClone(); return copy; }
 
         public static T Instantiate<T>(T original) where T : Object { return (T)Instantiate((Object)original); }
 
-        public static T Instantiate<T>(T original, Transform parent) where T : Object { return Instantiate(original, parent, false); }
-
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object
-        {
-            return (T)Cloner.Clone(original, parent, worldPositionStays, null, null);
-        }
-
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-        {
-            return (T)Cloner.Clone(original, null, false, position, rotation);
-        }
-
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-        {
-            return (T)Cloner.Clone(original, parent, false, position, rotation);
-        }
-
-        public static Object Instantiate(Object original) { return Cloner.Clone(original, null, false, null, null); }
-
-        public static T FindObjectOfType<T>() where T : Object
-        {
-            foreach (var go in Host.SceneObjects())
-            {
-                if (!go.activeInHierarchy) continue;
-                var c = go.GetComponent<T>();
-                if (c != null) return c;
-            }
-            return null;
-        }
+        public static Object Instantiate(Object original) { return Cloner.Clone(original); }
     }
 
     public sealed class GameObject : Object
@@ -108,8 +66,6 @@ namespace UnityEngine
         private RectTransform m_Transform;
         public string tag = "Untagged";
         public int layer;
-
-        public GameObject() : this("New Game Object") { }
 
         public GameObject(string name) : this(name, new Type[0]) { }
 
@@ -135,8 +91,6 @@ namespace UnityEngine
 
         public Transform transform { get { return m_Transform; } }
 
-        public GameObject gameObject { get { return this; } }
-
         public bool activeSelf { get { return m_ActiveSelf; } }
 
         public bool activeInHierarchy
@@ -148,8 +102,6 @@ namespace UnityEngine
                 return p == null || p.gameObject.activeInHierarchy;
             }
         }
-
-        public bool isStatic { get; set; }
 
         public void SetActive(bool value)
         {
@@ -168,10 +120,7 @@ namespace UnityEngine
             if (typeof(Transform).IsAssignableFrom(componentType)) return m_Transform;
             foreach (RequireComponent req in componentType.GetCustomAttributes(typeof(RequireComponent), true))
             {
-                foreach (var t in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
-                {
-                    if (t != null && GetComponent(t) == null) AddComponent(t);
-                }
+                if (GetComponent(req.m_Type) == null) AddComponent(req.m_Type);
             }
             var c = (Component)Activator.CreateInstance(componentType, true);
             c.m_GameObject = this;
@@ -183,12 +132,6 @@ namespace UnityEngine
         public Component GetComponent(Type type)
         {
             foreach (var c in m_Components) if (type.IsInstanceOfType(c) && !c.m_Destroyed) return c;
-            return null;
-        }
-
-        public Component GetComponent(string type)
-        {
-            foreach (var c in m_Components) if (c.GetType().Name == type && !c.m_Destroyed) return c;
             return null;
         }
 
@@ -228,22 +171,6 @@ namespace UnityEngine
             foreach (var child in go.m_Transform.m_Children) Collect(child.gameObject, includeInactive, list);
         }
 
-        public T GetComponentInParent<T>()
-        {
-            for (var t = m_Transform as Transform; t != null; t = t.m_Parent)
-            {
-                var c = t.gameObject.GetComponent<T>();
-                if (c != null) return c;
-            }
-            return default(T);
-        }
-
-        public static GameObject Find(string name)
-        {
-            foreach (var go in Host.SceneObjects()) if (go.name == name && go.activeInHierarchy) return go;
-            return null;
-        }
-
         internal override void DestroyNow()
         {
             if (m_Destroyed) return;
@@ -280,14 +207,6 @@ namespace UnityEngine
             set { if (m_GameObject == null) base.name = value; else m_GameObject.name = value; }
         }
 
-        public string tag { get { return m_GameObject.tag; } set { m_GameObject.tag = value; } }
-
-        public bool CompareTag(string t) { return m_GameObject.tag == t; }
-
-        public Component GetComponent(Type type) { return m_GameObject.GetComponent(type); }
-
-        public Component GetComponent(string type) { return m_GameObject.GetComponent(type); }
-
         public T GetComponent<T>() { return m_GameObject.GetComponent<T>(); }
 
         public T[] GetComponents<T>() { return m_GameObject.GetComponents<T>(); }
@@ -299,8 +218,6 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>() { return m_GameObject.GetComponentsInChildren<T>(); }
 
         public T[] GetComponentsInChildren<T>(bool includeInactive) { return m_GameObject.GetComponentsInChildren<T>(includeInactive); }
-
-        public T GetComponentInParent<T>() { return m_GameObject.GetComponentInParent<T>(); }
 
         internal override void DestroyNow()
         {
@@ -354,22 +271,6 @@ namespace UnityEngine
 
         public void StopCoroutine(Coroutine routine) { Host.StopCoroutine(this, routine); }
 
-        public void StopCoroutine(IEnumerator routine) { Host.StopCoroutine(this, routine); }
-
-        public void StopAllCoroutines() { Host.StopAllCoroutines(this); }
-
-        public void Invoke(string methodName, float time)
-        {
-            Host.StartCoroutine(this, InvokeLater(methodName, time));
-        }
-
-        IEnumerator InvokeLater(string methodName, float time)
-        {
-            yield return new WaitForSeconds(time);
-            Lifecycle.Send(this, methodName);
-        }
-
-        public static void print(object message) { Debug.Log(message); }
     }
 
     public class Transform : Component
@@ -380,11 +281,7 @@ namespace UnityEngine
         [SerializeField] internal Quaternion m_LocalRotation = Quaternion.identity;
         [SerializeField] internal Vector3 m_LocalScale = Vector3.one;
 
-        public Transform parent
-        {
-            get { return m_Parent; }
-            set { SetParent(value, true); }
-        }
+        public Transform parent { get { return m_Parent; } }
 
         public void SetParent(Transform p) { SetParent(p, true); }
 
@@ -423,7 +320,7 @@ namespace UnityEngine
 
         public Vector3 localEulerAngles { get { return m_LocalRotation.eulerAngles; } set { m_LocalRotation = Quaternion.Euler(value); } }
 
-        public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
+        public Vector3 eulerAngles { get { return rotation.eulerAngles; } }
 
         public Vector3 lossyScale
         {
@@ -510,8 +407,6 @@ namespace UnityEngine
             return m;
         }
 
-        internal static bool Has(MonoBehaviour mb, string method) { return Find(mb.GetType(), method) != null; }
-
         internal static object Send(MonoBehaviour mb, string method, object arg = null)
         {
             var m = Find(mb.GetType(), method);
@@ -584,7 +479,7 @@ namespace UnityEngine
     /// <summary>Instantiate: copies a hierarchy the way the engine serializes and deserializes it.</summary>
     internal static class Cloner
     {
-        internal static Object Clone(Object original, Transform parent, bool worldPositionStays, Vector3? pos, Quaternion? rot)
+        internal static Object Clone(Object original)
         {
             if (original == null) throw new ArgumentException("The Object you want to instantiate is null.");
             GameObject source = original as GameObject ?? (original as Component)?.gameObject;
@@ -592,16 +487,11 @@ namespace UnityEngine
             var map = new Dictionary<Object, Object>();
             var copy = CopyTree(source, map);
             copy.name = source.name + "(Clone)";
-            if (parent != null) copy.transform.SetParent(parent, worldPositionStays);
-            if (pos.HasValue) copy.transform.position = pos.Value;
-            if (rot.HasValue) copy.transform.rotation = rot.Value;
             foreach (var pair in map)
             {
                 if (pair.Key is Component c && !(c is Transform)) CopyFields(c, (Component)pair.Value, map);
                 if (pair.Key is Transform t) CopyTransform(t, (Transform)pair.Value);
             }
-            if (pos.HasValue) copy.transform.position = pos.Value;
-            if (rot.HasValue) copy.transform.rotation = rot.Value;
             var before = Lifecycle.Snapshot(copy);
             foreach (var (go, _) in before) go.m_Building = false;
             foreach (var (go, was) in before) if (go.activeInHierarchy) foreach (var c in go.m_Components.ToList()) Lifecycle.Awaken(c);
@@ -635,12 +525,9 @@ namespace UnityEngine
 
         static void CopyTransform(Transform from, Transform to)
         {
-            if (to.m_Parent == null || from.m_Parent != null)
-            {
-                to.m_LocalPosition = from.m_LocalPosition;
-                to.m_LocalRotation = from.m_LocalRotation;
-                to.m_LocalScale = from.m_LocalScale;
-            }
+            to.m_LocalPosition = from.m_LocalPosition;
+            to.m_LocalRotation = from.m_LocalRotation;
+            to.m_LocalScale = from.m_LocalScale;
             if (from is RectTransform rf && to is RectTransform rt)
             {
                 rt.m_SizeDelta = rf.m_SizeDelta;
@@ -716,9 +603,7 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class RequireComponent : Attribute
     {
-        internal Type m_Type0, m_Type1, m_Type2;
-        public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
-        public RequireComponent(Type requiredComponent, Type requiredComponent2) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; }
-        public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; m_Type2 = requiredComponent3; }
+        internal Type m_Type;
+        public RequireComponent(Type requiredComponent) { m_Type = requiredComponent; }
     }
 }

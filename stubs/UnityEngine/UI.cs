@@ -16,16 +16,14 @@ namespace UnityEngine.UI
     {
         private static Material s_DefaultMaterial;
         [SerializeField] private Color m_Color = Color.white;
-        [SerializeField] private Material m_Material;
         public bool raycastTarget = true;
 
         public virtual Color color { get { return m_Color; } set { m_Color = value; } }
 
-        /// <summary>The material set on this graphic, else the default material every graphic shares.</summary>
+        /// <summary>The default material every graphic shares.</summary>
         public virtual Material material
         {
-            get { return m_Material != null ? m_Material : s_DefaultMaterial ?? (s_DefaultMaterial = new Material { name = "Default UI Material" }); }
-            set { m_Material = value; }
+            get { return s_DefaultMaterial ?? (s_DefaultMaterial = new Material { name = "Default UI Material" }); }
         }
 
         public RectTransform rectTransform { get { return transform as RectTransform; } }
@@ -37,10 +35,7 @@ namespace UnityEngine.UI
 
     public class Image : MaskableGraphic
     {
-        private float m_FillAmount = 1f;
         public Sprite sprite;
-
-        public float fillAmount { get { return m_FillAmount; } set { m_FillAmount = Mathf.Clamp01(value); } }
 
         /// <summary>Sizes the rect to the sprite's pixel size.</summary>
         public override void SetNativeSize()
@@ -111,7 +106,7 @@ namespace UnityEngine.UI
 
         [SerializeField] private ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
 
-        public ButtonClickedEvent onClick { get { return m_OnClick; } set { m_OnClick = value; } }
+        public ButtonClickedEvent onClick { get { return m_OnClick; } }
 
         /// <summary>A click on an active, interactable button calls its listeners.</summary>
         public virtual void OnPointerClick(PointerEventData eventData)
@@ -122,7 +117,7 @@ namespace UnityEngine.UI
 
     public class ScrollRect : UIBehaviour
     {
-        public enum MovementType { Unrestricted, Elastic, Clamped }
+        public enum MovementType { Unrestricted, Elastic }
 
         public MovementType movementType = MovementType.Elastic;
     }

@@ -27,12 +27,9 @@ namespace UnityEngine
 
         public WWW(string url)
         {
-            this.url = url;
             var target = MapHost(new Uri(url));
             m_Task = Task.Run(() => Get(target));
         }
-
-        public string url { get; private set; }
 
         static Uri MapHost(Uri uri)
         {
