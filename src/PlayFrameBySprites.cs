@@ -46,6 +46,9 @@ public class PlayFrameBySprites : MonoBehaviour
 
     public void Play()
     {
+        // Shows the object again after a Disable end; its first showing runs Awake, which takes the
+        // Image.
+        gameObject.SetActive(true);
         m_Index = 0;
         m_Step = 1;
         m_Timer = 0f;

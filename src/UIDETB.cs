@@ -5,7 +5,7 @@
  * _RendTex. Pointer down stamps one brush mark, Update keeps stamping while the pointer is held,
  * and pointer up sums alpha to measure progress. On success the operation is saved, the item is
  * used, a same-named method on the current mission is invoked if one exists, and Complete shows
- * the end state and grants items.
+ * the end state and grants items; restoring a saved finish shows it and grants nothing.
  */
 using UnityEngine;
 using UnityEngine.UI;
@@ -173,8 +173,8 @@ public class UIDETB : OperationBase , IPointerDownHandler, IPointerUpHandler
     }
 
     /// <summary>
-    /// Stops input and Update, then shows the full picture (Draw) or hides the image (Eraser), and
-    /// adds each item in m_GetItems to the bag.
+    /// Stops input and Update, then shows the full picture (Draw) or hides the image (Eraser), and,
+    /// unless Init restores a saved finish (m_Value 1), adds each item in m_GetItems to the bag.
     /// </summary>
     private void Complete()
     {
@@ -188,7 +188,7 @@ public class UIDETB : OperationBase , IPointerDownHandler, IPointerUpHandler
         {
             m_Image.enabled = false;
         }
-        if (m_GetItems != null)
+        if (m_GetItems != null && m_Value != 1)
         {
             Window_Bag BagWindow = WindowManager.Instance.GetWindow<Window_Bag>(WindowName.Window_Bag);
             for (int i = 0; i < m_GetItems.Length; i++)

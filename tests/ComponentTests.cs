@@ -66,22 +66,33 @@ public class ComponentTests
     }
 
     [Fact]
-    public void UIDETB_WithoutThePenAHint_APartialWipeIsNotEnough_ADoneWipeStaysDone()
+    public void UIDETB_WithoutThePenAHint_APartialWipeIsNotEnough_ADoneWipeStaysDoneAndGivesItsItemOnce()
     {
-        Action<UIDETB, MissionBase> eraser = (p, s) => UIDETBLayout(p, s, UIDETB.DrawType.Eraser);
+        Action<UIDETB, MissionBase> eraser = (p, s) =>
+        {
+            UIDETBLayout(p, s, UIDETB.DrawType.Eraser);
+            p.m_OperationName = "CleanM1YanTai";
+            p.m_GetItems = new[] { "M2YanTai" };
+        };
         var d = Place(eraser);
         d.OnPointerDown(new PointerEventData(null));
         Assert.Equal(LanguageManager.Instance.GetText("2067"), Hint);
         Select("M2Pen");
         Stroke(d, -30, -30, 30, -30);
-        Assert.False(Saved("DrawM1Paint"));
+        Assert.False(Saved("CleanM1YanTai"));
         var tex = (Texture2D)d.m_Image.material.GetTexture("_RendTex");
         Assert.Equal(0f, tex.GetPixel(20, 20).a);
         Assert.Equal(1f, tex.GetPixel(50, 90).a);
         Stroke(d, 30, 30, -30, 30);
-        Assert.True(Saved("DrawM1Paint"));
+        Assert.True(Saved("CleanM1YanTai"));
         d = Place(eraser, keepSave: true);
         Assert.False(d.m_Image.enabled);
+        Assert.Single(GameDataManager.Instance.m_BagData, "M2YanTai");
+        Bag.GetItem("M2YanTai", out var stone);
+        stone.Btn_ItemClick();
+        Bag.UseItem();
+        Place(eraser, keepSave: true);
+        Assert.False(Has("M2YanTai"));
         AssertClean();
     }
 

@@ -535,7 +535,14 @@ public class MissionTests
     [Fact]
     public void Job36_Mission8_HookLowersTheBucketAndTheWaterPlays()
     {
-        var m = Open<Mission8>(MissionName.Mission8, x => Ops(x, "HookBukkit", "SetM8BukkitRope", "PullM8Bukkit"));
+        var m = Open<Mission8>(MissionName.Mission8, x =>
+        {
+            Ops(x, "HookBukkit", "SetM8BukkitRope", "PullM8Bukkit");
+            // The water is hidden until the rope is set and plays once, hiding itself at the end.
+            x.m_WaterAnim.gameObject.SetActive(false);
+            x.m_WaterAnim.m_Loop = false;
+            x.m_WaterAnim.m_EndType = PlayFrameEndType.Disable;
+        });
         Assert.True(SoundManager.Instance.GetComponents<AudioSource>()[1].isPlaying);
         Assert.Equal("bgm_realscene", Bgm);
         Tap("HookBukkit");
@@ -549,7 +556,10 @@ public class MissionTests
         Assert.Equal("m_Sprites0", water.sprite.name);
         Host.Run(0.35f);
         Assert.NotEqual("m_Sprites0", water.sprite.name);
+        Host.Run(1f);
+        Assert.False(water.gameObject.activeSelf);
         Tap("PullM8Bukkit");
+        Assert.True(water.gameObject.activeSelf);
         Assert.Equal("m_Sprites0", water.sprite.name);
         Assert.True(Saved("PullM8Bukkit"));
         NoFaults();
