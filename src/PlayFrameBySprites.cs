@@ -46,8 +46,11 @@ public class PlayFrameBySprites : MonoBehaviour
 
     public void Play()
     {
-        // Shows the object again after a Disable end; its first showing runs Awake, which takes the
-        // Image.
+        // Takes the Image if Awake has not run yet, and shows the object again after a Disable end.
+        if (m_Image == null)
+        {
+            m_Image = GetComponent<Image>();
+        }
         gameObject.SetActive(true);
         m_Index = 0;
         m_Step = 1;
