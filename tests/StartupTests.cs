@@ -30,14 +30,14 @@ static partial class Play
         return Game.Errors().Where(e => !PreloadNoise(e) && !e.StartsWith("Request Server Failled")).ToArray();
     }
 
-    /// <summary>Starts the game with the time server stand-in reachable, and runs until its answer came.</summary>
-    public static GameManager StartWithServer(bool keepSave = false)
+    /// <summary>Starts the game (by start, else Game.Start) with the time server stand-in reachable, and runs until its answer came.</summary>
+    public static GameManager StartWithServer(bool keepSave = false, Func<bool, GameManager> start = null)
     {
         int port = TimeServer.Start(0);
         Environment.SetEnvironmentVariable("GAME_SERVER_HOST_MAP", "api.gamestudio.example=127.0.0.1:" + port + ",api.cn.gamestudio.example=127.0.0.1:" + port);
         try
         {
-            var gm = Game.Start(keepSave);
+            var gm = (start ?? Game.Start)(keepSave);
             for (int i = 0; i < 300 && GameDataManager.Instance.ServerTime == null; i++) Host.Step();
             return gm;
         }

@@ -589,7 +589,7 @@ public class WindowTests
     [Fact]
     public void Job26_Helpers_TapShowsTextPlaysSoundTipPicFitsAndLogReopensClearsAndCloses()
     {
-        var gm = Play.Start();
+        var gm = Play.StartWithServer(false, Play.Start);
         var prefab = Game.Mission<Mission4>();
         Layout.Child<ShowFloating>(prefab.transform).m_TextId = "2071";
         Layout.Child<UIPlaySound>(prefab.transform);
@@ -620,8 +620,6 @@ public class WindowTests
         Assert.False(log.m_DrawWindow);
         Debug.LogError("fault");
         Assert.True(log.m_DrawWindow);
-        // Ends the retries of the failing server request, whose errors would reopen the console.
-        Object.Destroy(HttpRequestManager.Instance);
         Host.Step();
         Assert.Contains("fault", GUILayout.Labels);
         GUILayout.Click = "Clear";
