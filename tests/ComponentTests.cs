@@ -330,8 +330,7 @@ public class ComponentTests
         return Place<ChickenControl>((c, s) =>
         {
             c.m_MaxPos = new Vector2(600, 200);
-            Frames(Layout.Child<PlayFrameBySprites>(c.transform));
-            Frames(Layout.Child<PlayFrameBySprites>(c.transform));
+            foreach (var a in c.GetComponentsInChildren<PlayFrameBySprites>()) Frames(a);
         }, keepSave);
     }
 
@@ -605,17 +604,18 @@ public class ComponentTests
     }
 
     [Fact]
-    public void Job86_ParticleMask_ClipsToTheWorldCornersOfItsRect()
+    public void Job86_ParticleMask_TheStartWindowClipsItsRainToTheWorldCornersOfTheMask()
     {
-        var mask = Place<ParticleMask>((p, s) =>
+        Game.Start(false, () =>
         {
-            ((RectTransform)p.transform).anchoredPosition = new Vector2(100, 50);
-            ((RectTransform)p.transform).sizeDelta = new Vector2(200, 100);
+            var rect = (RectTransform)Host.FindPrefab("prefabs", "Window_Start").GetComponent<Window_Start>().m_RainMask.transform;
+            rect.anchoredPosition = new Vector2(100, 50);
+            rect.sizeDelta = new Vector2(200, 100);
         });
-        mask.Init();
+        var mask = Window<Window_Start>(WindowName.Window_Start).m_RainMask;
         var min = mask.transform.TransformPoint(new Vector3(-100, -50, 0));
         var max = mask.transform.TransformPoint(new Vector3(100, 50, 0));
         Assert.Equal(new[] { min.x, min.y, max.x, max.y }, new[] { "_MinX", "_MinY", "_MaxX", "_MaxY" }.Select(mask.m_Material.GetFloat));
-        AssertClean();
+        Assert.Empty(Play.Exceptions());
     }
 }

@@ -44,6 +44,12 @@ static class Layout
 
     static void Fill(object target, Transform parent, int depth)
     {
+        // A chicken's prefab holds its two frame animations, walking and pecking.
+        if (target is ChickenControl)
+        {
+            Child<PlayFrameBySprites>(parent);
+            Child<PlayFrameBySprites>(parent);
+        }
         for (var type = target.GetType(); type != null && type != typeof(MonoBehaviour) && type != typeof(object); type = type.BaseType)
         {
             foreach (var f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
@@ -155,11 +161,12 @@ static class Game
         Host.FindPrefab("prefabs", "Window_Common").GetComponent<Window_Common>().m_ClickEffectTrans.gameObject.AddComponent<Image>();
     }
 
-    /// <summary>Resets, registers the common layouts, creates the first scene and runs until Init has run.</summary>
-    public static GameManager Start(bool keepSave = false)
+    /// <summary>Resets, registers the common layouts (then sets them up by layout), creates the first scene and runs until Init has run.</summary>
+    public static GameManager Start(bool keepSave = false, Action layout = null)
     {
         Reset(keepSave);
         RegisterCommon();
+        layout?.Invoke();
         var camera = new GameObject("Main Camera");
         camera.tag = "MainCamera";
         camera.AddComponent<Camera>();

@@ -217,8 +217,6 @@ public class MissionTests
         {
             var m3 = Mission<Mission3>();
             m3.m_Chicken.m_MaxPos = new Vector2(100, 100);
-            Layout.Child<PlayFrameBySprites>(m3.m_Chicken.transform);
-            Layout.Child<PlayFrameBySprites>(m3.m_Chicken.transform);
             Mission<Mission1>();
             Mission<Mission2>();
             Mission<Mission4>();
@@ -309,8 +307,6 @@ public class MissionTests
         {
             Ops(x, "SetM3BeanPowder", "ShovelM3Ground1");
             x.m_Chicken.m_MaxPos = new Vector2(100, 100);
-            Layout.Child<PlayFrameBySprites>(x.m_Chicken.transform);
-            Layout.Child<PlayFrameBySprites>(x.m_Chicken.transform);
         }, "GetM2YanTai", "GetM1XuanPaper");
         var chicken = m.m_Chicken.GetComponent<RectTransform>();
         Tap("SetM3BeanPowder");

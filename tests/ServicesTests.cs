@@ -105,11 +105,6 @@ public class ServicesTests
         Host.Run(31f);
         Assert.Equal(5, GameDataManager.Instance.GoldCount);
         Assert.Null(Play.Dialog());
-        IAPManager.Instance.RestoreTransaction();
-        Assert.Equal(Play.Text(TextID.RestorePurchaseFailed), UIRoot.Instance.m_FloatingText.text);
-        Assert.False(UIRoot.Instance.m_LoadIconGo.activeSelf);
-        Host.Run(31f);
-        Assert.Null(Play.Dialog());
         Assert.Empty(Play.Exceptions());
     }
 

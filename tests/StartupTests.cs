@@ -37,7 +37,7 @@ static partial class Play
         Environment.SetEnvironmentVariable("GAME_SERVER_HOST_MAP", "api.gamestudio.example=127.0.0.1:" + port + ",api.cn.gamestudio.example=127.0.0.1:" + port);
         try
         {
-            var gm = (start ?? Game.Start)(keepSave);
+            var gm = start != null ? start(keepSave) : Game.Start(keepSave);
             for (int i = 0; i < 300 && GameDataManager.Instance.ServerTime == null; i++) Host.Step();
             return gm;
         }

@@ -543,12 +543,20 @@ public class WindowTests
 
         setting.Btn_Like();
         Assert.Contains(AppConst.LikeUrl, Application.OpenedUrls);
+        setting.Btn_MoreGame();
+        Assert.True(Game.Window<Window_MoreGame>(WindowName.Window_MoreGame).gameObject.activeSelf);
         setting.Btn_RemoveAdClick();
         Assert.True(setting.m_AdRemoveGo.activeSelf);
         setting.Btn_RemoveAd();
         Host.Run(0.5f);
         Assert.False(GameDataManager.Instance.GetPurchaseInfo("BuyAd"));
         Assert.False(UIRoot.Instance.m_LoadIconGo.activeSelf);
+        // The store answers the restore at once; its 30 s time-out must not show the failure dialog later.
+        setting.Btn_RestorePurchase();
+        Assert.Equal(Play.Text(TextID.RestorePurchaseFailed), UIRoot.Instance.m_FloatingText.text);
+        Assert.False(UIRoot.Instance.m_LoadIconGo.activeSelf);
+        Host.Run(31f);
+        Assert.False(Game.Window<Window_CW>(WindowName.Window_CW)?.gameObject.activeSelf ?? false);
 
         setting.Btn_BackToStart();
         Assert.False(setting.gameObject.activeSelf);
