@@ -325,13 +325,21 @@ public class ComponentTests
 
     static Image[] Anims(ChickenControl c) { return c.GetComponentsInChildren<PlayFrameBySprites>().Select(a => a.GetComponent<Image>()).ToArray(); }
 
+    /// <summary>Starts the game in Mission3, its chicken's animations with frames and a spot for the bean powder.</summary>
     static ChickenControl Chicken(bool keepSave = false)
     {
-        return Place<ChickenControl>((c, s) =>
-        {
-            c.m_MaxPos = new Vector2(600, 200);
-            foreach (var a in c.GetComponentsInChildren<PlayFrameBySprites>()) Frames(a);
-        }, keepSave);
+        Game.Start(keepSave);
+        var m = Mission<Mission3>();
+        m.m_Chicken.m_MaxPos = new Vector2(600, 200);
+        foreach (var a in m.m_Chicken.GetComponentsInChildren<PlayFrameBySprites>()) Frames(a);
+        var beans = Layout.Child<OperationBase>(m.transform);
+        beans.m_OperationName = "SetM3BeanPowder";
+        beans.m_NeedItemName = "";
+        m.m_OperationDatas[0].m_ChapterOperationDatas = new OperationBase[] { beans };
+        s_Mark = Host.Log.Count;
+        GameManager.Instance.StartMission(MissionName.Mission3);
+        Host.Frames(3);
+        return ((Mission3)MissionManager.Instance.m_MissionNow).m_Chicken;
     }
 
     [Fact]
@@ -343,14 +351,14 @@ public class ComponentTests
         Host.Run(1.2f);
         Assert.True(Playing(anims[0]));
         Assert.NotEqual(Vector2.zero, trans.anchoredPosition);
-        chicken.MoveAndEat(new Vector2(458, 100), 0.5f);
+        MissionManager.Instance.m_MissionNow.m_OperationDatas[0].m_ChapterOperationDatas[0].Btn_Operation();
         Host.Run(0.6f);
-        Assert.Equal(new Vector2(458, 100), trans.anchoredPosition);
-        Assert.Equal(-0.85f, trans.localScale.x, 3);
+        Assert.Equal(new Vector2(458, 106.5f), trans.anchoredPosition);
+        Assert.Equal(-0.84025f, trans.localScale.x, 3);
         Assert.True(Playing(anims[1]));
         Assert.False(Playing(anims[0]));
         Host.Run(8f);
-        Assert.Equal(new Vector2(458, 100), trans.anchoredPosition);
+        Assert.Equal(new Vector2(458, 106.5f), trans.anchoredPosition);
         AssertClean();
     }
 

@@ -542,21 +542,27 @@ public class MissionTests
         var m = Open<Mission9>(MissionName.Mission9, x =>
         {
             x.m_PaintImage.color = x.m_Paint2Image.color = Color.clear;
+            var door = Layout.Child<Pop9_DoorLock>(x.transform);
+            door.m_OpreationName = "OpenM9Door";
+            door.m_ItemDatas = new ItemData[0];
+            x.m_Pops = new PopBase[] { door };
             Mission<Mission2>();
         }, "WatchCh1", "WatchChat2", "WatchChat6", "WatchChat7");
         EndChat();
         Assert.True(Saved("WatchChat14"));
         Host.Frames(3);
         Assert.Equal(0f, m.m_PaintImage.color.a);
-        m.OpenDoor();
-        Host.Run(1.1f);
+        var lock9 = (Pop9_DoorLock)m.m_Pops[0];
+        lock9.Btn_Open();
+        Select("M7LeftMask");
+        lock9.Btn_SetMask(0);
+        Select("M6RightMask");
+        lock9.Btn_SetMask(1);
+        Host.Run(2.2f);
         Assert.Equal(0f, m.m_DoorCloseImages[0].color.a);
         Assert.False(m.m_DoorCloseTrigger.gameObject.activeSelf);
         Assert.Equal(1f, m.m_PaintImage.color.a);
-        GameDataManager.Instance.SaveOperationData("OpenM9Door");
-        Host.Run(1.5f);
-        Assert.False(Chat.gameObject.activeSelf);
-        Host.Run(0.6f);
+        for (int i = 0; i < 100 && !Chat.gameObject.activeSelf; i++) Host.Step();
         EndChat();
         Assert.True(Saved("WatchChat15"));
         m.Btn_PaintClick();
@@ -633,11 +639,11 @@ public class MissionTests
     [Fact]
     public void Job42_Mission14_EndingVerseFadesInThenTheTapGoesBackToStart()
     {
-        var m = Open<Mission14>(MissionName.Mission14, x =>
-        {
-            Set(GameDataManager.Instance, "m_IsEndTime", true);
-            Set(GameDataManager.Instance, "m_EndIndex", 3);
-        });
+        // Both jigsaw parts found, the end memory sets ending 3; the scene goes on to the ending.
+        Open<Mission12>(MissionName.Mission12, x => Mission<Mission14>(), "CompleteJigsaw1Part", "CompleteJigsaw2Part");
+        Assert.Equal(true, Get(GameDataManager.Instance, "m_IsEndTime"));
+        GameManager.Instance.GoTo(MissionName.Mission14);
+        var m = (Mission14)Now;
         Assert.Equal(7, GameDataManager.Instance.GetMissionData("ScriptChapter"));
         Assert.True(GameDataManager.Instance.GetPurchaseInfo("UnlockEnd3"));
         Assert.True(m.m_EndBgs[2].enabled);

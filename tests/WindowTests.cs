@@ -182,7 +182,8 @@ public class WindowTests
         Host.Run(0.6f);
         Assert.False(common.m_FloatingGo.activeSelf);
 
-        Game.Set(GameDataManager.Instance, "m_IsEndTime", true);
+        Game.Mission<Mission12>();
+        GameManager.Instance.GoTo(MissionName.Mission12);
         common.Btn_ShowTip();
         common.Btn_OpenMap();
         common.Btn_ShowCloseConfirm();
