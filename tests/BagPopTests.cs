@@ -56,7 +56,6 @@ public class BagPopTests
     static void M1Layout(M1Box p)
     {
         p.m_Triggers = Buttons(p.m_Triggers, 4);
-        p.m_OpenGo.SetActive(false);
         var paper = Layout.Child<ItemData>(p.m_OpenGo.transform);
         paper.m_OperationName = "GetM1XuanPaper";
         paper.m_ItemName = "M1XuanPaper";
@@ -178,7 +177,6 @@ public class BagPopTests
     static void M5Layout(M5SpellPaper p)
     {
         p.m_DrawSpellOperationName = "DrawM5Spell";
-        p.m_DrawPanel.SetActive(false);
         var draw = p.m_DrawPanel.AddComponent<DrawSpell>();
         draw.m_BagPop = p;
         draw.m_Line = p.m_DrawPanel.AddComponent<LineRenderer>();
@@ -287,7 +285,6 @@ public class BagPopTests
     static void M7Layout(M7LampBox p)
     {
         p.m_SignTrans = p.m_SignTrans.Take(3).ToArray();
-        p.m_OpenGo.SetActive(false);
     }
 
     [Fact]

@@ -494,7 +494,6 @@ public class ComponentTests
             p.m_ChooseNum = Enumerable.Range(0, 10).Select(i => "N" + i).ToArray();
             p.m_BoxLockTexts = p.m_BoxLockTexts.Take(3).ToArray();
             p.m_CorrectKey = "120";
-            p.m_PasswordGo.SetActive(false);
             p.m_BoxOpenImage.color = Color.clear;
         });
         box.Btn_OpenPasswords();

@@ -17,6 +17,11 @@ static class Layout
     /// <summary>Length given to every empty array of objects a layout holds.</summary>
     const int ArrayLength = 8;
 
+    /// <summary>The overlays a prefab holds hidden until the game shows them.</summary>
+    static readonly string[] Overlays = { "m_OpenGo", "m_ResetGo", "m_PasswordGo", "m_DrawPanel", "m_FailedPanel", "m_MemoryBg", "m_MemoryGo",
+        "m_BigGo", "m_AdRemoveGo", "m_AdSelectPanel", "m_BuyPanel", "m_TipPanel", "m_DiscountPurchase", "m_BlackHoleGo", "m_FloatingGo",
+        "m_PopsGo", "m_CWOkGo", "m_CWYNGo", "m_ChGo", "m_EndGos", "m_BgGos" };
+
     /// <summary>
     /// A prefab named name with component T (and the extra components), whose null serialized
     /// object fields are filled with children of the right type, as the prefab's hierarchy holds
@@ -75,6 +80,7 @@ static class Layout
         {
             var go = new GameObject(name);
             go.transform.SetParent(parent, false);
+            go.SetActive(!Overlays.Any(name.StartsWith));
             return go;
         }
         if (typeof(Component).IsAssignableFrom(t))

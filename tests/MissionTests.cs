@@ -163,11 +163,7 @@ public class MissionTests
     [Fact]
     public void Mission1_PaintedRoomShakesIntoChat5ThenChat7WaitsForTheThreeItems()
     {
-        var m = Open<Mission1>(MissionName.Mission1, x =>
-        {
-            SaveGuides();
-            x.m_PanelBed.gameObject.SetActive(false);
-        }, "WatchChat3", "WatchChat4", "WatchChat45", "DrawM1Paint", "GetM2YanTai", "GetM1XuanPaper");
+        var m = Open<Mission1>(MissionName.Mission1, x => SaveGuides(), "WatchChat3", "WatchChat4", "WatchChat45", "DrawM1Paint", "GetM2YanTai", "GetM1XuanPaper");
         Assert.True(m.m_ForeTrigger.raycastTarget);
         Assert.Equal(1f, m.m_DoorOpenImage.color.a);
         Host.Run(0.5f);
@@ -338,7 +334,7 @@ public class MissionTests
     [Fact]
     public void Job33_Mission5_ChatBookOpensTheMemoryChats()
     {
-        var m = Open<Mission5>(MissionName.Mission5, x => x.m_MemoryGo.SetActive(false));
+        var m = Open<Mission5>(MissionName.Mission5, null);
         m.m_Pops[0].Btn_Open();
         Host.Frames(3);
         Assert.False(Chat.gameObject.activeSelf);

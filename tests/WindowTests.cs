@@ -10,12 +10,9 @@ static partial class Play
     public static GameManager Start(bool keepSave = false)
     {
         var gm = Game.Start(keepSave);
-        var common = Prefab<Window_Common>();
-        common.m_FloatingGo.SetActive(false);
         var tips = Prefab<Window_Tips>();
         tips.m_PriceTexts = tips.m_PriceTexts.Take(5).ToArray();
         tips.m_BuyNumTexts = tips.m_BuyNumTexts.Take(5).ToArray();
-        tips.m_DiscountPurchase.SetActive(false);
         tips.m_TipImage.gameObject.AddComponent<AspectRatioFitter>();
         tips.m_TipItemPrefab = Layout.Prefab<TipItem>().gameObject;
         return gm;
@@ -49,7 +46,6 @@ public class WindowTests
         var gm = Play.Start();
         var m = Game.Mission<Mission4>();
         m.m_Panels[0].m_IsDrakOpenClose = new[] { true, true };
-        m.m_Panels[0].gameObject.SetActive(false);
         gm.StartMission(MissionName.Mission4);
         Host.Run(2.1f);
         var panel = MissionManager.Instance.m_MissionNow.m_Panels[0];
@@ -79,7 +75,6 @@ public class WindowTests
         var m = Game.Mission<Mission4>();
         m.m_Panels[0].m_IsDrakOpenClose = new[] { true, true };
         m.m_Pops[1].m_ShowFg = false;
-        foreach (var go in m.m_Pops.Select(p => p.gameObject).Concat(new[] { m.m_Panels[0].gameObject })) go.SetActive(false);
         gm.StartMission(MissionName.Mission4);
         var mission = MissionManager.Instance.m_MissionNow;
         var pops = mission.m_Pops;
@@ -300,7 +295,6 @@ public class WindowTests
     public void Job18_Chat_TypesTheLineThenCloseRunsTheCallbackAndSaves()
     {
         Play.Start();
-        foreach (var go in Play.Prefab<Window_Chat>().m_ChGo) go.SetActive(false);
         Game.Mission<Mission4>();
         GameManager.Instance.StartMission(MissionName.Mission4);
         var chat = Game.Window<Window_Chat>(WindowName.Window_Chat);
@@ -570,7 +564,6 @@ public class WindowTests
     public void Job24_EndSelect_OffersReachedEndingsAndMailOpensTheRatingPage()
     {
         Play.InMission();
-        foreach (var go in Play.Prefab<Window_EndSelect>().m_EndGos) go.SetActive(false);
         Play.Prefab<Window_Mail>().m_AppriseTrigger.raycastTarget = false;
         Game.Mission<Mission12>();
         GameDataManager.Instance.SaveOperationData("CompleteJigsaw1Part");
