@@ -89,7 +89,7 @@ public class GameManager : MonoBehaviour
     {
         m_MissionManager.CloseMissionNow();
         //从开始界面直接进入的额外关卡没有打开背包和公共界面
-        var common = WindowManager.Instance.GetWindow<Window_Common>(WindowName.Window_Common);
+        var common = m_WindowManager.GetWindow<Window_Common>(WindowName.Window_Common);
         if (common != null)
         {
             m_WindowManager.CloseWindow(WindowName.Window_Bag);

@@ -133,7 +133,7 @@ public class ServicesTests
     }
 
     [Fact]
-    public void Job8_SignReward_SchedulesAReminderThatResumeKeepsAndCancelDrops()
+    public void Job8_SignReward_SchedulesAReminderThatCancelDrops()
     {
         Play.StartWithServer();
         Play.Brew(Play.StartWindow());

@@ -551,7 +551,7 @@ public class WindowTests
         Assert.Equal(Play.Text(TextID.RestorePurchaseFailed), UIRoot.Instance.m_FloatingText.text);
         Assert.False(UIRoot.Instance.m_LoadIconGo.activeSelf);
         Host.Run(31f);
-        Assert.False(Game.Window<Window_CW>(WindowName.Window_CW)?.gameObject.activeSelf ?? false);
+        Assert.False(Play.Dialog()?.gameObject.activeSelf ?? false);
 
         setting.Btn_BackToStart();
         Assert.False(setting.gameObject.activeSelf);
