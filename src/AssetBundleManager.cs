@@ -49,7 +49,7 @@ public class AssetBundleManager : MonoBehaviour
 
     /// <summary>
     /// Maps the running platform to the subfolder and manifest name used in Init; any other
-    /// platform, including the editor, gives null.
+    /// platform, including the editor, reads the Android bundles, the ones the game ships.
     /// </summary>
     public static string GetPlatformName() {
         switch (Application.platform) {
@@ -64,7 +64,7 @@ public class AssetBundleManager : MonoBehaviour
             case RuntimePlatform.OSXPlayer:
                 return "OSX";
         }
-        return null;
+        return "Android";
     }
 
     public bool GetLoadedAssetBundle(AssetBundleNames AssetBundleName, out LoadedAssetBundle LoadedAssetBundle) {
@@ -83,7 +83,7 @@ public class AssetBundleManager : MonoBehaviour
         Instance = this;
         m_LoadingAssetPath = Path.Combine(Application.streamingAssetsPath, AssetBundlesFodlerName);
         m_LoadingAssetPath = Path.Combine(m_LoadingAssetPath, GetPlatformName()) + "/";
-        var ManifestBundle = AssetBundle.LoadFromFile(m_LoadingAssetPath + GetPlatformName()).mainAsset as AssetBundleManifest;
+        var ManifestBundle = AssetBundle.LoadFromFile(m_LoadingAssetPath + GetPlatformName()).LoadAsset<AssetBundleManifest>("AssetBundleManifest");
         this.m_AssetBundleManifest = ManifestBundle;
     }
 

@@ -76,7 +76,7 @@ public class ChickenControl : MonoBehaviour
         else
         {
             num2 = 1f;
-            this.m_trans.localScale = new Vector3(Mathf.Abs(this.m_trans.localScale.x), this.m_trans.localScale.y, this.m_trans.localScale.y);
+            this.m_trans.localScale = new Vector3(Mathf.Abs(this.m_trans.localScale.x), this.m_trans.localScale.y, this.m_trans.localScale.z);
         }
         this.m_trans.DOAnchorPos(pos, moveTime, false).OnComplete(delegate
         {

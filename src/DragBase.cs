@@ -37,9 +37,9 @@ public class DragBase : MonoBehaviour ,IDragHandler , IBeginDragHandler , IEndDr
     }
     public virtual void OnDrag(PointerEventData eventData)
     {
-        // The delta is added straight to the anchored position, so the image follows the pointer
-        // by the same amount each event.
-        m_MovePos += eventData.delta;
+        // The screen delta over the canvas scale is added to the anchored position, so the image
+        // follows the pointer.
+        m_MovePos += eventData.delta / UIRoot.Instance.m_Canvas.scaleFactor;
         m_MovePos.x = Mathf.Clamp(m_MovePos.x, m_Min.x, m_Max.x);
         m_MovePos.y = Mathf.Clamp(m_MovePos.y, m_Min.y, m_Max.y);
         m_trans.anchoredPosition = m_MovePos;

@@ -91,9 +91,9 @@ public class DrawSpell : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDra
         {
             int dx = x - m_preX;
             int dy = y - m_preY;
-            // Rejects a stay on the same point; the step only has to move one along at least one
-            // axis.
-            if (Mathf.Abs(dx) != 1 && Mathf.Abs(dy) != 1)
+            // Only a step to a neighbouring point counts, one along either axis or both; a stay
+            // or a longer jump is rejected.
+            if (Mathf.Max(Mathf.Abs(dx), Mathf.Abs(dy)) != 1)
             {
                 return;
             }
@@ -166,7 +166,6 @@ public class DrawSpell : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDra
 
     /// <summary>
     /// Snaps to a point only within ±25 units of the columns -150/0/150 and the rows 100/0/-100.
-    /// Positions beyond the outer bound on the near side still fall through as 0.
     /// </summary>
     public bool GetPos(Vector2 screenPos, out int x, out int y)
     {
@@ -208,6 +207,10 @@ public class DrawSpell : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDra
                     return false;
                 }
             }
+            else
+            {
+                return false;
+            }
 
             if (localPos.y < 125)
             {
@@ -241,6 +244,10 @@ public class DrawSpell : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDra
                 {
                     return false;
                 }
+            }
+            else
+            {
+                return false;
             }
             return true;
         }

@@ -221,7 +221,7 @@ public class HeroChess : DragBase, IEndDragHandler
     /// </summary>
     public override void OnDrag(PointerEventData eventData)
     {
-        m_MovePos += eventData.delta;
+        m_MovePos += eventData.delta / UIRoot.Instance.m_Canvas.scaleFactor;
         // Clamping to the bounds from OnBeginDrag keeps the block inside the cells it may enter.
         m_MovePos.x = Mathf.Clamp(m_MovePos.x, m_Min.x, m_Max.x);
         m_MovePos.y = Mathf.Clamp(m_MovePos.y, m_Min.y, m_Max.y);

@@ -204,7 +204,7 @@ public class HeroChessExtra : DragBase, IEndDragHandler
     /// </summary>
     public override void OnDrag(PointerEventData eventData)
     {
-        m_MovePos += eventData.delta;
+        m_MovePos += eventData.delta / UIRoot.Instance.m_Canvas.scaleFactor;
         m_MovePos.x = Mathf.Clamp(m_MovePos.x, m_Min.x, m_Max.x);
         m_MovePos.y = Mathf.Clamp(m_MovePos.y, m_Min.y, m_Max.y);
         // The axis is chosen from the last applied position, not the new pointer offset, so the

@@ -49,6 +49,7 @@ public class HttpRequestManager : MonoBehaviour
         if (request.isDone && string.IsNullOrEmpty(error))
         {
             byte[] bytes = Convert.FromBase64String(request.text);
+            request.Dispose();
             var receive = Encoding.UTF8.GetString(bytes);
             Debug.Log(string.Format("Receive:{0}", receive));
 
@@ -61,6 +62,8 @@ public class HttpRequestManager : MonoBehaviour
         else
         {
             Debug.LogError("Request Server Failled : " + error);
+            // Ends a request that timed out, so it does not keep running.
+            request.Dispose();
 
             if (FailedDefaultInit)
             {
@@ -74,6 +77,8 @@ public class HttpRequestManager : MonoBehaviour
 
             if (FailedRequest)
             {
+                // Waits as long as the time-out before asking again.
+                yield return new WaitForSeconds(10);
                 Request(url, finishCallBack, FailedDefaultInit, FailedRequest);
             }
         }

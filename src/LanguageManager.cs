@@ -26,6 +26,7 @@ public class LanguageManager : MonoBehaviour
         LanguageInfos infos = null;
         LanguageInfos chatInfos = null;
         LanguageInfos itemInfos = null;
+        LanguageInfos spriteInfos = null;
 
         //普通文本
         try
@@ -68,19 +69,19 @@ public class LanguageManager : MonoBehaviour
             languageIndex = languageNow;
         }
 
-        for (int i = 0; i < infos.Infos.Length; i++)
+        for (int i = 0; infos != null && i < infos.Infos.Length; i++)
         {
             m_TextDic.Add(infos.Infos[i].Texts[0], infos.Infos[i].Texts[languageIndex]);
         }
 
-        for (int i = 0; i < itemInfos.Infos.Length; i++)
+        for (int i = 0; itemInfos != null && i < itemInfos.Infos.Length; i++)
         {
             m_TextDic.Add(itemInfos.Infos[i].Texts[0], itemInfos.Infos[i].Texts[languageIndex]);
         }
 
         //对话
         var texts = new Dictionary<string, string[]>();
-        for (int i = 0; i < chatInfos.Infos.Length; i++)
+        for (int i = 0; chatInfos != null && i < chatInfos.Infos.Length; i++)
         {
             m_TextDic.Add(chatInfos.Infos[i].Texts[0], chatInfos.Infos[i].Texts[languageIndex]);
             var text = new string[2];
@@ -94,7 +95,7 @@ public class LanguageManager : MonoBehaviour
         textAsset = AssetBundleManager.Instance.LoadAsset<TextAsset>(AssetBundleNames.gamedatas, "LanguageSprites");
         try
         {
-            itemInfos = JsonUtility.FromJson<LanguageInfos>(textAsset.text);
+            spriteInfos = JsonUtility.FromJson<LanguageInfos>(textAsset.text);
         }
         catch (Exception e)
         {
@@ -102,9 +103,9 @@ public class LanguageManager : MonoBehaviour
         }
 
         languageIndex--;
-        for (int i = 0; i < itemInfos.Infos.Length; i++)
+        for (int i = 0; spriteInfos != null && i < spriteInfos.Infos.Length; i++)
         {
-            m_SpriteDic.Add(i, itemInfos.Infos[i].Texts[languageIndex]);
+            m_SpriteDic.Add(i, spriteInfos.Infos[i].Texts[languageIndex]);
         }
     }
 
@@ -113,6 +114,7 @@ public class LanguageManager : MonoBehaviour
         string result = string.Empty;
         if (!m_TextDic.TryGetValue(id, out result))
         {
+            result = string.Empty;
             Debug.LogError(string.Format("ID = {0} Language Not Found", id));
         }
 

@@ -29,7 +29,7 @@ public class Mission3 : MissionBase
         {
             // Each bird flies left-in, across, then out to y 337, waits 5..9 s and repeats the
             // same randomly picked path forever.
-            this.m_BirdSequence[i] = DOTween.Sequence().Append(this.m_BirdTrans[i].DOAnchorPos(new Vector2((float)Random.Range(-316, -200), (float)Random.Range(220, 302)), (float)Random.Range(2, 4), false).SetEase(Ease.Linear)).Append(this.m_BirdTrans[i].DOAnchorPos(new Vector2((float)Random.Range(230, 300), (float)Random.Range(235, 302)), (float)Random.Range(4, 10), false).SetEase(Ease.Linear)).Append(this.m_BirdTrans[i].DOAnchorPos(new Vector2((float)Random.Range(378, 450), 337f), (float)Random.Range(1, 3), false).SetEase(Ease.Linear)).AppendInterval((float)Random.Range(5, 10)).SetDelay((float)Random.Range(1, 5)).SetAutoKill(false).SetLoops(-1, LoopType.Restart);
+            this.m_BirdSequence[i] = DOTween.Sequence().Append(this.m_BirdTrans[i].DOAnchorPos(new Vector2((float)Random.Range(-316, -200), (float)Random.Range(220, 302)), (float)Random.Range(2, 4), false).SetEase(Ease.Linear)).Append(this.m_BirdTrans[i].DOAnchorPos(new Vector2((float)Random.Range(230, 300), (float)Random.Range(235, 302)), (float)Random.Range(4, 10), false).SetEase(Ease.Linear)).Append(this.m_BirdTrans[i].DOAnchorPos(new Vector2((float)Random.Range(378, 450), 337f), (float)Random.Range(1, 3), false).SetEase(Ease.Linear)).AppendInterval((float)Random.Range(5, 10)).SetDelay((float)Random.Range(1, 5)).SetAutoKill(false).SetLoops(-1, LoopType.Restart).Pause<Sequence>();
         }
         for (int j = 0; j < this.m_WainPointTrans.Length; j++)
         {

@@ -117,9 +117,9 @@ public class MissionManager : MonoBehaviour
     /// <param name="Name"></param>
     public void DestroyBagPop(string Name)
     {
-        GameObject.Destroy(m_BagPopDic[Name].gameObject);
         if (m_BagPopDic.ContainsKey(Name))
         {
+            GameObject.Destroy(m_BagPopDic[Name].gameObject);
             m_BagPopDic.Remove(Name);
         }
     }

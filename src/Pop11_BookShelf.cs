@@ -17,9 +17,9 @@ public class Pop11_BookShelf : LockBase
     /// </summary>
     private int[] m_MyKey = new int[28] { 6,24,10,14,26,17,0,19,8,27,2,11,25,18,3,20,22,5,15,7,13,21,16,23,1,12,9,4 };
     /// <summary>
-    /// The sorted order 0 to 27 joined with no separator, compared against the joined m_MyKey.
+    /// The sorted order 0 to 27, each followed by a comma, compared against the joined m_MyKey.
     /// </summary>
-    private string m_Key = "0123456789101112131415161718192021222324252627";
+    private string m_Key = "0,1,2,3,4,5,6,7,8,9,10,11,12,13,14,15,16,17,18,19,20,21,22,23,24,25,26,27,";
     private int m_NowSelect = -1;
 
     protected override void OpenInit()
@@ -100,11 +100,11 @@ public class Pop11_BookShelf : LockBase
             m_BookImages[index].sprite = m_BookSprites[m_MyKey[index]];
             m_BookImages[m_NowSelect].color = Color.white;
             m_NowSelect = -1;
-            // Builds a string like "62410..." so the order can be checked in one comparison.
+            // Builds a string like "6,24,10,..." so the order can be checked in one comparison.
             string newKey = string.Empty;
             for (int j = 0; j < m_MyKey.Length; j++)
             {
-                newKey += m_MyKey[j];
+                newKey += m_MyKey[j] + ",";
             }
             if (newKey.Equals(m_Key))
             {

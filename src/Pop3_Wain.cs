@@ -200,7 +200,8 @@ public class Pop3_Wain : LockBase
                         m_StarLightTrans[i].localScale = Vector3.zero;
                         m_StarLights[i].color = Color.white;
                         // Sequences are rebuilt from the reset scale and colour so the next
-                        // round's flashes start from the restored values.
+                        // round's flashes start from the restored values; the old one is killed.
+                        m_StarLightTweeners[i].Kill();
                         m_StarLightTweeners[i] = DOTween.Sequence().Append(m_StarLightTrans[i].DOScale(new Vector3(2, 2, 2), 0.5f)).Insert(0, m_StarLights[i].DOFade(0, 0.5f)).SetAutoKill(false).Pause();
                     }
                     BlinkStar();

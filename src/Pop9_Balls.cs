@@ -150,9 +150,10 @@ public class Pop9_Balls : PopBase
         m_BallTrans[5].anchoredPosition = m_BallPos[index];
         m_BallTrans[m_MyKey[cheakIndex]].DOAnchorPos(m_BallPos[cheakIndex], 0.5f).OnComplete(() =>
         {
+            // The slide that solves the puzzle leaves the slots locked, as MakeLockOpen set them.
             for (int i = 0; i < m_Triggers.Length; i++)
             {
-                m_Triggers[i].raycastTarget = true;
+                m_Triggers[i].raycastTarget = !GameDataManager.Instance.GetOpreationData("OpenM9Balls");
             }
         });
 

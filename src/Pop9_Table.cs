@@ -53,7 +53,7 @@ public class Pop9_Table : PopBase {
             .Pause();
         m_ShadowMove[2] = DOTween.Sequence()
            .Insert(0, m_ShadowTrans[2].DOAnchorPosY(135, 0.5f).SetLoops(20, LoopType.Yoyo))
-           .Insert(0, m_ShadowTrans[2].DOAnchorPosX(-70, 3f).SetEase(Ease.Linear))
+           .Insert(0, m_ShadowTrans[2].DOAnchorPosX(-70, 2f).SetEase(Ease.Linear))
            .InsertCallback(0, () => { m_ShadowTrans[2].localScale = new Vector3(-1, 1, 1); })
            .Insert(0, m_ShadowTrans[2].DORotate(new Vector3(0, 0, 15), 0.5f).SetLoops(4, LoopType.Yoyo))
            .Insert(2, m_ShadowTrans[2].DOAnchorPosX(-90, 1f).SetEase(Ease.Linear))

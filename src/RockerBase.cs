@@ -67,7 +67,7 @@ public class RockerBase : MonoBehaviour , IDragHandler,IEndDragHandler
             {
                 return;
             }
-            pos.x += eventData.delta.x;
+            pos.x += eventData.delta.x / UIRoot.Instance.m_Canvas.scaleFactor;
             pos.y = m_RegionPos.y;
             pos.x = Mathf.Clamp(pos.x, m_MinPos.x, m_MaxPos.x);
         }
@@ -77,7 +77,7 @@ public class RockerBase : MonoBehaviour , IDragHandler,IEndDragHandler
             {
                 return;
             }
-            pos.y += eventData.delta.y;
+            pos.y += eventData.delta.y / UIRoot.Instance.m_Canvas.scaleFactor;
             pos.x = m_RegionPos.x;
             pos.y = Mathf.Clamp(pos.y, m_MinPos.y, m_MaxPos.y);
         }
@@ -112,9 +112,9 @@ public class RockerBase : MonoBehaviour , IDragHandler,IEndDragHandler
                 m_NowColIndex--;
                 m_RegionPos.x -= m_OffsetDis;
             }
-            // Cell number is column plus row times m_RowCount; from the default (1,1) a right
+            // Cell number is column plus row times m_ColCount; from the default (1,1) a right
             // swipe gives column 2 and appends "5".
-            m_myKey += (m_NowColIndex + m_NowRowIndex*m_RowCount).ToString();
+            m_myKey += (m_NowColIndex + m_NowRowIndex*m_ColCount).ToString();
             CalculateMinMax();
             // Only the remaining distance is tweened; released 60 into a 100 step, it takes 40/100
             // = 0.4 s.
@@ -147,7 +147,7 @@ public class RockerBase : MonoBehaviour , IDragHandler,IEndDragHandler
                 m_NowRowIndex++;
                 m_RegionPos.y -= m_OffsetDis;
             }
-            m_myKey += (m_NowColIndex + m_NowRowIndex * m_RowCount).ToString();
+            m_myKey += (m_NowColIndex + m_NowRowIndex * m_ColCount).ToString();
             CalculateMinMax();
             m_trans.DOAnchorPos(m_RegionPos, (m_OffsetDis - disy) / m_MoveSpeed).OnComplete(() =>
             {

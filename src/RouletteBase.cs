@@ -1,8 +1,9 @@
 /*
  * Rotary dial: dragging spins it, releasing picks the m_Nums entry nearest the angle, writes it
  * into the next text slot and snaps the dial back to zero. After each pick the joined slot texts
- * are compared with m_CorrectKey. When the last slot is filled the dial stops taking input, the
- * digits flash red, and Btn_Reset clears them.
+ * are compared with m_CorrectKey; a match stops the dial and keeps the digits. When the last slot
+ * is filled without a match the dial stops taking input, the digits flash red, and Btn_Reset
+ * clears them.
  */
 using UnityEngine;
 using UnityEngine.UI;
@@ -63,12 +64,12 @@ public class RouletteBase : MonoBehaviour , IDragHandler , IEndDragHandler
 
             if (s.Equals(m_CorrectKey))
             {
-                m_ResetTrigger.raycastTarget = false;
+                m_ResetTrigger.raycastTarget = m_trigger.raycastTarget = false;
                 Success();
             }
             m_nowIndex++;
         }
-        if (m_nowIndex >= m_Texts.Length)
+        if (m_nowIndex >= m_Texts.Length && m_trigger.raycastTarget)
         {
             m_trigger.raycastTarget = false;
             for (int i = 1; i < m_Texts.Length; i++)

@@ -278,7 +278,7 @@ public class UIDETB : OperationBase , IPointerDownHandler, IPointerUpHandler
         for (int i = -m_radius; i <= m_radius; i++)
         {
             posX = x + i;
-            if (posX > m_nowTex.width)
+            if (posX >= m_nowTex.width)
             {
                 // posX only grows in this loop, so the first column past the right edge ends it,
                 // while negative columns are just skipped.
@@ -297,7 +297,7 @@ public class UIDETB : OperationBase , IPointerDownHandler, IPointerUpHandler
                     continue;
                 }
                 posY = y + j;
-                if (posY > m_nowTex.height)
+                if (posY >= m_nowTex.height)
                 {
                     break;
                 }
@@ -328,7 +328,7 @@ public class UIDETB : OperationBase , IPointerDownHandler, IPointerUpHandler
             {
                 // Once j passes the top edge the rest of the column is skipped; columns past the
                 // right edge also stop at once.
-                if (i > m_nowTex.width || j > m_nowTex.height)
+                if (i >= m_nowTex.width || j >= m_nowTex.height)
                 {
                     break;
                 }

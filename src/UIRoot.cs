@@ -176,8 +176,8 @@ public class UIRoot : MonoBehaviour
 				// again.
 				m_LoadFadeYoYoTweener.OnStepComplete(null);
 			});
-			// Restarts every tween on the image, which includes the yoyo fade above.
-			m_LoadImage.DORestart();
+			// Restarts the yoyo fade alone; the load fade on the same image stays complete.
+			m_LoadFadeYoYoTweener.Restart();
 		}
 		else
 		{
@@ -200,7 +200,7 @@ public class UIRoot : MonoBehaviour
 				m_LoadImage.raycastTarget = false;
 				m_LoadFadeYoYoTweener.OnStepComplete(null);
 			});
-			m_LoadImage.DORestart();
+			m_LoadFadeYoYoTweener.Restart();
 		}
 		else
 		{

@@ -116,17 +116,17 @@ public class Window_Chat : WindowBase
     {
         m_IsBegin = false;
         m_CursorTrans.DOPause();
-        // The callback runs after the window closes, and the watched flag is only saved when the
-        // chat was started with Save.
+        // The watched flag is only saved when the chat was started with Save, and before the
+        // callback runs after the window closes, so a callback may start the next chat.
         MissionManager.Instance.m_MissionNow.m_ChargeChat = true;
         base.Close();
-        if (m_FinishedCallBack != null)
-        {
-            m_FinishedCallBack();
-        }
         if (m_IsSave)
         {
             GameDataManager.Instance.SaveOperationData("WatchChat" + m_ParagraphId);
+        }
+        if (m_FinishedCallBack != null)
+        {
+            m_FinishedCallBack();
         }
     }
 

@@ -201,11 +201,13 @@ public class Window_Common : WindowBase
         {
             m_ScreenImage.DOComplete();
             m_TitleImage.enabled = false;
+            m_TitleText.enabled = false;
         }
         else
         {
             m_ScreenImage.DORestart(true);
             m_TitleImage.DOFade(0f, 1f);
+            m_TitleText.DOFade(0f, 1f);
         }
     }
     

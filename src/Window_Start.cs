@@ -184,9 +184,8 @@ public class Window_Start : WindowBase
         {
             if (m_signLeaveTime == null)
             {
-                // Seconds left = SignCD minus the time since the last sign, measured on the server
-                // clock; the result is an absolute value on Time.realtimeSinceStartup only when
-                // that value is near zero.
+                // The cooldown's end on Time.realtimeSinceStartup: the sign time is stored as server
+                // time plus seconds since startup, so this is the value GetSignReward sets.
                 m_signLeaveTime = (float)(int)(AppConst.SignCD - (GameDataManager.Instance.ServerTime - GameDataManager.Instance.LastSignTime)).Value;
             }
         }

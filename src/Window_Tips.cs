@@ -312,8 +312,8 @@ public class Window_Tips : WindowBase
 				WindowManager.Instance.GetWindow<Window_Common>(WindowName.Window_Common).RefreshGold();
 				WindowManager.Instance.OpenWindow<Window_CW>(WindowName.Window_CW).ShowRewardGold(AppConst.WatchAdReward);
 				// The first counted view stamps LastWatchAdTime as server time plus seconds since
-				// startup; the explicit cast needs ServerTime to hold a value.
-				if (GameDataManager.Instance.WatchAdCount == 0)
+				// startup, when the server time is known.
+				if (GameDataManager.Instance.WatchAdCount == 0 && GameDataManager.Instance.ServerTime != null)
 				{
 					GameDataManager.Instance.LastWatchAdTime = (long)GameDataManager.Instance.ServerTime + (int)Time.realtimeSinceStartup;
 				}

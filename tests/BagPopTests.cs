@@ -210,7 +210,8 @@ public class BagPopTests
         Select("M10RedPen");
         paper.Btn_GetSpell();
         Assert.True(paper.m_DrawPanel.activeSelf);
-        Draw(paper.m_DrawPanel.GetComponent<DrawSpell>(), -1, 0, 0, 1, 1, 0, 0, -1, -1, 0);
+        // A knight's jump to the corner and a point above the top row draw no stroke.
+        Draw(paper.m_DrawPanel.GetComponent<DrawSpell>(), -1, 0, 1, 1, 0, 2, 0, 1, 1, 0, 0, -1, -1, 0);
         Assert.Equal(2, Value("DrawM5Spell"));
         Assert.True(Saved("DrawSpell2"));
         Assert.False(paper.m_DrawPanel.activeSelf);

@@ -421,6 +421,9 @@ public class ComponentTests
             Host.Run(0.2f);
         }
         Assert.False(dial.m_ResetTrigger.raycastTarget);
+        Host.Run(1f);
+        Assert.Equal("123", string.Concat(dial.m_Texts.Select(t => t.text)));
+        Assert.False(dial.GetComponent<Image>().raycastTarget);
         AssertClean();
     }
 
@@ -520,7 +523,12 @@ public class ComponentTests
             p.m_BigPicTrans.sizeDelta = new Vector2(1000, 1000);
             p.m_MaskTrans.sizeDelta = new Vector2(200, 200);
         });
-        Drag(glass, 50, -20);
+        // A canvas scaled by 2: the glass follows the pointer's screen delta over the scale.
+        var scaler = UIRoot.Instance.GetComponent<CanvasScaler>();
+        scaler.uiScaleMode = CanvasScaler.ScaleMode.ScaleWithScreenSize;
+        scaler.referenceResolution = new Vector2(Screen.width / 2f, Screen.height / 2f);
+        Host.Step();
+        Drag(glass, 100, -40);
         Assert.Equal(new Vector2(50, -20), glass.m_MaskTrans.anchoredPosition);
         Assert.Equal(new Vector2(-100, 40), glass.m_BigPicTrans.anchoredPosition);
         Assert.Equal(new Vector2(200, -200), Drag(glass, 500, -500));

@@ -454,6 +454,7 @@ public class PopTests
         Assert.True(pop.m_SkipGo.activeSelf);
         Taps(pop.Btn_BallClick, "04350123405", 0.6f);
         Assert.True(Saved("OpenM9Balls"));
+        Assert.DoesNotContain(pop.m_Triggers, t => t.raycastTarget);
         Assert.Equal(new Vector2(0f, 120f), pop.m_BallImages[0].rectTransform.anchoredPosition);
         Assert.False(pop.m_SkipGo.activeSelf);
         NoExceptions();

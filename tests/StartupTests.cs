@@ -156,9 +156,12 @@ public class StartupTests
     {
         Game.Start();
         Func<int> failures = () => Host.Log.Count(l => l.message.StartsWith("Request Server Failled"));
+        for (int i = 0; i < 600 && failures() < 1; i++) Host.Step();
+        Host.Run(5f);
+        Assert.Equal(1, failures());
         for (int i = 0; i < 600 && failures() < 2; i++) Host.Step();
         var data = GameDataManager.Instance;
-        Assert.True(failures() >= 2);
+        Assert.Equal(2, failures());
         Assert.Null(data.ServerTime);
         Assert.True(data.IsShowAd);
         Assert.True(data.SaveDiscountTime);
@@ -226,6 +229,34 @@ public class StartupTests
         setting.Btn_BackToStart();
         Host.Frames(2);
         Assert.Equal("Start_de", start.m_StartImage.sprite.name);
+        Assert.Empty(Play.Exceptions());
+    }
+
+    [Fact]
+    public void BrokenChatTexts_LogAnErrorAndTheOtherTextsStillLoad()
+    {
+        var assets = Game.DataPath + "-assets";
+        var source = Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
+        foreach (var file in Directory.GetFiles(source, "*", SearchOption.AllDirectories))
+        {
+            var copy = Path.Combine(assets, Path.GetRelativePath(source, file));
+            Directory.CreateDirectory(Path.GetDirectoryName(copy));
+            File.Copy(file, copy, true);
+        }
+        File.WriteAllText(Path.Combine(assets, "AssetBundles/Android/gamedatas/ChatTexts.json"), "{");
+        Environment.SetEnvironmentVariable("UNITY_STREAMING_ASSETS_PATH", assets);
+        try
+        {
+            Game.Start();
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("UNITY_STREAMING_ASSETS_PATH", null);
+            Directory.Delete(assets, true);
+        }
+        Assert.Contains(Game.Errors(), e => e.StartsWith("ChatTexts"));
+        Assert.True(Play.StartWindow().gameObject.activeSelf);
+        Assert.Equal("Setting en", Play.Text(TextID.Setting));
         Assert.Empty(Play.Exceptions());
     }
 

@@ -58,7 +58,7 @@ public class WindowTests
         Host.Run(0.15f);
         Assert.True(panel.gameObject.activeSelf);
         Assert.False(load.raycastTarget);
-        Host.Run(2f);
+        Host.Run(0.5f);
         Assert.Equal(0f, load.color.a, 3);
         panel.m_IsOver = true;
         Host.Run(0.4f);
@@ -136,6 +136,7 @@ public class WindowTests
         common.HideBlackScreen();
         Host.Run(1.05f);
         Assert.Equal(0f, common.m_ScreenImage.color.a, 3);
+        Assert.Equal(0f, common.m_TitleText.color.a, 3);
         Assert.False(common.m_ScreenImage.raycastTarget);
 
         Input.mousePosition = new Vector3(100, 100, 0);
@@ -313,6 +314,16 @@ public class WindowTests
         Assert.False(chat.gameObject.activeSelf);
         Assert.True(finished);
         Assert.True(GameDataManager.Instance.GetOpreationData("WatchChat3"));
+
+        // A finish callback that starts the next chat: the finished one is saved, the next not yet.
+        Assert.True(chat.StartChat("4"));
+        chat.SetFinishCallBack(() => chat.StartChat("5"));
+        Host.Frames(2);
+        chat.Btn_ContentClick();
+        chat.Btn_ContentClick();
+        Assert.True(chat.gameObject.activeSelf);
+        Assert.True(GameDataManager.Instance.GetOpreationData("WatchChat4"));
+        Assert.False(GameDataManager.Instance.GetOpreationData("WatchChat5"));
         Assert.Empty(Play.Exceptions());
     }
 
@@ -397,8 +408,12 @@ public class WindowTests
         Assert.Contains(AppConst.LikeUrl, Application.OpenedUrls);
         Assert.False(tips.m_AdSelectPanel.activeSelf);
         Play.Yes();
+        GameDataManager.Instance.ServerTime = null;
         tips.Btn_FreeGold();
         Assert.Equal(Play.Text("114").Replace("[num]", AppConst.WatchAdReward.ToString()), cw.m_CWContent.text);
+        Play.Yes();
+        Assert.Equal(8 + AppConst.WatchAdReward, GameDataManager.Instance.GoldCount);
+        Assert.Equal(1, GameDataManager.Instance.WatchAdCount);
         Assert.Empty(Play.Exceptions());
     }
 

@@ -3,7 +3,7 @@
  * real HTTP GET on a background task (System.Net.Http); isDone, error, text and bytes change only
  * on the main thread, on a frame after the answer arrived. While the answer is pending, the first
  * poll of a frame waits for it up to one frame's length (Host.FrameStep) of real time, as a frame
- * of the player would last.
+ * of the player would last. Dispose cancels a request still running.
  *
  * Setting (environment variable): GAME_SERVER_HOST_MAP, e.g.
  * "api.gamestudio.example=127.0.0.1:18089,api.cn.gamestudio.example=127.0.0.1:18089": a request to
@@ -12,14 +12,16 @@
 using System;
 using System.Net.Http;
 using System.Text;
+using System.Threading;
 using System.Threading.Tasks;
 
 namespace UnityEngine
 {
-    public class WWW : CustomYieldInstruction
+    public class WWW : CustomYieldInstruction, IDisposable
     {
         static readonly HttpClient s_Client = new HttpClient();
 
+        private readonly CancellationTokenSource m_Cancel = new CancellationTokenSource();
         private readonly Task<(byte[] bytes, string error)> m_Task;
         private int m_ArrivedFrame = -1;
         private int m_PolledFrame = -1;
@@ -28,7 +30,7 @@ namespace UnityEngine
         public WWW(string url)
         {
             var target = MapHost(new Uri(url));
-            m_Task = Task.Run(() => Get(target));
+            m_Task = Task.Run(() => Get(target, m_Cancel.Token));
         }
 
         static Uri MapHost(Uri uri)
@@ -45,13 +47,13 @@ namespace UnityEngine
             return uri;
         }
 
-        static async Task<(byte[], string)> Get(Uri target)
+        static async Task<(byte[], string)> Get(Uri target, CancellationToken token)
         {
             try
             {
-                using (var response = await s_Client.GetAsync(target))
+                using (var response = await s_Client.GetAsync(target, token))
                 {
-                    var body = await response.Content.ReadAsByteArrayAsync();
+                    var body = await response.Content.ReadAsByteArrayAsync(token);
                     return (body, response.IsSuccessStatusCode ? null : (int)response.StatusCode + " " + response.ReasonPhrase);
                 }
             }
@@ -85,5 +87,7 @@ namespace UnityEngine
         public string text { get { return Encoding.UTF8.GetString(bytes); } }
 
         public override bool keepWaiting { get { return !isDone; } }
+
+        public void Dispose() { m_Cancel.Cancel(); }
     }
 }
