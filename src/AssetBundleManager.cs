@@ -83,8 +83,7 @@ public class AssetBundleManager : MonoBehaviour
         Instance = this;
         m_LoadingAssetPath = Path.Combine(Application.streamingAssetsPath, AssetBundlesFodlerName);
         m_LoadingAssetPath = Path.Combine(m_LoadingAssetPath, GetPlatformName()) + "/";
-        var ManifestBundle = AssetBundle.LoadFromFile(m_LoadingAssetPath + GetPlatformName()).LoadAsset<AssetBundleManifest>("AssetBundleManifest");
-        this.m_AssetBundleManifest = ManifestBundle;
+        this.m_AssetBundleManifest = AssetBundle.LoadFromFile(m_LoadingAssetPath + GetPlatformName()).LoadAsset<AssetBundleManifest>("AssetBundleManifest");
     }
 
     /// <summary>
@@ -184,11 +183,11 @@ public class AssetBundleManager : MonoBehaviour
     /// inside the LoadLevelOperation constructor.
     /// </summary>
     public LoadOperationBase LoadLevelAsync(AssetBundleNames AssetBundleName, string LevelName, LoadSceneMode LoadMode = LoadSceneMode.Single, System.Action CallBack = null) {
-        LoadOperationBase FinalCallBack = null;
+        LoadOperationBase Operation = null;
         if (m_LoadedAssetBundles.ContainsKey(AssetBundleName))
-            FinalCallBack = new LoadLevelOperation(LevelName, LoadMode, CallBack);
+            Operation = new LoadLevelOperation(LevelName, LoadMode, CallBack);
         else
             Debug.LogError("There is no AssetBundle with name \"" + AssetBundleName.ToString());
-        return FinalCallBack;
+        return Operation;
     }
 }
