@@ -18,14 +18,14 @@ public class SoundManager : MonoBehaviour
 	public void Init()
 	{
 		Instance = this;
-		m_AudioListener = base.gameObject.AddComponent<AudioListener>();
-		m_ASBGM = base.gameObject.AddComponent<AudioSource>();
-		m_RainBGM = base.gameObject.AddComponent<AudioSource>();
-		m_ASEffect = base.gameObject.AddComponent<AudioSource>();
+		m_AudioListener = gameObject.AddComponent<AudioListener>();
+		m_ASBGM = gameObject.AddComponent<AudioSource>();
+		m_RainBGM = gameObject.AddComponent<AudioSource>();
+		m_ASEffect = gameObject.AddComponent<AudioSource>();
 		// Both looping sources are set here; the effect source is left non-looping because it only
 		// ever plays one-shots.
-		m_RainBGM.loop = (m_ASBGM.loop = true);
-		m_ASBGM.playOnAwake = (m_ASEffect.playOnAwake = (m_RainBGM.playOnAwake = false));
+		m_RainBGM.loop = m_ASBGM.loop = true;
+		m_ASBGM.playOnAwake = m_ASEffect.playOnAwake = m_RainBGM.playOnAwake = false;
 		// The rain clip is loaded once up front, so PlayRain never needs to touch the clip cache.
 		m_RainBGM.clip = AssetBundleManager.Instance.LoadAsset<AudioClip>(AssetBundleNames.sounds, SoundName.bgm_rain.ToString());
 	}
@@ -62,7 +62,7 @@ public class SoundManager : MonoBehaviour
 			m_AcDic.Add(SoundName, value);
 		}
 		// Reassigning the same clip would restart it from the top, so a repeat request is ignored.
-		if (!(m_ASBGM.clip == value))
+		if (m_ASBGM.clip != value)
 		{
 			m_ASBGM.clip = value;
 			// With sound off the new clip is still assigned, so a later PlayBGM() resumes the

@@ -84,7 +84,7 @@ public class TransitionManager : MonoBehaviour
 			yield return Time.deltaTime;
 		}
 		m_Transation = false;
-		m_PrevTex = (m_NextTex = null);
+		m_PrevTex = m_NextTex = null;
 		m_Progress = 0f;
 		// Input stays blocked by the load overlay until the blend has finished.
 		UIRoot.Instance.m_LoadImage.raycastTarget = false;
