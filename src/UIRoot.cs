@@ -65,7 +65,7 @@ public class UIRoot : MonoBehaviour
 		// Example: a 1136x640 reference gives a ratio of 1.775; a 1920x1080 screen gives 1.78, so
 		// the scaler matches height.
 		float referenceRatio = scaler.referenceResolution.x / scaler.referenceResolution.y;
-		float screenRatio = (float)Screen.width / (float)Screen.height;
+		float screenRatio = (float)Screen.width / Screen.height;
 		if (referenceRatio > screenRatio)
 		{
 			// On screens narrower than the reference, the canvas matches width and no full-screen
@@ -75,11 +75,11 @@ public class UIRoot : MonoBehaviour
 		else
 		{
 			m_MatchHeight = true;
-			m_MatchWidthSclae = (float)Screen.width / 1136f;
-			m_MatchHeightScale = (float)Screen.height / 640f;
+			m_MatchWidthSclae = Screen.width / 1136f;
+			m_MatchHeightScale = Screen.height / 640f;
 			// This is screen width over the scaled reference width. Example: at 2400x1080 the
 			// height scale is 1.6875, giving 2400/1917 ≈ 1.252.
-			float fullScreenScale = (float)Screen.width / (1136f * m_MatchHeightScale);
+			float fullScreenScale = Screen.width / (1136f * m_MatchHeightScale);
 			m_FullScreenScale = new Vector3(fullScreenScale, fullScreenScale, 1f);
 			m_FullScreenSize = new Vector2(1136f * fullScreenScale, 640f * fullScreenScale);
 			scaler.matchWidthOrHeight = 1f;
@@ -91,18 +91,18 @@ public class UIRoot : MonoBehaviour
 		// Restart can replay it.
 		m_FloatingTweener = DOTween.Sequence().Append(m_FloatingTrans.DOLocalMoveY(200f, 3f)).Insert(0f, m_FloatingTrans.GetComponent<Image>().DOFade(0f, 3f))
 			.Insert(0f, m_FloatingText.DOFade(0f, 3f))
-			.SetAutoKill(autoKillOnCompletion: false)
+			.SetAutoKill(false)
 			.Pause();
 		m_LoadImage.color = Color.black;
-		m_LoadFadeTweener = m_LoadImage.DOFade(0f, 2f).SetAutoKill(autoKillOnCompletion: false);
+		m_LoadFadeTweener = m_LoadImage.DOFade(0f, 2f).SetAutoKill(false);
 		// Completing the fade at once starts the game with a clear overlay while keeping the tween
 		// for reuse.
 		m_LoadFadeTweener.Complete();
 		// Two yoyo loops fade to black and back; the step callback fires at the black point, where
 		// the panel swap is hidden.
-		m_LoadFadeYoYoTweener = m_LoadImage.DOFade(1f, 0.5f).SetLoops(2, LoopType.Yoyo).SetAutoKill(autoKillOnCompletion: false)
+		m_LoadFadeYoYoTweener = m_LoadImage.DOFade(1f, 0.5f).SetLoops(2, LoopType.Yoyo).SetAutoKill(false)
 			.Pause();
-		m_PopScaleTrans.DOScale(Vector3.one, 0.15f).SetEase(Ease.OutBack).SetAutoKill(autoKillOnCompletion: false)
+		m_PopScaleTrans.DOScale(Vector3.one, 0.15f).SetEase(Ease.OutBack).SetAutoKill(false)
 			.Pause();
 	}
 
@@ -115,7 +115,7 @@ public class UIRoot : MonoBehaviour
 		{
 			// Passing restart as false updates the text without replaying the animation, for
 			// example when it is already showing.
-			m_FloatingTweener.Restart(includeDelay: true, -1f);
+			m_FloatingTweener.Restart();
 		}
 	}
 
@@ -125,7 +125,7 @@ public class UIRoot : MonoBehaviour
 		m_FloatingTrans.sizeDelta = new Vector2(m_FloatingText.preferredWidth + 50f, m_FloatingText.preferredHeight + 50f);
 		if (restart)
 		{
-			m_FloatingTweener.Restart(includeDelay: true, -1f);
+			m_FloatingTweener.Restart();
 		}
 	}
 
@@ -133,23 +133,23 @@ public class UIRoot : MonoBehaviour
 	{
 		m_LoadImage.color = new Color(0f, 0f, 0f, 0.4f);
 		m_LoadImage.raycastTarget = true;
-		m_LoadIconGo.SetActive(value: true);
+		m_LoadIconGo.SetActive(true);
 	}
 
 	public void ShowBlackLoading()
 	{
 		m_LoadImage.color = Color.black;
 		m_LoadImage.raycastTarget = true;
-		m_LoadIconGo.SetActive(value: true);
+		m_LoadIconGo.SetActive(true);
 	}
 
 	public void CloseLoading(bool Fade = false)
 	{
 		m_LoadImage.raycastTarget = false;
-		m_LoadIconGo.SetActive(value: false);
+		m_LoadIconGo.SetActive(false);
 		if (Fade)
 		{
-			m_LoadFadeTweener.Restart(includeDelay: true, -1f);
+			m_LoadFadeTweener.Restart();
 		}
 		else
 		{
@@ -166,7 +166,7 @@ public class UIRoot : MonoBehaviour
 			// Finishing any running overlay tween first runs its pending callback, so an earlier
 			// open or close is not lost.
 			m_LoadImage.DOComplete(withCallbacks: true);
-			m_LoadIconGo.SetActive(value: false);
+			m_LoadIconGo.SetActive(false);
 			m_LoadImage.raycastTarget = true;
 			m_LoadFadeYoYoTweener.OnStepComplete(delegate
 			{
@@ -192,7 +192,7 @@ public class UIRoot : MonoBehaviour
 		if (PanelBase.m_IsDrakOpenClose[1])
 		{
 			m_LoadImage.DOComplete(withCallbacks: true);
-			m_LoadIconGo.SetActive(value: false);
+			m_LoadIconGo.SetActive(false);
 			m_LoadImage.raycastTarget = true;
 			m_LoadFadeYoYoTweener.OnStepComplete(delegate
 			{
@@ -228,10 +228,10 @@ public class UIRoot : MonoBehaviour
 		}
 		m_OpenedPops.Clear();
 		m_OpenedPops.Add(PopBase);
-		m_PopMask.enabled = (m_PopFgImage.enabled = PopBase.m_ShowFg);
+		m_PopMask.enabled = m_PopFgImage.enabled = PopBase.m_ShowFg;
 		if (!m_PopsGo.activeInHierarchy)
 		{
-			m_PopsGo.SetActive(value: true);
+			m_PopsGo.SetActive(true);
 		}
 		// The scale tween created in Init is the only tween on this transform, so this replays the
 		// pop-in effect.
@@ -247,7 +247,7 @@ public class UIRoot : MonoBehaviour
 		m_OpenedPops.RemoveAt(m_OpenedPops.Count - 1);
 		if (m_OpenedPops.Count <= 0)
 		{
-			m_PopsGo.SetActive(value: false);
+			m_PopsGo.SetActive(false);
 			return;
 		}
 		bool enabled = false;
@@ -256,7 +256,7 @@ public class UIRoot : MonoBehaviour
 			// The backdrop stays on if any remaining pop-up wants it.
 			enabled |= m_OpenedPops[i].m_ShowFg;
 		}
-		m_PopFgImage.enabled = (m_PopMask.enabled = enabled);
+		m_PopFgImage.enabled = m_PopMask.enabled = enabled;
 	}
 
 	public void CloseAllPop()
@@ -266,7 +266,7 @@ public class UIRoot : MonoBehaviour
 			m_OpenedPops[i].Close();
 		}
 		m_OpenedPops.Clear();
-		m_PopsGo.SetActive(value: false);
+		m_PopsGo.SetActive(false);
 	}
 
 	public void Btn_PanelClose()
