@@ -250,13 +250,13 @@ public class UIRoot : MonoBehaviour
 			m_PopsGo.SetActive(false);
 			return;
 		}
-		bool enabled = false;
+		bool showFg = false;
 		for (int i = 0; i < m_OpenedPops.Count; i++)
 		{
 			// The backdrop stays on if any remaining pop-up wants it.
-			enabled |= m_OpenedPops[i].m_ShowFg;
+			showFg |= m_OpenedPops[i].m_ShowFg;
 		}
-		m_PopFgImage.enabled = m_PopMask.enabled = enabled;
+		m_PopFgImage.enabled = m_PopMask.enabled = showFg;
 	}
 
 	public void CloseAllPop()
