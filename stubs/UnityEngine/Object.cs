@@ -50,7 +50,7 @@ namespace UnityEngine
 
         internal virtual void DestroyNow() { m_Destroyed = true; }
 
-        internal virtual Object CloneAsset() { var copy = (Object)MemberwiseClone(); return copy; }
+        internal virtual Object CloneAsset() { return (Object)MemberwiseClone(); }
 
         public static T Instantiate<T>(T original) where T : Object { return (T)Instantiate((Object)original); }
 
