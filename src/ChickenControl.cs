@@ -48,11 +48,11 @@ public class ChickenControl : MonoBehaviour
         {
             this.m_timer = 0f;
             // Integer Range: walk duration is 2..6 s.
-            float num = (float)Random.Range(2, 7);
-            this.m_moveCD = (float)Random.Range(1, 3);
-            this.m_moveCD += num;
+            float walkTime = Random.Range(2, 7);
+            this.m_moveCD = Random.Range(1, 3);
+            this.m_moveCD += walkTime;
             Vector2 pos = new Vector2(Random.Range(this.m_MinPos.x, this.m_MaxPos.x), Random.Range(this.m_MinPos.y, this.m_MaxPos.y));
-            this.Move(pos, num);
+            this.Move(pos, walkTime);
         }
     }
 
@@ -65,17 +65,17 @@ public class ChickenControl : MonoBehaviour
         this.m_ChickenAnim[0].m_PlayOnEnable = true;
         // Higher targets shrink the chicken up to 30%: at m_MaxPos.y the scale is 0.7, at
         // m_MinPos.y it is 1.0.
-        float num = 1f - (pos.y - this.m_MinPos.y) / this.m_MaxValue * 0.3f;
-        float num2 = 0f;
+        float scale = 1f - (pos.y - this.m_MinPos.y) / this.m_MaxValue * 0.3f;
+        float facing = 0f;
         // Negative x scale faces the chicken right when it walks toward larger x.
         if (pos.x - this.m_trans.anchoredPosition.x > 0f)
         {
-            num2 = -1f;
+            facing = -1f;
             this.m_trans.localScale = new Vector3(-Mathf.Abs(this.m_trans.localScale.x), this.m_trans.localScale.y, this.m_trans.localScale.z);
         }
         else
         {
-            num2 = 1f;
+            facing = 1f;
             this.m_trans.localScale = new Vector3(Mathf.Abs(this.m_trans.localScale.x), this.m_trans.localScale.y, this.m_trans.localScale.z);
         }
         this.m_trans.DOAnchorPos(pos, moveTime, false).OnComplete(delegate
@@ -85,7 +85,7 @@ public class ChickenControl : MonoBehaviour
         }).SetEase(Ease.Linear);
         // The returned scale tween is the one MoveAndEat chains its pecking onto, so it must end
         // together with the move.
-        return this.m_trans.DOScale(new Vector3(num * num2, num, num), moveTime).SetEase(Ease.Linear);
+        return this.m_trans.DOScale(new Vector3(scale * facing, scale, scale), moveTime).SetEase(Ease.Linear);
     }
 
     public void MoveAndEat(Vector2 pos, float moveTime)
