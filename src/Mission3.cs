@@ -29,17 +29,17 @@ public class Mission3 : MissionBase
         {
             // Each bird flies left-in, across, then out to y 337, waits 5..9 s and repeats the
             // same randomly picked path forever.
-            this.m_BirdSequence[i] = DOTween.Sequence().Append(this.m_BirdTrans[i].DOAnchorPos(new Vector2((float)Random.Range(-316, -200), (float)Random.Range(220, 302)), (float)Random.Range(2, 4), false).SetEase(Ease.Linear)).Append(this.m_BirdTrans[i].DOAnchorPos(new Vector2((float)Random.Range(230, 300), (float)Random.Range(235, 302)), (float)Random.Range(4, 10), false).SetEase(Ease.Linear)).Append(this.m_BirdTrans[i].DOAnchorPos(new Vector2((float)Random.Range(378, 450), 337f), (float)Random.Range(1, 3), false).SetEase(Ease.Linear)).AppendInterval((float)Random.Range(5, 10)).SetDelay((float)Random.Range(1, 5)).SetAutoKill(false).SetLoops(-1, LoopType.Restart).Pause<Sequence>();
+            this.m_BirdSequence[i] = DOTween.Sequence().Append(this.m_BirdTrans[i].DOAnchorPos(new Vector2(Random.Range(-316, -200), Random.Range(220, 302)), Random.Range(2, 4), false).SetEase(Ease.Linear)).Append(this.m_BirdTrans[i].DOAnchorPos(new Vector2(Random.Range(230, 300), Random.Range(235, 302)), Random.Range(4, 10), false).SetEase(Ease.Linear)).Append(this.m_BirdTrans[i].DOAnchorPos(new Vector2(Random.Range(378, 450), 337f), Random.Range(1, 3), false).SetEase(Ease.Linear)).AppendInterval(Random.Range(5, 10)).SetDelay(Random.Range(1, 5)).SetAutoKill(false).SetLoops(-1, LoopType.Restart).Pause();
         }
         for (int j = 0; j < this.m_WainPointTrans.Length; j++)
         {
             // The wain points, wain light and light tweens are created paused here and only
             // started in Open.
-            this.m_WainPointTrans[j].DOShakePosition(10f, 1f, 1, 90f, false, true).SetEase(Ease.Linear).SetLoops(-1, LoopType.Yoyo).SetAutoKill(false).Pause<Tweener>();
+            this.m_WainPointTrans[j].DOShakePosition(10f, 1f, 1, 90f, false, true).SetEase(Ease.Linear).SetLoops(-1, LoopType.Yoyo).SetAutoKill(false).Pause();
         }
         // This fade has no loops, so it plays to 0.3 alpha once and then stays there.
-        m_WainLight.DOFade(0.3f, 2f).SetEase(Ease.InOutBounce).SetAutoKill(false).Pause<Tweener>();
-        this.m_LightImage.DOFade(0.8f, 10f).SetEase(Ease.InOutBounce).SetLoops(-1, LoopType.Yoyo).SetAutoKill(false).Pause<Tweener>();
+        m_WainLight.DOFade(0.3f, 2f).SetEase(Ease.InOutBounce).SetAutoKill(false).Pause();
+        this.m_LightImage.DOFade(0.8f, 10f).SetEase(Ease.InOutBounce).SetLoops(-1, LoopType.Yoyo).SetAutoKill(false).Pause();
     }
 
     public override void Open()
@@ -73,7 +73,7 @@ public class Mission3 : MissionBase
         this.m_LightImage.DOPause();
         for (int i = 0; i < this.m_BirdTrans.Length; i++)
         {
-            this.m_BirdSequence[i].Pause<Sequence>();
+            this.m_BirdSequence[i].Pause();
         }
         for (int j = 0; j < this.m_WainPointTrans.Length; j++)
         {
@@ -89,11 +89,11 @@ public class Mission3 : MissionBase
         // the end-time state plays chat 35 instead.
         if (!GameDataManager.Instance.GetOpreationData("WatchChat7"))
         {
-            bool flag = true;
-            flag &= GameDataManager.Instance.GetOpreationData("GetM2YanTai");
-            flag &= GameDataManager.Instance.GetOpreationData("GetM1XuanPaper");
-            flag &= GameDataManager.Instance.GetOpreationData("GetM3InkStick");
-            if (flag)
+            bool canChat = true;
+            canChat &= GameDataManager.Instance.GetOpreationData("GetM2YanTai");
+            canChat &= GameDataManager.Instance.GetOpreationData("GetM1XuanPaper");
+            canChat &= GameDataManager.Instance.GetOpreationData("GetM3InkStick");
+            if (canChat)
             {
                 this.m_Chat.StartChat("7", true);
                 return;
