@@ -428,8 +428,8 @@ public class Mission1 : MissionBase
         {
             // Guide 17 replaces the default finger tween with a swipe-up loop: the finger moves
             // 200 up over 1 s and fades out during the second half, restarting each loop.
-            Window_Tips m_Tip = WindowManager.Instance.OpenWindow<Window_Tips>(WindowName.Window_Tips);
-            m_Tip.OpenTip(0);
+            Window_Tips tips = WindowManager.Instance.OpenWindow<Window_Tips>(WindowName.Window_Tips);
+            tips.OpenTip(0);
             UIRoot.Instance.m_Guide.InitClick(Vector2.zero, 250f, "Guide17",null,guideType:1);
             // The old finger tween is completed and killed first, so two tweens never drive the
             // finger at once.

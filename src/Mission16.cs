@@ -92,11 +92,11 @@ public class Mission16 : MissionBase
     {
         // A hit is the arrow tip, 10 units above its anchor, within 20 units of a bird still
         // flying; a shot can hit several birds at once.
-        Vector2 broomPos = m_ArrawTrans.anchoredPosition + new Vector2(0, 10);
+        Vector2 arrowTipPos = m_ArrawTrans.anchoredPosition + new Vector2(0, 10);
         for(int i=0; i<m_BirdTrans.Length; i++)
         {
             if (!m_IsBirdMove[i]) continue;
-            if(Vector2.Distance(broomPos, m_BirdTrans[i].anchoredPosition) < 20)
+            if(Vector2.Distance(arrowTipPos, m_BirdTrans[i].anchoredPosition) < 20)
             {
                 m_IsBirdMove[i] = false;
                 m_BirdTrans[i].DOKill();
