@@ -112,11 +112,11 @@ public class Panel7_Fight : PanelBase
 
         // With 3 enemy lives the life sprite used is m_LifeSprites[2]; each lost round moves one
         // index lower.
-        int signIndex = m_EnemyLifes - 1;
+        int lifeSpriteIndex = m_EnemyLifes - 1;
 
         for (int i = 0; i < m_LifeImages.Length; i++)
         {
-            m_LifeImages[i].sprite = m_LifeSprites[signIndex];
+            m_LifeImages[i].sprite = m_LifeSprites[lifeSpriteIndex];
             m_LifeImages[i].Show();
         }
 
@@ -136,17 +136,17 @@ public class Panel7_Fight : PanelBase
         m_SignTrans.DOKill();
         m_SignImage.DOComplete();
 
-        int randomMin = -1;
+        int newSign = -1;
         // Rerolls until the sign differs from the current one; this only ends if m_SignSprites has
         // at least two entries.
         while(true)
         {
-            randomMin = Random.Range(0, m_SignSprites.Length);
+            newSign = Random.Range(0, m_SignSprites.Length);
 
-            if (randomMin != m_NowSign)
+            if (newSign != m_NowSign)
                 break;
         }
-        m_NowSign = randomMin;
+        m_NowSign = newSign;
 
         m_SignImage.sprite= m_SignSprites[m_NowSign];
         m_SignImage.DORestart(true);
@@ -292,10 +292,10 @@ public class Panel7_Fight : PanelBase
                         WindowManager.Instance.OpenWindow<Window_Chat>(WindowName.Window_Chat).StartChat((51 - m_EnemyLifes).ToString());
                         m_ManImages[m_EnemyLifes - 1].Show();
                         m_ManImages[m_EnemyLifes].Hide();
-                        int signIndex = m_EnemyLifes - 1;
+                        int lifeSpriteIndex = m_EnemyLifes - 1;
                         for (int i = 0; i < m_LifeImages.Length; i++)
                         {
-                            m_LifeImages[i].sprite = m_LifeSprites[signIndex];
+                            m_LifeImages[i].sprite = m_LifeSprites[lifeSpriteIndex];
                             m_LifeImages[i].Show();
                         }
                     }
