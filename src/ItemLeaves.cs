@@ -51,7 +51,7 @@ public class ItemLeaves : MonoBehaviour, IPointerClickHandler, IPointerEnterHand
             // Stops the endless spin too, since both tweens are on this transform.
             m_trans.DOKill();
         });
-        m_trans.DORotate(new Vector3(0, 0, -360), (float)Random.Range(5, 10), RotateMode.FastBeyond360).SetEase(Ease.Linear).SetLoops(-1, LoopType.Restart);
+        m_trans.DORotate(new Vector3(0, 0, -360), Random.Range(5, 10), RotateMode.FastBeyond360).SetEase(Ease.Linear).SetLoops(-1, LoopType.Restart);
     }
 
     /// <summary>
