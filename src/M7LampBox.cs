@@ -1,3 +1,4 @@
+using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -27,7 +28,7 @@ public class M7LampBox : LockBase
 
     public void Btn_ItemClick(int index)
     {
-        DG.Tweening.ShortcutExtensions.DORotate(m_ItemTriggers[index].rectTransform, new Vector3(0, 0, -30), 0.1f, DG.Tweening.RotateMode.LocalAxisAdd);
+        m_ItemTriggers[index].rectTransform.DORotate(new Vector3(0, 0, -30), 0.1f, RotateMode.LocalAxisAdd);
         int Paper1, Paper2;
         // Button 0 turns dials 0 and 1, button 1 turns dials 0 and 2, button 2 turns dials 1 and
         // 2.
@@ -50,8 +51,8 @@ public class M7LampBox : LockBase
         m_MyKey[Paper1] = (m_MyKey[Paper1] + 1) % 5;
         m_MyKey[Paper2] = (m_MyKey[Paper2] + 1) % 5;
         // Dial marker height is -95.5 + 22 * value, e.g. value 4 gives -7.5.
-        DG.Tweening.ShortcutExtensions46.DOAnchorPosY(m_SignTrans[Paper1], -95.5f + 22 * m_MyKey[Paper1], 0.1f);
-        DG.Tweening.Tweener t = DG.Tweening.ShortcutExtensions46.DOAnchorPosY(m_SignTrans[Paper2], -95.5f + 22 * m_MyKey[Paper2], 0.1f);
+        m_SignTrans[Paper1].DOAnchorPosY(-95.5f + 22 * m_MyKey[Paper1], 0.1f);
+        Tweener t = m_SignTrans[Paper2].DOAnchorPosY(-95.5f + 22 * m_MyKey[Paper2], 0.1f);
         //Open
         string stringKey = string.Empty;
         for (int i = 0; i < m_MyKey.Length; i++)
@@ -69,7 +70,7 @@ public class M7LampBox : LockBase
 
             // Opening waits for the second marker tween to finish, so the last move is visible
             // first; buttons are disabled at once to block extra clicks.
-            DG.Tweening.TweenSettingsExtensions.OnComplete(t, () =>
+            t.OnComplete(() =>
             {
                 LockOpen();
             });
