@@ -56,13 +56,12 @@ public class M1Box : LockBase
 
 	public void TriggerClick(int index)
 	{
-		int[] keys = m_myKey;
 		// Each dial steps through 0 to 7 and wraps back to 0, so a digit of 8 or 9 in the key can
 		// never match.
-		int digit = (keys[index] = (keys[index] + 1) % 8);
+		m_myKey[index] = (m_myKey[index] + 1) % 8;
 		m_ItemTrans[index].DOComplete();
 		// The dial strip moves 26.5 units per digit from -94: digit 0 is at -94, digit 7 at 91.5.
-		m_ItemTrans[index].DOAnchorPosX(-94f + 26.5f * (float)digit, 0.1f);
+		m_ItemTrans[index].DOAnchorPosX(-94f + 26.5f * m_myKey[index], 0.1f);
 		string text = string.Empty;
 		for (int i = 0; i < m_myKey.Length; i++)
 		{
