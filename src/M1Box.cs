@@ -62,14 +62,14 @@ public class M1Box : LockBase
 		m_ItemTrans[index].DOComplete();
 		// The dial strip moves 26.5 units per digit from -94: digit 0 is at -94, digit 7 at 91.5.
 		m_ItemTrans[index].DOAnchorPosX(-94f + 26.5f * m_myKey[index], 0.1f);
-		string text = string.Empty;
+		string stringKey = string.Empty;
 		for (int i = 0; i < m_myKey.Length; i++)
 		{
-			text += m_myKey[i];
+			stringKey += m_myKey[i];
 		}
 		// The dials are compared as one joined string, so the key must be exactly four digits
 		// long.
-		if (text.Equals(m_Key))
+		if (stringKey.Equals(m_Key))
 		{
 			LockOpen();
 		}
