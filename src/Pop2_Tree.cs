@@ -77,7 +77,7 @@ public class Pop2_Tree : PopBase
             leaves.Init(this);
             // Clustered around x 50..89 and y 36.5..135.5; the int Random.Range excludes its upper
             // bound.
-            leaves.Init(new Vector2((float)(70 + Random.Range(-20, 20)), 86.5f + Random.Range(-50, 50)));
+            leaves.Init(new Vector2(70 + Random.Range(-20, 20), 86.5f + Random.Range(-50, 50)));
             this.m_Leaves.Enqueue(leaves);
         }
         this.m_Bag = WindowManager.Instance.GetWindow<Window_Bag>(WindowName.Window_Bag);

@@ -126,7 +126,7 @@ public class Pop3_Pool : PopBase
             // The trigger stays unclickable for the 3..4 s wait plus the 0.5 s cast, and only then
             // does the bite start.
             this.m_IsFlashing = true;
-            DOTween.Sequence().Append(this.m_FlashTrans.DOAnchorPosY(-90f, 0.5f, false)).AppendInterval((float)Random.Range(3, 5)).AppendCallback(delegate
+            DOTween.Sequence().Append(this.m_FlashTrans.DOAnchorPosY(-90f, 0.5f, false)).AppendInterval(Random.Range(3, 5)).AppendCallback(delegate
             {
                 this.m_FlashTrans.DOShakeRotation(1f, 3f, 50, 90f, true).SetLoops(-1, LoopType.Restart).SetEase(Ease.Linear);
                 this.m_FlashTrigger.raycastTarget = true;
