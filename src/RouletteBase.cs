@@ -46,16 +46,16 @@ public class RouletteBase : MonoBehaviour , IDragHandler , IEndDragHandler
         Vector3 rotation = m_trans.rotation.eulerAngles;
         // Rounds to the nearest entry; at 70 degrees, 70/16/2 = 2.19 becomes 2 and picks "2".
         float index = rotation.z / m_angle / 2;
-        int index1 = (int)index;
-        if (index - index1 >= 0.5f)
+        int nearestIndex = (int)index;
+        if (index - nearestIndex >= 0.5f)
         {
-            index1++;
+            nearestIndex++;
         }
         // Index 0, the empty entry, and indices past the end pick nothing and do not advance the
         // slot.
-        if (index1 > 0 && index1 < m_Nums.Length)
+        if (nearestIndex > 0 && nearestIndex < m_Nums.Length)
         {
-            m_Texts[m_nowIndex].text = m_Nums[index1];
+            m_Texts[m_nowIndex].text = m_Nums[nearestIndex];
             string s = string.Empty;
             for (int i = 0; i < m_Texts.Length; i++)
             {
