@@ -54,7 +54,7 @@ public class UIDETB : OperationBase , IPointerDownHandler, IPointerUpHandler
     /// <summary>
     /// Holds the squared radius, compared against i*i+j*j in DrawCircle.
     /// </summary>
-    protected int m_sqrtRadius;
+    protected int m_sqrRadius;
     /// <summary>
     /// Sum of source alpha over all pixels, the denominator of the completion ratio.
     /// </summary>
@@ -205,7 +205,7 @@ public class UIDETB : OperationBase , IPointerDownHandler, IPointerUpHandler
         // With the default brush of 80 this gives radius 40 and squared radius 1600.
         m_radius = m_BrushScale / 2;
         m_halfRadius = m_radius / 2;
-        m_sqrtRadius = m_radius*m_radius;
+        m_sqrRadius = m_radius*m_radius;
         m_trans = transform as RectTransform;
         m_halfSizedelta = m_trans.sizeDelta / 2;
         m_canvas = UIRoot.Instance.m_Canvas;
@@ -292,7 +292,7 @@ public class UIDETB : OperationBase , IPointerDownHandler, IPointerUpHandler
             {
                 // Offsets outside the circle of radius m_radius are skipped, so only the disc is
                 // painted.
-                if (i*i+j*j> m_sqrtRadius)
+                if (i*i+j*j> m_sqrRadius)
                 {
                     continue;
                 }
