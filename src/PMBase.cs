@@ -14,7 +14,7 @@ public class PMBase : BagPopBase {
     public Text m_ContentText;
     public string m_CorrectKeys;
     public bool m_IsAutoSuccess;
-    protected string m_myKye=string.Empty;
+    protected string m_myKey=string.Empty;
   
     protected virtual void Success()
     {
@@ -28,11 +28,11 @@ public class PMBase : BagPopBase {
 
     public virtual void Btn_SetNum(string index)
     {
-        m_myKye += index;
-        m_ContentText.text = string.Format("{0}", m_myKye);
+        m_myKey += index;
+        m_ContentText.text = string.Format("{0}", m_myKey);
         // There is no length limit, so once a typed code is longer than the answer it only matches
         // again after Back or Clear.
-        if (m_myKye.ToLower().Equals(m_CorrectKeys.ToLower()))
+        if (m_myKey.ToLower().Equals(m_CorrectKeys.ToLower()))
         {
             for (int i = 0; i < m_ClickTriggers.Length; i++)
             {
@@ -48,21 +48,21 @@ public class PMBase : BagPopBase {
     public void Btn_Back()
     {
         // Back does nothing on an empty code.
-        if (m_myKye.Length >= 1)
+        if (m_myKey.Length >= 1)
         {
-            m_myKye = m_myKye.Remove(m_myKye.Length - 1);
-            m_ContentText.text = string.Format("{0}", m_myKye);
+            m_myKey = m_myKey.Remove(m_myKey.Length - 1);
+            m_ContentText.text = string.Format("{0}", m_myKey);
         }
     }
 
     public void Btn_Clear()
     {
-        m_ContentText.text = m_myKye=string.Empty;
+        m_ContentText.text = m_myKey=string.Empty;
     }
     public void Btn_Right()
     {
         // Needs the same match as typing does; a wrong code does nothing here.
-        if (m_myKye.ToLower().Equals(m_CorrectKeys.ToLower()))
+        if (m_myKey.ToLower().Equals(m_CorrectKeys.ToLower()))
         {
             m_ContentText.PasswordRight().OnComplete(Success);
         }
