@@ -16,10 +16,10 @@ public class Pop2_Table2 : PopBase {
 
     Window_Bag m_Bag;
 
-    string[] m_ItemNemas = new string[2] { ItemName.M3WhiteChess, ItemName.M3BlackChess };
+    string[] m_ItemNames = new string[2] { ItemName.M3WhiteChess, ItemName.M3BlackChess };
 
     /// <summary>
-    /// Each slot holds -1 when empty, 0 for white, 1 for black, matching indexes of m_ItemNemas and
+    /// Each slot holds -1 when empty, 0 for white, 1 for black, matching indexes of m_ItemNames and
     /// m_ChessSprites.
     /// </summary>
     private int[] m_MyKey = new int[2];
@@ -68,13 +68,13 @@ public class Pop2_Table2 : PopBase {
         int id = GameDataManager.Instance.GetMissionData(MissionMapName.SetM2Table2Chess + index, -1);
         if (id ==-1)
         {
-            if (m_Bag. IsSelect(m_ItemNemas[0]))
+            if (m_Bag. IsSelect(m_ItemNames[0]))
             {
                 m_ChessImages[index].sprite = m_ChessSprites[0];
                 m_MyKey[index] = 0;
                 GameDataManager.Instance.SaveMissionData(MissionMapName.SetM2Table2Chess + index, 0);
             }
-            else if (m_Bag.IsSelect(m_ItemNemas[1]))
+            else if (m_Bag.IsSelect(m_ItemNames[1]))
             {
                 m_ChessImages[index].sprite = m_ChessSprites[1];
                 m_MyKey[index] = 1;
@@ -107,7 +107,7 @@ public class Pop2_Table2 : PopBase {
         }
         else
         {
-            if (GameDataManager.Instance.GetItemInfo(m_ItemNemas[id],out ItemInfo info))
+            if (GameDataManager.Instance.GetItemInfo(m_ItemNames[id],out ItemInfo info))
             {
                 SoundManager.Instance.PlayEffect(SoundName.effect_movechess);
                 m_Bag.GetItem(info, true, true);
