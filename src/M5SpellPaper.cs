@@ -10,7 +10,7 @@ using UnityEngine.UI;
 /// </summary>
 public class M5SpellPaper : BagPopBase
 {
-    public UnityEngine.UI.Image[] m_SpellImages;
+    public Image[] m_SpellImages;
     public string m_DrawSpellOperationName;
 
     public GameObject m_DrawPanel;
