@@ -282,8 +282,8 @@ public class Window_Start : WindowBase
     public void RefreshLanguageText()
     {
         m_NowLanguage = GameDataManager.Instance.Language;
-        Extension.SetSpriteText(m_StartImage, SpriteTextId.Start);
-        Extension.SetSpriteText(m_ExtraImage, SpriteTextId.Extra);
+        m_StartImage.SetSpriteText(SpriteTextId.Start);
+        m_ExtraImage.SetSpriteText(SpriteTextId.Extra);
     }
 
     public void RandomChacater()
