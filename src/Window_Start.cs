@@ -80,8 +80,8 @@ public class Window_Start : WindowBase
             {
                 // Fractions of a second are dropped; for example 3725.8 seconds left becomes
                 // 01:02:05.
-                System.TimeSpan mealsTime = new System.TimeSpan(0, 0, 0, (int)leaveTime);
-                m_SignTimeText.text = string.Format("{0:hh\\:mm\\:ss}", mealsTime);
+                System.TimeSpan leaveTimeSpan = new System.TimeSpan(0, 0, 0, (int)leaveTime);
+                m_SignTimeText.text = string.Format("{0:hh\\:mm\\:ss}", leaveTimeSpan);
             }
             else
             {
