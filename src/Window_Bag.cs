@@ -163,10 +163,10 @@ public class Window_Bag : WindowBase
         {
             // Hidden empty slots also match the first search; an active empty slot is preferred so
             // the new item does not land in a deactivated row.
-            var tIsSameIds = m_items.FindAll(a => { return a.m_Info == null && a.gameObject.activeInHierarchy; });
-            if (tIsSameIds.Count > 0)
+            var activeEmptyItems = m_items.FindAll(a => { return a.m_Info == null && a.gameObject.activeInHierarchy; });
+            if (activeEmptyItems.Count > 0)
             {
-                Item = tIsSameIds[0];
+                Item = activeEmptyItems[0];
             }
         }
         Item.Refresh(Info);
