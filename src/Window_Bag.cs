@@ -497,7 +497,7 @@ public class Window_Bag : WindowBase
 
         // Adds the result after the parts are removed, so their slots can be reused and the scroll
         // count stays right.
-        BagItem Item = GetItem(ItemInfo);
+        GetItem(ItemInfo);
         Sort();
 
         m_SelectedItem.UnSelect();
