@@ -243,8 +243,8 @@ public class Window_Tips : WindowBase
 				}
 				// Copies i so each listener keeps its own index, since every closure would
 				// otherwise share the single loop variable.
-				int index2 = i;
-				item.m_Button.onClick.AddListener(delegate { Btn_ItemClick(index2); });
+				int tipIndex = i;
+				item.m_Button.onClick.AddListener(delegate { Btn_ItemClick(tipIndex); });
 				m_TipItemPool.Add(item);
 			}
 		}
