@@ -36,14 +36,14 @@ public class Window_Map : WindowBase
         // Missions come in pairs, so halving the mission number gives the map slot: missions 4 and
         // 5 both highlight slot 2. Each name array needs at least (highest mission / 2) + 1
         // entries.
-        int m = (int)MissionManager.Instance.m_MissionNow.m_MissionName / 2;
+        int slot = (int)MissionManager.Instance.m_MissionNow.m_MissionName / 2;
         for (int i = 0; i < m_NamesBgTrans.Length; i++)
         {
             m_NamesBg[i].sprite = m_NameSprites[0];
             m_Names[i].color = Color.black;
         }
-        m_NamesBg[m].sprite = m_NameSprites[1];
-        m_Names[m].color = Color.white;
+        m_NamesBg[slot].sprite = m_NameSprites[1];
+        m_Names[slot].color = Color.white;
     }
 
     public void RefreshLanguageText()
