@@ -212,8 +212,8 @@ public class M4Box : BagPopBase
     }
 
     /// <summary>
-    /// Occupancy grid for the sliding pieces, 4 rows by 5 columns; the two preset true cells start
-    /// occupied.
+    /// Occupancy grid for the sliding pieces, 4 columns (x) by 5 rows (y); the two preset true
+    /// cells start occupied.
     /// </summary>
     internal bool[,] m_Checkerboard = new bool[4, 5]
     {
