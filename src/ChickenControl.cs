@@ -19,11 +19,11 @@ public class ChickenControl : MonoBehaviour
 
     private void Start()
     {
-        this.m_trans = base.transform as RectTransform;
+        this.m_trans = transform as RectTransform;
         // Vertical span used by Move to scale the chicken by depth; equal y bounds would divide by
         // zero.
         this.m_MaxValue = this.m_MaxPos.y - this.m_MinPos.y;
-        this.m_ChickenAnim = base.GetComponentsInChildren<PlayFrameBySprites>();
+        this.m_ChickenAnim = GetComponentsInChildren<PlayFrameBySprites>();
         // Restores the pecking state on load: with bean powder set, the chicken starts already
         // eating at the spot matching the ground progress.
         if (GameDataManager.Instance.GetOpreationData("SetM3BeanPowder"))

@@ -38,7 +38,7 @@ public class Mission15 : MissionBase
             m_BgTrans.sizeDelta = UIRoot.Instance.m_FullScreenSize;
         }
 
-        base.transform.SetAsLastSibling();
+        transform.SetAsLastSibling();
         gameObject.SetActive(true);
     }
 

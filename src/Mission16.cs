@@ -46,7 +46,7 @@ public class Mission16 : MissionBase
 
     public override void Open()
     {
-        base.transform.SetAsLastSibling();
+        transform.SetAsLastSibling();
         gameObject.SetActive(true);
 
         m_SetArrowTweener.Restart(true, -1);

@@ -35,7 +35,7 @@ public class MissionBase : MonoBehaviour
 		if (m_Chat == null)
 		{
 			m_Chat = WindowManager.Instance.OpenWindow<Window_Chat>(WindowName.Window_Chat);
-			m_Chat.gameObject.SetActive(value: false);
+			m_Chat.gameObject.SetActive(false);
 		}
 		for (int i = 0; i < m_Pops.Length; i++)
 		{
@@ -73,8 +73,8 @@ public class MissionBase : MonoBehaviour
 			InitOperation();
 		}
 		// Moved last among its siblings so the mission draws above the others.
-		base.transform.SetAsLastSibling();
-		base.gameObject.SetActive(value: true);
+		transform.SetAsLastSibling();
+		gameObject.SetActive(true);
 		WindowManager.Instance.GetWindow<Window_Common>(WindowName.Window_Common).RefreshName();
 		m_ChargeChat = true;
 		AdManager.Instance.ShowAd();
@@ -85,7 +85,7 @@ public class MissionBase : MonoBehaviour
 	/// </summary>
 	public virtual void Close()
 	{
-		base.gameObject.SetActive(value: false);
+		gameObject.SetActive(false);
 		UIRoot.Instance.CloseAllPanel();
 		UIRoot.Instance.CloseAllPop();
 	}

@@ -9,7 +9,7 @@ public class PanelBase : MonoBehaviour
 	{
 		set
 		{
-			if (value && base.gameObject.activeInHierarchy)
+			if (value && gameObject.activeInHierarchy)
 			{
 				UIRoot.Instance.ClosePanel();
 			}
@@ -32,11 +32,11 @@ public class PanelBase : MonoBehaviour
 
 	public virtual void Open()
 	{
-		base.gameObject.SetActive(value: true);
+		gameObject.SetActive(true);
 	}
 
 	public virtual void Close()
 	{
-		base.gameObject.SetActive(value: false);
+		gameObject.SetActive(false);
 	}
 }
