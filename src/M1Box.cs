@@ -20,8 +20,8 @@ public class M1Box : LockBase
 	protected override void OpenInit()
 	{
 		base.OpenInit();
-		m_OpenGo.SetActive(value: true);
-		m_SkipGo.SetActive(value: false);
+		m_OpenGo.SetActive(true);
+		m_SkipGo.SetActive(false);
 	}
 
 	/// <summary>
@@ -49,8 +49,8 @@ public class M1Box : LockBase
 		{
 			m_Triggers[i].raycastTarget = false;
 		}
-		m_OpenGo.SetActive(value: true);
-		m_SkipGo.SetActive(value: false);
+		m_OpenGo.SetActive(true);
+		m_SkipGo.SetActive(false);
 		SoundManager.Instance.PlayEffect(SoundName.effect_opendoor);
 	}
 

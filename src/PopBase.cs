@@ -9,7 +9,7 @@ public class PopBase : MonoBehaviour
 	{
 		set
 		{
-			if (value && base.gameObject.activeInHierarchy)
+			if (value && gameObject.activeInHierarchy)
 			{
 				UIRoot.Instance.ClosePop();
 			}
@@ -29,13 +29,13 @@ public class PopBase : MonoBehaviour
 
 	public virtual void Open()
 	{
-		base.transform.SetAsLastSibling();
-		base.gameObject.SetActive(value: true);
+		transform.SetAsLastSibling();
+		gameObject.SetActive(true);
 	}
 
 	public virtual void Close()
 	{
-		base.gameObject.SetActive(value: false);
+		gameObject.SetActive(false);
 	}
 
 	public virtual void MakeLockOpen()
