@@ -63,7 +63,7 @@ public class Pop2_Tree : PopBase
         // below.
         for (int i = 0; i < 45; i++)
         {
-            ItemLeaves leaves = Object.Instantiate<GameObject>(this.m_LeavesPrefab[Random.Range(0, this.m_LeavesPrefab.Length)]).GetComponent<ItemLeaves>();
+            ItemLeaves leaves = Instantiate(this.m_LeavesPrefab[Random.Range(0, this.m_LeavesPrefab.Length)]).GetComponent<ItemLeaves>();
             leaves.transform.SetParent(this.m_LeavesTrans, false);
             Vector2 pos = new Vector2(Random.Range(this.m_MinPos.x, this.m_MaxPos.x), Random.Range(this.m_MinPos.y, this.m_MaxPos.y));
             leaves.Init(this);
@@ -72,7 +72,7 @@ public class Pop2_Tree : PopBase
         }
         for (int j = 0; j < 5; j++)
         {
-            ItemLeaves leaves = Object.Instantiate<GameObject>(this.m_LeavesPrefab[Random.Range(0, this.m_LeavesPrefab.Length)]).GetComponent<ItemLeaves>();
+            ItemLeaves leaves = Instantiate(this.m_LeavesPrefab[Random.Range(0, this.m_LeavesPrefab.Length)]).GetComponent<ItemLeaves>();
             leaves.transform.SetParent(this.m_LeavesTrans, false);
             leaves.Init(this);
             // Clustered around x 50..89 and y 36.5..135.5; the int Random.Range excludes its upper
@@ -83,7 +83,7 @@ public class Pop2_Tree : PopBase
         this.m_Bag = WindowManager.Instance.GetWindow<Window_Bag>(WindowName.Window_Bag);
         // Built once, paused and not auto-killed so ClearLeaves can restart the same broom sweep
         // repeatedly.
-        this.m_BroomTweener = this.m_BroomTrans.DOAnchorPosX(419f, 1f, false).SetAutoKill(false).Pause<Tweener>();
+        this.m_BroomTweener = this.m_BroomTrans.DOAnchorPosX(419f, 1f, false).SetAutoKill(false).Pause();
     }
 
     /// <summary>
@@ -124,7 +124,7 @@ public class Pop2_Tree : PopBase
         // A sweep already in progress is not restarted from the beginning.
         if (!this.m_BroomTweener.IsPlaying())
         {
-            this.m_BroomTweener.Restart(true, -1f);
+            this.m_BroomTweener.Restart();
         }
     }
 }
